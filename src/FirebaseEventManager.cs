@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds no members, so nothing in it runs.
+/// </summary>
+public class FirebaseEventManager
+{
+
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Plain class with no members or behaviour.
+/// </summary>
+public class GoogleAdsConsentController
+{ }

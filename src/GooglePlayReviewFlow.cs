@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// MonoBehaviour with no members or behaviour.
+/// </summary>
+public class GooglePlayReviewFlow : MonoBehaviour
+{
+    
+}
