@@ -189,7 +189,7 @@ public class CityPopup : MySingleton<CityPopup>, IPointerEnterHandler, IEventSys
 	public void SpawnPuppet()
 	{
 		IncrementActionAchievement();
-		MySingleton<Events>.Instance.CreateRevoltNation(cityToFollow, puppet: true);
+		MySingleton<Events>.Instance.CreateRevoltNation(cityToFollow, makePuppet: true);
 		ClosePopup();
 	}
 

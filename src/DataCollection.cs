@@ -52,7 +52,7 @@ public class DataCollection
     /// </summary>
     public string GetNameLocalizedWithGroup()
     {
-        if (dataSource == DataSource.Standard && !string.IsNullOrEmpty(group))
+        if (dataSource == DataSource.Premade && !string.IsNullOrEmpty(group))
         {
             return LocalizationSystem.Localize(group) + " " + GetNameLocalized();
         }
@@ -61,7 +61,7 @@ public class DataCollection
 
     private string GetNameLocalized()
     {
-        if (dataSource == DataSource.Standard)
+        if (dataSource == DataSource.Premade)
         {
             return LocalizationSystem.Localize(filename);
         }
@@ -93,7 +93,7 @@ public class DataCollection
     /// </summary>
     public string GetTypeText()
     {
-        if (isMap() && dataSource == DataSource.Standard)
+        if (isMap() && dataSource == DataSource.Premade)
         {
             return LocalizationSystem.Localize("menu_default_map");
         }
@@ -105,7 +105,7 @@ public class DataCollection
         {
             return LocalizationSystem.Localize("menu_workshop_map");
         }
-        else if (dataSource == DataSource.Standard)
+        else if (dataSource == DataSource.Premade)
         {
             return LocalizationSystem.Localize("menu_default_scenario");
         }
@@ -167,7 +167,7 @@ public class DataCollection
     public void ApplyLocalizationToDataCollection()
     {
         // Custom and workshop content keeps its own names unless key conversion is on.
-        if (dataSource != DataSource.Standard && !Constants.SCENARIO_NAMES_TO_KEYS)
+        if (dataSource != DataSource.Premade && !Constants.SCENARIO_NAMES_TO_KEYS)
         {
             return;
         }

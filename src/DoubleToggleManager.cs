@@ -240,7 +240,7 @@ public class DoubleToggleManager : MySingleton<DoubleToggleManager>
                 allianceViewInGame.isOn ? MapMode.Alliance :
                 incomeViewInGame.isOn ? MapMode.Income :
                 warsViewInGame.isOn ? MapMode.Wars :
-                MapMode.Default);
+                MapMode.Normal);
         }
         else
         {
@@ -249,7 +249,7 @@ public class DoubleToggleManager : MySingleton<DoubleToggleManager>
                 puppetViewSetup.isOn ? MapMode.Puppet :
                 allianceViewSetup.isOn ? MapMode.Alliance :
                 warsViewInSetup.isOn ? MapMode.Wars :
-                MapMode.Default);
+                MapMode.Normal);
         }
         // Map is redrawn after every toggle change even when the chosen mode stays the same.
         MySingleton<Map>.Instance.UpdateWholeMap();

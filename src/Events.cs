@@ -207,7 +207,7 @@ public class Events : MySingleton<Events>
         }
         else
         {
-            ModalAlertPanel.Instance.ShowLoc("ac_ally_warning", "ac_ally_warning_info");
+            ModalAlertPanel.Instance.ShowLoc("ac_ally_warning", "ac_ally_warning_info", true);
             return false;
         }
     }
@@ -240,7 +240,7 @@ public class Events : MySingleton<Events>
             return true;
         }
 
-        ModalAlertPanel.Instance.ShowLoc("ac_puppet_control_fail", "ac_puppet_control_fail_info");
+        ModalAlertPanel.Instance.ShowLoc("ac_puppet_control_fail", "ac_puppet_control_fail_info", true);
         return false;
     }
 
@@ -313,7 +313,7 @@ public class Events : MySingleton<Events>
         }
         else
         {
-            ModalAlertPanel.Instance.ShowLoc("ac_revolt_error_h", "ac_revolt_error_d");
+            ModalAlertPanel.Instance.ShowLoc("ac_revolt_error_h", "ac_revolt_error_d", true);
         }
     }
 
@@ -1544,7 +1544,7 @@ public class Events : MySingleton<Events>
         var owner = city.rightfulOwner;
         if(owner == null || !owner.destroyed)
         {
-            Logger.Error("Tried to revive without a nation or the nation isnt dead");
+            Logger.Error("Tried to revive without a nation or the nation isnt dead", Logger.Category.General);
             return;
         }
 
@@ -1580,7 +1580,7 @@ public class Events : MySingleton<Events>
 
         if(city.isCore())
         {
-            Logger.Error("Tried to revolt on a core");
+            Logger.Error("Tried to revolt on a core", Logger.Category.General);
             return null;
         }
 
@@ -1729,7 +1729,7 @@ public class Events : MySingleton<Events>
 
     private void VoronoiExpand(Nation revolt, Nation origin, City originCity)
     {
-        var useManhattanDistance = MySingletonPersistent<WorldAISettings>.Instance.aiSettings.revoltGeneration == AISettings.RevoltGenerationType.Voronoi
+        var useManhattanDistance = MySingletonPersistent<WorldAISettings>.Instance.aiSettings.revoltGeneration == AISettings.RevoltGenerationType.Manhattan
             || (MySingletonPersistent<WorldAISettings>.Instance.aiSettings.revoltGeneration == AISettings.RevoltGenerationType.Random && Random.Range(0, 2) < 1);
 
         var tiles = new List<LandTile>(origin.tiles);

@@ -68,7 +68,7 @@ public class FlagToggle : MonoBehaviour
         onImage.sprite = flagGroup.unsavedChanges ? onSpriteYellow : onSpriteGreen;
 
         // Any source other than PreMade or Custom gets the workshop colour.
-        groupDataSourceImage.color = flagGroup.dataSource == DataSource.PreMade ? premadeColor : (flagGroup.dataSource == DataSource.Custom ? customColor : workshopColor);
+        groupDataSourceImage.color = flagGroup.dataSource == DataSource.Premade ? premadeColor : (flagGroup.dataSource == DataSource.Custom ? customColor : workshopColor);
 
         //flag scroll list things
         scrollContent = transform.parent.GetComponent<RectTransform>();

@@ -45,8 +45,8 @@ public class LandTile : ILandTileListener
         Map.Instance.totalLandValue -= landValue;
         landValue = GetLandValue(type);
         // Mountains are land but not ownable, and crossings are ownable but not land.
-        isOwnable = type != Terrain.Empty && type != Terrain.Mountain;
-        isLand = type != Terrain.Empty && type != Terrain.Crossing;
+        isOwnable = type != Terrain.Water && type != Terrain.Mountain;
+        isLand = type != Terrain.Water && type != Terrain.Crossing;
         health = GetTerrainHealth(type);
         traversal = getTerrainTraversal(type);
         Map.Instance.totalLandValue += landValue;

@@ -154,9 +154,9 @@ public class ListingPage : MonoBehaviour {
         SetupFileToBePlayed();
         // Maps start a new game, saves load, and every other list type loads as a scenario.
         Settings.initState = listType switch {
-            ListType.Maps     => SimStartState.Create_New_Game,
-            ListType.Saves    => SimStartState.Load_From_Save,
-            _                 => SimStartState.Load_From_Scenario
+            ListType.Maps     => SimStartState.PlayEmptyMap,
+            ListType.Saves    => SimStartState.PlaySave,
+            _                 => SimStartState.PlayScenario
         };
         MySingleton<FadeCanvas>.Instance.FadeToScene(1);
     }

@@ -105,7 +105,7 @@ public class MainMenu : MonoBehaviour
             Screen.SetResolution(1280, 800, true);
         }
         ActionService.SteamRichPresence("#Status_AtMainMenu");
-        ActionService.DiscordRichPresence("At the Main Menu");
+        ActionService.DiscordRichPresence("At the Main Menu", "");
     }
 
     private void OnEnable()

@@ -192,7 +192,7 @@ public class Map : MySingleton<Map> {
 
 		// Nations before owners, since the nation could already have nationtiles
 		for (int n = 0; n < gameData.nations.Count; n++) {
-			NationData nd = gameData.nations[n];
+			NationBase nd = gameData.nations[n];
 			Nation nation = new Nation(nd);
 			// Flag ids are 1-based; 0 means no flag, and an id past the flag list is ignored.
 			if (nation.flagId > 0 && dataCollection.flags.Count >= nation.flagId) {
@@ -592,6 +592,6 @@ public class Map : MySingleton<Map> {
 		String addtionalName = baseName + addon.ToString() + ".png";
 		File.WriteAllBytes(Path.Combine(Application.dataPath, "Screenshots", addtionalName), bytes);
 
-		ModalAlertPanel.Instance.ShowLoc("screenshot_saved", "screenshot_folder");
+		ModalAlertPanel.Instance.ShowLoc("screenshot_saved", "screenshot_folder", false);
 	}
 }

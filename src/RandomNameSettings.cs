@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Linq;
-using static CitySpawn;
 
 /// <summary>
 /// Serialized so a name package can be stored and edited as data; every array starts empty rather

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CitySpawn;
 
 /// <summary>
 /// Handles resource logic

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CitySpawn;
 using TMPro;
 /// <summary>
 /// Font assets and materials per language, grouped by text style.

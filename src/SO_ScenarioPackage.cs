@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static CitySpawn;
 
 /// <summary>
 /// Setting up a built-in scenario package will be easier this way.

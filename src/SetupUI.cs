@@ -295,7 +295,7 @@ public class SetupUI : MySingleton<SetupUI>
     /// </summary>
     void FillEmptyFlags()
     {
-        MySingleton<ModalWindowPanel>.Instance.ShowLoc("setup_fill_all_flags", "setup_fill_all_flags_d", action: delegate
+        MySingleton<ModalWindowPanel>.Instance.ShowLoc("setup_fill_all_flags", "setup_fill_all_flags_d", confirmAction: delegate
         {
             foreach (Nation nation in Events.allNations)
             {
@@ -408,7 +408,7 @@ public class SetupUI : MySingleton<SetupUI>
             {
                 Events.Instance.ClearUnneededSetupData();
                 PersistentDataManager.Instance.SetFilename(_scenarioName);
-                PersistentDataManager.Instance.SaveGame();
+                PersistentDataManager.Instance.SaveGame(true);
                 autoSaveTimer = 0;
             }
         }
@@ -563,17 +563,17 @@ public class SetupUI : MySingleton<SetupUI>
     void TrySaveScenario()
     {
         // The entered name replaces _scenarioName even when the overwrite prompt is then declined.
-        MySingleton<ModalInputPanel>.Instance.ShowLoc("setup_s_give_name", "", _scenarioName, 1, action: delegate(string name)
+        MySingleton<ModalInputPanel>.Instance.ShowLoc("setup_s_give_name", "", _scenarioName, 1, conficmAction: delegate(string name)
         {
             _scenarioName = name;
             
-            if (PersistentDataManager.Instance.DoesCustomFileExist(_scenarioName))
+            if (PersistentDataManager.Instance.DoesCustomFileExist(_scenarioName, true))
             {
                 MySingleton<ModalWindowPanel>.Instance.ShowLoc("setup_s_replace_scenario_h", "setup_s_replace_scenario_d", delegate
                 {
                     Events.Instance.ClearUnneededSetupData();
                     PersistentDataManager.Instance.SetFilename(_scenarioName);
-                    PersistentDataManager.Instance.SaveGame();
+                    PersistentDataManager.Instance.SaveGame(true);
                     scenarioSavedOnce = true;
                 });
             }
@@ -581,7 +581,7 @@ public class SetupUI : MySingleton<SetupUI>
             {
                 Events.Instance.ClearUnneededSetupData();
                 PersistentDataManager.Instance.SetFilename(_scenarioName);
-                PersistentDataManager.Instance.SaveGame();
+                PersistentDataManager.Instance.SaveGame(true);
                 scenarioSavedOnce = true;
             }
         }, TextValidator.ValidationType.ExcludePath);
@@ -589,7 +589,7 @@ public class SetupUI : MySingleton<SetupUI>
     
     void TrySaveMap()
     {
-        MySingleton<ModalInputPanel>.Instance.ShowLoc("setup_s_give_map_name", "", _scenarioName, 1, action: delegate(string name)
+        MySingleton<ModalInputPanel>.Instance.ShowLoc("setup_s_give_map_name", "", _scenarioName, 1, conficmAction: delegate(string name)
         {
             if (PersistentDataManager.Instance.DoesCustomMapExist(name))
             {
@@ -614,6 +614,6 @@ public class SetupUI : MySingleton<SetupUI>
         byte[] bytes = Map.GetMapTerrainTexture().EncodeToPNG();
         File.WriteAllBytes(Path.Combine(Constants.MAP_PATH, name + ".png"), bytes);
         
-        MySingleton<ModalAlertPanel>.Instance.ShowLoc("save_successful", "setup_s_edited_map_saved");
+        MySingleton<ModalAlertPanel>.Instance.ShowLoc("save_successful", "setup_s_edited_map_saved", false);
     }
 }

@@ -217,9 +217,9 @@ public class SteamStatsManager : MySingletonPersistent<SteamStatsManager>
         string statname = "";
 
         // Standard map
-        if (Settings.initState == SimStartState.NewMap)
+        if (Settings.initState == SimStartState.PlayEmptyMap)
         {
-            if (source == DataSource.Default)
+            if (source == DataSource.Premade)
             {
                 statname = "map_default_plays";
             }
@@ -240,7 +240,7 @@ public class SteamStatsManager : MySingletonPersistent<SteamStatsManager>
         else if (Settings.initState == SimStartState.EditScenario ||
                  Settings.initState == SimStartState.PlayScenario)
         {
-            if (source == DataSource.Default)
+            if (source == DataSource.Premade)
             {
                 statname = "sce_default_plays";
             }

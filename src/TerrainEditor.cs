@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using EasyTransition;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Utility;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -323,7 +321,7 @@ public class TerrainEditor : MySingleton<TerrainEditor>
         }
 
         // With the smart brush on, crossings are only placed on tiles that are still Terrain.None.
-        if (smartBrushToggle.isOn && chosenTerrain == Terrain.Crossing && before is not Terrain.None)
+        if (smartBrushToggle.isOn && chosenTerrain == Terrain.Crossing && before is not Terrain.Water)
         {
           continue;
         }

@@ -1,0 +1,228 @@
+// The player's commands: each stands in for what a person does with the mouse, the keyboard or
+// the screen, then runs a few frames so that the game answers.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Player
+{
+    public const string Version = "4.0.0";
+    static readonly CultureInfo inv = CultureInfo.InvariantCulture;
+
+    /// <summary>Registers the scene table and loads the scene, as the engine does at its start.</summary>
+    public static void Boot(int scene)
+    {
+        Application.version = Version;
+        SceneTable.Register();
+        SceneManager.LoadScene(scene);
+        SceneManager.LoadPending();
+        Engine.RunFrame();
+    }
+
+    public static bool Execute(string line)
+    {
+        string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+        string rest = parts.Length > 1 ? line.Trim().Substring(parts[0].Length).Trim() : "";
+        switch (parts[0])
+        {
+            case "quit":
+                return false;
+            case "click":
+                Click(rest);
+                break;
+            case "type":
+                Type(parts[1], rest.Substring(parts[1].Length).Trim());
+                break;
+            case "choose":
+                With<TMP_Dropdown>(parts[1], d => d.value = int.Parse(parts[2]));
+                break;
+            case "slide":
+                With<Slider>(parts[1], s => s.value = float.Parse(parts[2], inv));
+                break;
+            case "call":
+                CallMethod(parts[1], parts.Skip(2).ToArray());
+                break;
+            case "key":
+                Key(parts[1]);
+                break;
+            case "tap":
+                Tap(int.Parse(parts[1]), int.Parse(parts[2]), parts.Length > 3 && parts[3] == "right");
+                return !Engine.quitRequested;
+            case "wait":
+                Engine.RunSeconds(float.Parse(parts[1], inv));
+                return !Engine.quitRequested;
+            case "show":
+                Show(rest);
+                break;
+            case "list":
+                List(rest);
+                break;
+            default:
+                Console.WriteLine("? unknown command " + parts[0]);
+                break;
+        }
+        Settle();
+        return !Engine.quitRequested;
+    }
+
+    static void Settle()
+    {
+        for (int i = 0; i < 3 && !Engine.quitRequested; i++) Engine.RunFrame();
+    }
+
+    /// <summary>The active object called NAME (NAME#k: the k-th of several, from 1).</summary>
+    public static GameObject Find(string name)
+    {
+        int k = 1;
+        int hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
+        GameObject found = Object.FindObjectsByType<Transform>(FindObjectsSortMode.None)
+            .Select(t => t.gameObject).Where(g => g.name == name).Skip(k - 1).FirstOrDefault();
+        if (found == null) Console.WriteLine("? no active object " + name);
+        return found;
+    }
+
+    static T Get<T>(GameObject g) where T : Component => g != null && g.TryGetComponent(out T c) ? c : null;
+
+    static void With<T>(string name, Action<T> act) where T : Component
+    {
+        GameObject g = Find(name);
+        T c = Get<T>(g);
+        if (c != null) act(c);
+        else if (g != null) Console.WriteLine("? " + name + " has no " + typeof(T).Name);
+    }
+
+    static void Click(string name)
+    {
+        GameObject g = Find(name);
+        if (g == null) return;
+        if (Get<Button>(g) is Button b)
+        {
+            if (b.interactable) b.onClick.Invoke();
+            else Console.WriteLine("? " + name + " is not interactable");
+        }
+        else if (Get<Toggle>(g) is Toggle t)
+        {
+            if (!t.interactable) Console.WriteLine("? " + name + " is not interactable");
+            else if (!(t.isOn && t.group != null && !t.group.allowSwitchOff)) t.isOn = !t.isOn;
+        }
+        else Console.WriteLine("? " + name + " can't be clicked");
+    }
+
+    static void Type(string name, string text)
+    {
+        With<TMP_InputField>(name, f =>
+        {
+            f.text = text;
+            f.onEndEdit.Invoke(f.text);
+            f.onSubmit.Invoke(f.text);
+        });
+    }
+
+    static void CallMethod(string target, string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        System.Type type = typeof(Session).Assembly.GetType(target.Substring(0, dot));
+        if (type == null)
+        {
+            Console.WriteLine("? no type " + target.Substring(0, dot));
+            return;
+        }
+        MethodInfo m = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+            .FirstOrDefault(x => x.Name == target.Substring(dot + 1) && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length);
+        if (m == null)
+        {
+            Console.WriteLine("? no method " + target);
+            return;
+        }
+        object instance = m.IsStatic ? null : Object.FindObjectsByType(type, FindObjectsInactive.Include, FindObjectsSortMode.None).FirstOrDefault();
+        if (!m.IsStatic && instance == null)
+        {
+            Console.WriteLine("? no live " + type.Name);
+            return;
+        }
+        ParameterInfo[] ps = m.GetParameters();
+        object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        try
+        {
+            object result = m.Invoke(instance, values);
+            if (result != null) Console.WriteLine(result);
+        }
+        catch (TargetInvocationException e)
+        {
+            Engine.errors++;
+            Debug.LogException(e.InnerException);
+        }
+    }
+
+    static object Convert(string s, System.Type t)
+    {
+        if (t == typeof(string)) return s;
+        if (t.IsEnum) return Enum.Parse(t, s, true);
+        return System.Convert.ChangeType(s, t, inv);
+    }
+
+    static void Key(string name)
+    {
+        if (!Enum.TryParse(name, true, out UnityEngine.InputSystem.Key key))
+        {
+            Console.WriteLine("? no key " + name);
+            return;
+        }
+        Keyboard.current.Press(key);
+        Engine.RunFrame();
+        Keyboard.current.Release(key);
+    }
+
+    /// <summary>Clicks the map at tile X,Y: the mouse goes to the tile's place on the screen.</summary>
+    static void Tap(int x, int y, bool right)
+    {
+        Vector3 world = Map.Instance != null && Map.grid != null
+            ? Map.grid.GetWorldPosition(x, y, true)
+            : TerrainEditor.Instance.grid.GetWorldPosition(x, y, true);
+        Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(world));
+        MouseButton button = right ? MouseButton.Right : MouseButton.Left;
+        Mouse.current.Press(button);
+        Engine.RunFrame();
+        Engine.RunFrame();
+        Mouse.current.Release(button);
+        Settle();
+    }
+
+    static void Show(string name)
+    {
+        GameObject g = Find(name);
+        if (g == null) return;
+        Console.WriteLine(name + ": " + Describe(g));
+    }
+
+    static string Describe(GameObject g)
+    {
+        if (Get<TMP_InputField>(g) is TMP_InputField f) return f.text;
+        if (Get<TMP_Dropdown>(g) is TMP_Dropdown d) return d.value + (d.options.Count > d.value && d.value >= 0 ? " " + d.options[d.value].text : "");
+        if (Get<Toggle>(g) is Toggle t) return t.isOn ? "on" : "off";
+        if (Get<Slider>(g) is Slider s) return s.value.ToString(inv);
+        TMP_Text text = g.GetComponentsInChildren<TMP_Text>().FirstOrDefault();
+        return text != null ? text.text : "";
+    }
+
+    static void List(string word)
+    {
+        foreach (Transform t in Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
+        {
+            GameObject g = t.gameObject;
+            if (word != "" && !g.name.Contains(word, StringComparison.OrdinalIgnoreCase)) continue;
+            string kind = Get<Button>(g) != null ? "button" : Get<Toggle>(g) != null ? "toggle" : Get<TMP_InputField>(g) != null ? "input"
+                : Get<TMP_Dropdown>(g) != null ? "dropdown" : Get<Slider>(g) != null ? "slider" : Get<TMP_Text>(g) != null ? "text" : null;
+            if (kind != null) Console.WriteLine(kind + " " + g.name + ": " + Describe(g));
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for the engine's scene management. The scenes' contents can't be had, so a program
+// (the player) registers, for each scene index, a build that adds the scene's objects;
+// LoadScene destroys the scene's objects (not those kept with DontDestroyOnLoad) and builds the
+// new scene at the end of the frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public int buildIndex { get; internal set; }
+        public string name { get; internal set; }
+        public bool isLoaded => buildIndex >= 0;
+        public bool IsValid() => buildIndex >= 0;
+    }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
+        static Scene active = new Scene { buildIndex = -1, name = "" };
+        static int? pending;
+
+        public static event Action<Scene, Scene> activeSceneChanged;
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static int sceneCountInBuildSettings => scenes.Count;
+
+        /// <summary>Stand-in only: what scene <paramref name="index"/> holds.</summary>
+        public static void Register(int index, string name, Action build) => scenes[index] = (name, build);
+
+        public static Scene GetActiveScene() => active;
+
+        public static void LoadScene(int index) => pending = index;
+        public static void LoadScene(string name) => pending = scenes.First(s => s.Value.name == name).Key;
+
+        /// <summary>Stand-in only: loads a requested scene now (the engine does it at the end of the frame).</summary>
+        public static void LoadPending()
+        {
+            if (pending == null) return;
+            int index = pending.Value;
+            pending = null;
+            foreach (GameObject g in Engine.allObjects.Where(g => g.transform.parent == null && !g.keptOnLoad).ToArray())
+            {
+                Engine.DestroyNow(g);
+            }
+            Scene old = active;
+            active = new Scene { buildIndex = index, name = scenes[index].name };
+            Engine.BuildScene(scenes[index].build);
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+            activeSceneChanged?.Invoke(old, active);
+        }
+    }
+}

@@ -1,0 +1,110 @@
+// Stand-in for the engine's Transform and RectTransform: the parent/child hierarchy with
+// positions. A child asked for by index or name that the missing scene would have held is made
+// on demand.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform parentTransform;
+        internal readonly List<Transform> children = new List<Transform>();
+        public Vector3 localPosition;
+        public Quaternion localRotation = Quaternion.identity;
+        public Vector3 localScale = Vector3.one;
+
+        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform root => parentTransform == null ? this : parentTransform.root;
+        public int childCount => children.Count;
+
+        public Vector3 position
+        {
+            get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
+            set => localPosition = parentTransform == null ? value : value - parentTransform.position;
+        }
+        public Quaternion rotation { get => localRotation; set => localRotation = value; }
+        public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => eulerAngles; set => eulerAngles = value; }
+        public Vector3 lossyScale => localScale;
+        public Vector3 up => Vector3.up;
+        public Vector3 right => Vector3.right;
+        public Vector3 forward => Vector3.forward;
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == parentTransform) return;
+            Vector3 world = position;
+            bool before = gameObject.activeInHierarchy;
+            parentTransform?.children.Remove(this);
+            parentTransform = p;
+            p?.children.Add(this);
+            if (p != null) gameObject.isAsset = p.gameObject.isAsset;
+            if (worldPositionStays) position = world;
+            Engine.ActivationChanged(gameObject, before);
+        }
+
+        public Transform GetChild(int index)
+        {
+            while (children.Count <= index)
+            {
+                new GameObject(name + ".child" + children.Count).transform.SetParent(this, false);
+            }
+            return children[index];
+        }
+        public Transform Find(string n)
+        {
+            foreach (Transform c in children) if (c.name == n) return c;
+            var made = new GameObject(n).transform;
+            made.SetParent(this, false);
+            return made;
+        }
+        public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
+        public void SetSiblingIndex(int i)
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Insert(Mathf.Clamp(i, 0, parentTransform.children.Count), this);
+        }
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
+        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
+        public void Translate(Vector3 v) => localPosition += v;
+        public void Rotate(Vector3 euler) => eulerAngles += euler;
+        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+        public Vector3 TransformPoint(Vector3 p) => position + p;
+        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
+
+        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+    }
+
+    public class RectTransform : Transform
+    {
+        public Vector2 anchoredPosition;
+        public Vector2 sizeDelta = new Vector2(100f, 100f);
+        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot = new Vector2(0.5f, 0.5f);
+        public Vector2 offsetMin;
+        public Vector2 offsetMax;
+
+        public Rect rect => new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y);
+        public enum Axis { Horizontal, Vertical }
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            if (axis == Axis.Horizontal) sizeDelta = new Vector2(size, sizeDelta.y);
+            else sizeDelta = new Vector2(sizeDelta.x, size);
+        }
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            Rect r = rect;
+            Vector3 p = position;
+            corners[0] = p + new Vector3(r.xMin, r.yMin);
+            corners[1] = p + new Vector3(r.xMin, r.yMax);
+            corners[2] = p + new Vector3(r.xMax, r.yMax);
+            corners[3] = p + new Vector3(r.xMax, r.yMin);
+        }
+    }
+}

@@ -1,0 +1,62 @@
+// Stand-in for the engine's Sprite, Material and Mesh assets: plain holders of what they are
+// given; nothing is drawn.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Rect textureRect => rect;
+        /// <summary>The pivot in pixels from the rect's bottom-left corner.</summary>
+        public Vector2 pivot { get; private set; }
+        public float pixelsPerUnit { get; private set; } = 100f;
+        public Vector4 border { get; private set; }
+
+        // A blank placeholder: the whole of a blank placeholder texture.
+        Sprite()
+        {
+            texture = (Texture2D)System.Activator.CreateInstance(typeof(Texture2D), true);
+            rect = new Rect(0f, 0f, texture.width, texture.height);
+            pivot = rect.size / 2f;
+        }
+
+        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            this.texture = texture;
+            this.rect = rect;
+            this.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+            this.pixelsPerUnit = pixelsPerUnit;
+        }
+
+        /// <summary>pivot is given as a fraction of the rect (0.5, 0.5 = centre).</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+            => new Sprite(texture, rect, pivot, pixelsPerUnit);
+    }
+
+    public class Material : Object
+    {
+        public Color color { get; set; } = Color.white;
+        public Texture mainTexture { get; set; }
+
+        Material() { }
+        public Material(Material source)
+        {
+            name = source.name;
+            color = source.color;
+            mainTexture = source.mainTexture;
+        }
+    }
+
+    public class Mesh : Object
+    {
+        public Rendering.IndexFormat indexFormat { get; set; } = Rendering.IndexFormat.UInt16;
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public Vector2[] uv { get; set; } = new Vector2[0];
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum IndexFormat { UInt16, UInt32 }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the Input System's controls (InputControl, AxisControl, ButtonControl, KeyControl,
+// Vector2Control): values set by the devices, with this-frame press and release flags.
+using System;
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine.InputSystem
+{
+    public abstract class InputControl
+    {
+        public string name { get; internal set; }
+        public InputDevice device { get; internal set; }
+
+        internal abstract float Magnitude { get; }
+        internal virtual InputControl Child(string childName) => null;
+        internal virtual void BeginFrame() { }
+    }
+
+    public abstract class InputControl<TValue> : InputControl where TValue : struct
+    {
+        public abstract TValue ReadValue();
+    }
+}
+
+namespace UnityEngine.InputSystem.Controls
+{
+    public class AxisControl : InputControl<float>
+    {
+        internal float value;
+
+        public override float ReadValue() => value;
+        internal override float Magnitude => Math.Abs(value);
+    }
+
+    public class ButtonControl : AxisControl
+    {
+        public bool isPressed => value >= 0.5f;
+        public bool wasPressedThisFrame { get; private set; }
+        public bool wasReleasedThisFrame { get; private set; }
+
+        internal void SetPressed(bool down)
+        {
+            if (down == isPressed) return;
+            value = down ? 1f : 0f;
+            if (down) wasPressedThisFrame = true;
+            else wasReleasedThisFrame = true;
+        }
+
+        internal override void BeginFrame() => wasPressedThisFrame = wasReleasedThisFrame = false;
+    }
+
+    public class KeyControl : ButtonControl
+    {
+        public Key keyCode { get; internal set; }
+    }
+
+    public class Vector2Control : InputControl<Vector2>
+    {
+        public AxisControl x { get; } = new AxisControl { name = "x" };
+        public AxisControl y { get; } = new AxisControl { name = "y" };
+
+        public override Vector2 ReadValue() => new Vector2(x.value, y.value);
+        internal override float Magnitude => (float)Math.Sqrt(x.value * x.value + y.value * y.value);
+        internal override InputControl Child(string childName) => childName == "x" ? x : childName == "y" ? y : null;
+
+        internal void Set(Vector2 v)
+        {
+            x.value = v.x;
+            y.value = v.y;
+        }
+    }
+}

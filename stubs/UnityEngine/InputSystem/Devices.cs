@@ -1,0 +1,247 @@
+// Stand-in for the Input System's devices (InputDevice, Keyboard, Pointer, Mouse). Their state is
+// driven by the console player through the stand-in-only Press/Release/SetPosition/Scroll methods;
+// a change is taken in at the start of the next frame, when bound InputActions react to it.
+using System;
+using System.Collections.Generic;
+using UnityEngine.InputSystem.Controls;
+
+namespace UnityEngine.InputSystem
+{
+    public enum Key
+    {
+        None, Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash, LeftBracket, RightBracket, Minus, Equals,
+        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
+        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, LeftMeta, RightMeta, ContextMenu, Escape,
+        LeftArrow, RightArrow, UpArrow, DownArrow, Backspace, PageDown, PageUp, Home, End, Insert, Delete,
+        CapsLock, NumLock, PrintScreen, ScrollLock, Pause, NumpadEnter, NumpadDivide, NumpadMultiply, NumpadPlus, NumpadMinus,
+        NumpadPeriod, NumpadEquals, Numpad0, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8, Numpad9,
+        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+    }
+
+    public enum MouseButton { Left, Right, Middle }
+
+    public abstract class InputDevice : InputControl
+    {
+        readonly Dictionary<string, InputControl> controls = new Dictionary<string, InputControl>(StringComparer.OrdinalIgnoreCase);
+
+        internal override float Magnitude => 0f;
+
+        protected T Add<T>(string controlName, T control) where T : InputControl
+        {
+            control.name = controlName;
+            control.device = this;
+            controls[controlName] = control;
+            return control;
+        }
+
+        // A control by its path below the device, e.g. "f11" or "scroll/y".
+        internal InputControl FindControl(string path)
+        {
+            string[] parts = path.Split('/');
+            controls.TryGetValue(parts[0], out InputControl c);
+            for (int i = 1; c != null && i < parts.Length; i++) c = c.Child(parts[i]);
+            return c;
+        }
+
+        internal override void BeginFrame()
+        {
+            foreach (InputControl c in controls.Values) c.BeginFrame();
+        }
+    }
+
+    public class Keyboard : InputDevice
+    {
+        static Keyboard instance;
+        readonly Dictionary<Key, KeyControl> keys = new Dictionary<Key, KeyControl>();
+
+        public static Keyboard current => instance ??= new Keyboard();
+
+        Keyboard()
+        {
+            foreach (Key k in Enum.GetValues(typeof(Key)))
+            {
+                if (k != Key.None) keys[k] = Add(ControlName(k), new KeyControl { keyCode = k });
+            }
+            shiftKey = Add("shift", new ButtonControl());
+            ctrlKey = Add("ctrl", new ButtonControl());
+            altKey = Add("alt", new ButtonControl());
+            InputUpdate.Add(this);
+        }
+
+        // The control's name in binding paths: "space", "leftShift", "f11", "1" for Digit1.
+        static string ControlName(Key k)
+        {
+            string s = k.ToString();
+            if (s.StartsWith("Digit")) return s.Substring(5);
+            return char.ToLowerInvariant(s[0]) + s.Substring(1);
+        }
+
+        public KeyControl this[Key key] => keys[key];
+
+        public ButtonControl shiftKey { get; }
+        public ButtonControl ctrlKey { get; }
+        public ButtonControl altKey { get; }
+
+        public KeyControl spaceKey => keys[Key.Space];
+        public KeyControl enterKey => keys[Key.Enter];
+        public KeyControl tabKey => keys[Key.Tab];
+        public KeyControl escapeKey => keys[Key.Escape];
+        public KeyControl backspaceKey => keys[Key.Backspace];
+        public KeyControl deleteKey => keys[Key.Delete];
+        public KeyControl leftShiftKey => keys[Key.LeftShift];
+        public KeyControl rightShiftKey => keys[Key.RightShift];
+        public KeyControl leftCtrlKey => keys[Key.LeftCtrl];
+        public KeyControl rightCtrlKey => keys[Key.RightCtrl];
+        public KeyControl leftAltKey => keys[Key.LeftAlt];
+        public KeyControl rightAltKey => keys[Key.RightAlt];
+        public KeyControl upArrowKey => keys[Key.UpArrow];
+        public KeyControl downArrowKey => keys[Key.DownArrow];
+        public KeyControl leftArrowKey => keys[Key.LeftArrow];
+        public KeyControl rightArrowKey => keys[Key.RightArrow];
+        public KeyControl aKey => keys[Key.A];
+        public KeyControl bKey => keys[Key.B];
+        public KeyControl cKey => keys[Key.C];
+        public KeyControl dKey => keys[Key.D];
+        public KeyControl eKey => keys[Key.E];
+        public KeyControl fKey => keys[Key.F];
+        public KeyControl gKey => keys[Key.G];
+        public KeyControl hKey => keys[Key.H];
+        public KeyControl iKey => keys[Key.I];
+        public KeyControl jKey => keys[Key.J];
+        public KeyControl kKey => keys[Key.K];
+        public KeyControl lKey => keys[Key.L];
+        public KeyControl mKey => keys[Key.M];
+        public KeyControl nKey => keys[Key.N];
+        public KeyControl oKey => keys[Key.O];
+        public KeyControl pKey => keys[Key.P];
+        public KeyControl qKey => keys[Key.Q];
+        public KeyControl rKey => keys[Key.R];
+        public KeyControl sKey => keys[Key.S];
+        public KeyControl tKey => keys[Key.T];
+        public KeyControl uKey => keys[Key.U];
+        public KeyControl vKey => keys[Key.V];
+        public KeyControl wKey => keys[Key.W];
+        public KeyControl xKey => keys[Key.X];
+        public KeyControl yKey => keys[Key.Y];
+        public KeyControl zKey => keys[Key.Z];
+        public KeyControl digit0Key => keys[Key.Digit0];
+        public KeyControl digit1Key => keys[Key.Digit1];
+        public KeyControl digit2Key => keys[Key.Digit2];
+        public KeyControl digit3Key => keys[Key.Digit3];
+        public KeyControl digit4Key => keys[Key.Digit4];
+        public KeyControl digit5Key => keys[Key.Digit5];
+        public KeyControl digit6Key => keys[Key.Digit6];
+        public KeyControl digit7Key => keys[Key.Digit7];
+        public KeyControl digit8Key => keys[Key.Digit8];
+        public KeyControl digit9Key => keys[Key.Digit9];
+        public KeyControl f1Key => keys[Key.F1];
+        public KeyControl f2Key => keys[Key.F2];
+        public KeyControl f3Key => keys[Key.F3];
+        public KeyControl f4Key => keys[Key.F4];
+        public KeyControl f5Key => keys[Key.F5];
+        public KeyControl f6Key => keys[Key.F6];
+        public KeyControl f7Key => keys[Key.F7];
+        public KeyControl f8Key => keys[Key.F8];
+        public KeyControl f9Key => keys[Key.F9];
+        public KeyControl f10Key => keys[Key.F10];
+        public KeyControl f11Key => keys[Key.F11];
+        public KeyControl f12Key => keys[Key.F12];
+
+        // Stand-in only: a key name as typed ("space", "escape", "f11", "z", "leftShift", "1", "shift").
+        public static bool TryParseKey(string keyName, out Key key)
+        {
+            switch (keyName.ToLowerInvariant())
+            {
+                case "shift": keyName = "LeftShift"; break;
+                case "ctrl": keyName = "LeftCtrl"; break;
+                case "alt": keyName = "LeftAlt"; break;
+                case "esc": keyName = "Escape"; break;
+            }
+            if (keyName.Length == 1 && char.IsDigit(keyName[0])) keyName = "Digit" + keyName;
+            return Enum.TryParse(keyName, true, out key) && char.IsLetter(keyName[0]) && Enum.IsDefined(key) && key != Key.None;
+        }
+
+        // Stand-in only: the player presses or releases a key; taken in at the next frame.
+        public void Press(Key key) => InputUpdate.Queue(() => Set(key, true));
+        public void Release(Key key) => InputUpdate.Queue(() => Set(key, false));
+
+        void Set(Key key, bool down)
+        {
+            keys[key].SetPressed(down);
+            shiftKey.SetPressed(leftShiftKey.isPressed || rightShiftKey.isPressed);
+            ctrlKey.SetPressed(leftCtrlKey.isPressed || rightCtrlKey.isPressed);
+            altKey.SetPressed(leftAltKey.isPressed || rightAltKey.isPressed);
+        }
+    }
+
+    public class Pointer : InputDevice
+    {
+        public static Pointer current => Mouse.current;
+
+        public Vector2Control position { get; }
+        public Vector2Control delta { get; }
+        public ButtonControl press { get; }
+
+        protected Pointer()
+        {
+            position = Add("position", new Vector2Control());
+            delta = Add("delta", new Vector2Control());
+            press = Add("press", new ButtonControl());
+        }
+    }
+
+    public class Mouse : Pointer
+    {
+        static Mouse instance;
+
+        public static new Mouse current => instance ??= new Mouse();
+
+        public Vector2Control scroll { get; }
+        public ButtonControl leftButton { get; }
+        public ButtonControl rightButton { get; }
+        public ButtonControl middleButton { get; }
+
+        Mouse()
+        {
+            scroll = Add("scroll", new Vector2Control());
+            leftButton = Add("leftButton", new ButtonControl());
+            rightButton = Add("rightButton", new ButtonControl());
+            middleButton = Add("middleButton", new ButtonControl());
+            InputUpdate.Add(this);
+        }
+
+        ButtonControl Button(MouseButton b) => b == MouseButton.Left ? leftButton : b == MouseButton.Right ? rightButton : middleButton;
+
+        // Stand-in only: the player moves the pointer (screen pixels), presses, releases or turns
+        // the wheel; taken in at the next frame. Delta and scroll last one frame.
+        public void SetPosition(Vector2 screenPosition) => InputUpdate.Queue(() =>
+        {
+            Vector2 old = position.ReadValue();
+            Vector2 d = delta.ReadValue();
+            delta.Set(new Vector2(d.x + screenPosition.x - old.x, d.y + screenPosition.y - old.y));
+            position.Set(screenPosition);
+        });
+
+        public void Press(MouseButton button) => InputUpdate.Queue(() =>
+        {
+            Button(button).SetPressed(true);
+            press.SetPressed(leftButton.isPressed);
+        });
+
+        public void Release(MouseButton button) => InputUpdate.Queue(() =>
+        {
+            Button(button).SetPressed(false);
+            press.SetPressed(leftButton.isPressed);
+        });
+
+        public void Scroll(float y) => InputUpdate.Queue(() => scroll.Set(new Vector2(scroll.x.value, scroll.y.value + y)));
+
+        internal override void BeginFrame()
+        {
+            base.BeginFrame();
+            delta.Set(Vector2.zero);
+            scroll.Set(Vector2.zero);
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for the engine's Canvas, CanvasGroup and CanvasScaler: their settings only.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+        public int sortingOrder { get; set; }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public float matchWidthOrHeight { get; set; }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public virtual float minWidth { get; set; } = -1;
+        public virtual float minHeight { get; set; } = -1;
+        public virtual float preferredWidth { get; set; } = -1;
+        public virtual float preferredHeight { get; set; } = -1;
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in for the engine's Selectable, Navigation and Button: interactability (with the
+// CanvasGroups above), selection through the EventSystem, and the click event.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public struct Navigation
+    {
+        [Flags]
+        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+
+        public Mode mode { get; set; }
+        public Selectable selectOnUp { get; set; }
+        public Selectable selectOnDown { get; set; }
+        public Selectable selectOnLeft { get; set; }
+        public Selectable selectOnRight { get; set; }
+
+        public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
+    }
+
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
+    {
+        bool interactableFlag = true;
+
+        public Navigation navigation { get; set; } = Navigation.defaultNavigation;
+        public bool interactable { get => interactableFlag; set => interactableFlag = value; }
+
+        // As the engine does: a CanvasGroup above that is not interactable blocks this one too.
+        public virtual bool IsInteractable()
+        {
+            if (!interactableFlag) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+                {
+                    if (g.enabled && !g.interactable) return false;
+                    if (g.enabled && g.ignoreParentGroups) return true;
+                }
+            }
+            return true;
+        }
+
+        public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        // Events are get-only: a copy made by Instantiate gets its own, without the runtime
+        // listeners, as in the engine.
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            onClick.Invoke();
+        }
+    }
+}
