@@ -1562,6 +1562,7 @@ public class Events : MySingleton<Events>
         EconomyManager.Instance.UpdateIncomeValues();
         city.tile.UpdateRevoltSafety();
         Map.Instance.UpdateNationTilesOnMap(owner);
+        SpawnNationObjects(owner);
     }
 
     public Nation CreateRevoltNation(City city, bool makePuppet = false)

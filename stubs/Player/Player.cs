@@ -121,9 +121,9 @@ public static class Player
     {
         With<TMP_InputField>(name, f =>
         {
-            f.text = text;
-            f.onEndEdit.Invoke(f.text);
-            f.onSubmit.Invoke(f.text);
+            f.text = "";
+            f.Type(text);
+            f.Submit();
         });
     }
 
@@ -172,7 +172,7 @@ public static class Player
 
     static void Key(string name)
     {
-        if (!Enum.TryParse(name, true, out UnityEngine.InputSystem.Key key))
+        if (!Keyboard.TryParseKey(name, out UnityEngine.InputSystem.Key key))
         {
             Console.WriteLine("? no key " + name);
             return;
@@ -189,6 +189,7 @@ public static class Player
             ? Map.grid.GetWorldPosition(x, y, true)
             : TerrainEditor.Instance.grid.GetWorldPosition(x, y, true);
         Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(world));
+        Engine.RunFrame();
         MouseButton button = right ? MouseButton.Right : MouseButton.Left;
         Mouse.current.Press(button);
         Engine.RunFrame();

@@ -380,9 +380,7 @@ namespace UnityEngine
                     foreach (object item in list) copy.Add(CopyValue(item, map));
                     return copy;
             }
-            Type type = value.GetType();
-            if (type.Name.StartsWith("UnityEvent")) return Activator.CreateInstance(type);
-            return value;
+            return value is UnityEngine.Events.UnityEventBase ? Activator.CreateInstance(value.GetType()) : value;
         }
 
         static bool IsSerialized(FieldInfo f)
@@ -423,6 +421,7 @@ namespace UnityEngine
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
             if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;
             if (typeof(Component).IsAssignableFrom(type) && IsSingletonType(type))
             {

@@ -39,12 +39,6 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
 
         Material() { }
-        public Material(Material source)
-        {
-            name = source.name;
-            color = source.color;
-            mainTexture = source.mainTexture;
-        }
     }
 
     public class Mesh : Object

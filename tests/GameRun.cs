@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts a scene through the player's table on a scratch data folder and drives it with the
+/// player's commands, collecting what the game prints.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    readonly StringWriter output = new StringWriter();
+    readonly TextWriter console = Console.Out;
+    public readonly string dataPath;
+
+    public GameRun(int scene = 0, string dataPath = null)
+    {
+        this.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(this.dataPath);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", this.dataPath);
+        Console.SetOut(output);
+        Engine.Reset();
+        Player.Boot(scene);
+    }
+
+    public string Output => output.ToString();
+
+    public GameRun Do(params string[] commands)
+    {
+        foreach (string c in commands) Player.Execute(c);
+        return this;
+    }
+
+    public string File(params string[] parts) => Path.Combine(dataPath, Path.Combine(parts));
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Engine.Reset();
+    }
+}
