@@ -213,7 +213,7 @@ public class NationLogic : MonoBehaviour
             return;
         }
 
-        City city = nation.cities.Find(c => c.isCity() && !c.isCore());
+        City city = nation.cities.Find(c => c.isCity());
         if (city == null)
         {
             return;
@@ -300,7 +300,7 @@ public class NationLogic : MonoBehaviour
         nation.puppetIntegration = 0;
 
         Nation liege = nation.GetLiege();
-        City city = nation.cities.Where(c => c.isCity()).OrderBy(c => Random.value).FirstOrDefault();
+        City city = nation.cities.Where(c => !c.tile.isTheCapital()).OrderBy(c => Random.value).FirstOrDefault();
         if (city != null)
         {
             Events.Instance.SeizeTerritory(liege, nation, city);

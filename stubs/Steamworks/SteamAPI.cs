@@ -1,7 +1,8 @@
 // Stand-in for the Steamworks.NET core: SteamAPI, CallResult<T>, Callback<T>, the handle and id
 // types, the enums and the result structs that the game reads. The stand-in client posts its
-// answers here; RunCallbacks runs at the start of every frame and hands over the answers posted in
-// earlier frames, so a result reaches its listener in the frame after the call.
+// answers here; RunCallbacks runs at the start of every frame and hands over the answers posted
+// before that frame began (a call made in Update is answered in the next frame, one made between
+// frames in the next frame to run).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,6 +17,10 @@ namespace Steamworks
         static readonly Dictionary<ulong, Action<object>> awaiting = new Dictionary<ulong, Action<object>>();
         static ulong lastCall;
         static bool started;
+        /// <summary>True from this frame's RunCallbacks to its end: calls then wait a frame.</summary>
+        static bool framing;
+
+        static int PostFrame => framing ? Engine.frame : Engine.frame - 1;
 
         public static bool Init()
         {
@@ -24,7 +29,8 @@ namespace Steamworks
                 if (!started)
                 {
                     started = true;
-                    Engine.FrameStarted += RunCallbacks;
+                    Engine.FrameStarted += () => { RunCallbacks(); framing = true; };
+                    Engine.FrameEnded += () => framing = false;
                 }
             }
             return true;
@@ -59,7 +65,7 @@ namespace Steamworks
             lock (gate)
             {
                 ulong call = ++lastCall;
-                posted.Add((Engine.frame, () =>
+                posted.Add((PostFrame, () =>
                 {
                     Action<object> deliver;
                     lock (gate)
@@ -76,7 +82,7 @@ namespace Steamworks
         {
             lock (gate)
             {
-                posted.Add((Engine.frame, () => Callback<T>.Dispatch(data)));
+                posted.Add((PostFrame, () => Callback<T>.Dispatch(data)));
             }
         }
 

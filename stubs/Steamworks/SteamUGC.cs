@@ -138,11 +138,11 @@ namespace Steamworks
             {
                 string folder = Path.Combine(Root, item.id.ToString());
                 if (Directory.Exists(folder)) Directory.Delete(folder, true);
+                Directory.CreateDirectory(folder);
                 foreach (string dir in Directory.GetDirectories(update.content, "*", SearchOption.AllDirectories))
                 {
                     Directory.CreateDirectory(Path.Combine(folder, Path.GetRelativePath(update.content, dir)));
                 }
-                Directory.CreateDirectory(folder);
                 foreach (string file in Directory.GetFiles(update.content, "*", SearchOption.AllDirectories))
                 {
                     File.Copy(file, Path.Combine(folder, Path.GetRelativePath(update.content, file)));
@@ -200,18 +200,18 @@ namespace Steamworks
             {
                 if (queries.TryGetValue(handle.m_UGCQueryHandle, out Query query))
                 {
-                    List<Item> matching;
+                    List<SteamUGCDetails_t> matching;
                     if (query.ids != null)
                     {
-                        matching = query.ids.Select(id => Load(id) ?? new Item { id = id, title = null }).ToList();
+                        matching = query.ids.Select(id => Details(id, Load(id), query.longDescription)).ToList();
                     }
                     else
                     {
                         matching = AllItems().Where(item => (uint)item.owner == query.owner)
-                            .OrderByDescending(item => item.updated).ThenByDescending(item => item.id).ToList();
+                            .OrderByDescending(item => item.updated).ThenByDescending(item => item.id)
+                            .Select(item => Details(item.id, item, query.longDescription)).ToList();
                     }
-                    query.results = matching.Skip(query.ids != null ? 0 : (int)(query.page - 1) * PageSize).Take(PageSize)
-                        .Select(item => Details(item, query.longDescription)).ToList();
+                    query.results = query.ids != null ? matching : matching.Skip((int)(query.page - 1) * PageSize).Take(PageSize).ToList();
                     completed.m_eResult = EResult.k_EResultOK;
                     completed.m_unNumResultsReturned = (uint)query.results.Count;
                     completed.m_unTotalMatchingResults = (uint)matching.Count;
@@ -220,10 +220,10 @@ namespace Steamworks
             return SteamAPI.PostCallResult(completed);
         }
 
-        static SteamUGCDetails_t Details(Item item, bool longDescription)
+        static SteamUGCDetails_t Details(ulong id, Item item, bool longDescription)
         {
-            var details = new SteamUGCDetails_t { m_nPublishedFileId = new PublishedFileId_t(item.id), m_eResult = EResult.k_EResultFileNotFound };
-            if (item.title == null) return details;
+            var details = new SteamUGCDetails_t { m_nPublishedFileId = new PublishedFileId_t(id), m_eResult = EResult.k_EResultFileNotFound };
+            if (item == null) return details;
             details.m_eResult = EResult.k_EResultOK;
             details.m_rgchTitle = item.title;
             details.m_rgchDescription = longDescription || item.description.Length <= ShortDescriptionLength ? item.description : item.description.Substring(0, ShortDescriptionLength);

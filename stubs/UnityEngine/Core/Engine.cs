@@ -4,6 +4,8 @@
 // and fills the null serialized fields that the missing scene data would have set.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
+using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -32,8 +34,36 @@ namespace UnityEngine
         public static int errors;
         public static bool quitRequested;
 
+        /// <summary>The main thread's synchronization context: what is posted to it runs at the
+        /// start of the next frame, as the engine's does.</summary>
+        sealed class FrameContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+        }
+
+        static readonly FrameContext context = new FrameContext();
+
+        static void UseFrameContext()
+        {
+            if (SynchronizationContext.Current != context) SynchronizationContext.SetSynchronizationContext(context);
+        }
+
         public static void RunFrame()
         {
+            UseFrameContext();
+            while (context.posted.TryDequeue(out var work))
+            {
+                try
+                {
+                    work.Item1(work.Item2);
+                }
+                catch (Exception e)
+                {
+                    errors++;
+                    Debug.LogException(e);
+                }
+            }
             Time.unscaledDeltaTime = FrameTime;
             Time.deltaTime = FrameTime * Time.timeScale;
             FrameStarted?.Invoke();
@@ -251,6 +281,7 @@ namespace UnityEngine
         /// filled and only then the first Awake runs, as when the engine loads a scene.</summary>
         internal static void BuildScene(Action build)
         {
+            UseFrameContext();
             var added = new List<Component>();
             loading = added;
             try

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Camera: an orthographic camera looking down +z on the Screen, doing
-// the real screen/viewport/world maths from its position and orthographicSize (the visible world
+// the real screen/world maths from its position and orthographicSize (the visible world
 // height is 2 * orthographicSize).
 namespace UnityEngine
 {
@@ -33,26 +33,19 @@ namespace UnityEngine
             }
         }
 
-        float HalfHeight => orthographicSize;
-        float HalfWidth => orthographicSize * aspect;
-
-        public Vector3 ViewportToWorldPoint(Vector3 v)
-        {
-            Vector3 p = transform.position;
-            return new Vector3(p.x + (v.x - 0.5f) * 2f * HalfWidth, p.y + (v.y - 0.5f) * 2f * HalfHeight, p.z + v.z);
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 w)
-        {
-            Vector3 p = transform.position;
-            return new Vector3((w.x - p.x) / (2f * HalfWidth) + 0.5f, (w.y - p.y) / (2f * HalfHeight) + 0.5f, w.z - p.z);
-        }
-
-        public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-
         /// <summary>screen.z is the distance in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 screen) => ViewportToWorldPoint(ScreenToViewportPoint(screen));
-        public Vector3 WorldToScreenPoint(Vector3 world) => ViewportToScreenPoint(WorldToViewportPoint(world));
+        public Vector3 ScreenToWorldPoint(Vector3 screen)
+        {
+            Vector3 p = transform.position;
+            return new Vector3(p.x + (screen.x / pixelWidth - 0.5f) * 2f * orthographicSize * aspect,
+                p.y + (screen.y / pixelHeight - 0.5f) * 2f * orthographicSize, p.z + screen.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 world)
+        {
+            Vector3 p = transform.position;
+            return new Vector3(((world.x - p.x) / (2f * orthographicSize * aspect) + 0.5f) * pixelWidth,
+                ((world.y - p.y) / (2f * orthographicSize) + 0.5f) * pixelHeight, world.z - p.z);
+        }
     }
 }

@@ -29,10 +29,7 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] points = new Vector3[0];
-
-        public int positionCount => points.Length;
-        public void SetPositions(Vector3[] positions) => points = (Vector3[])positions.Clone();
+        public void SetPositions(Vector3[] positions) { }
     }
 
     public class MeshFilter : Component

@@ -41,6 +41,7 @@ namespace UnityEngine
             pixels = new Color32[width * height];
         }
 
+        // Coordinates outside the texture are clamped or repeated by the wrap mode, as in the engine.
         int Index(int x, int y)
         {
             if (wrapMode == TextureWrapMode.Clamp)
@@ -63,10 +64,7 @@ namespace UnityEngine
         }
 
         public Color GetPixel(int x, int y) => pixels[Index(x, y)];
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
+        public void SetPixel(int x, int y, Color color) => pixels[Index(x, y)] = color;
 
         public Color[] GetPixels() => GetPixels(0, 0, width, height);
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
