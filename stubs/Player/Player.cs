@@ -10,6 +10,7 @@ using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 public static class Player
 {
@@ -187,7 +188,7 @@ public static class Player
     {
         Vector3 world = Map.Instance != null && Map.grid != null
             ? Map.grid.GetWorldPosition(x, y, true)
-            : TerrainEditor.Instance.grid.GetWorldPosition(x, y, true);
+            : TerrainEditor.grid.GetWorldPosition(x, y, true);
         Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(world));
         Engine.RunFrame();
         MouseButton button = right ? MouseButton.Right : MouseButton.Left;

@@ -73,6 +73,7 @@ namespace UnityEngine
         public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null); }
         public void Translate(Vector3 v) => localPosition += v;
         public void Rotate(Vector3 euler) => eulerAngles += euler;
+        public void Rotate(Vector3 axis, float angle) => eulerAngles += axis * angle;
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
         public Vector3 TransformPoint(Vector3 p) => position + p;
         public Vector3 InverseTransformPoint(Vector3 p) => p - position;
