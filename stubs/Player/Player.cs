@@ -29,6 +29,20 @@ public static class Player
 
     public static bool Execute(string line)
     {
+        try
+        {
+            return Run(line);
+        }
+        catch (Exception e)
+        {
+            Engine.errors++;
+            Debug.LogException(e);
+            return !Engine.quitRequested;
+        }
+    }
+
+    static bool Run(string line)
+    {
         string[] parts = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
         string rest = parts.Length > 1 ? line.Trim().Substring(parts[0].Length).Trim() : "";

@@ -17,7 +17,7 @@ namespace UnityEngine
     {
         public const float FrameTime = 1f / 60f;
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        const int MaxFillDepth = 3;
+        const int MaxFillDepth = 5;
 
         internal static readonly List<GameObject> allObjects = new List<GameObject>();
         static readonly List<Object> destroyQueue = new List<Object>();
@@ -278,8 +278,9 @@ namespace UnityEngine
         }
 
         /// <summary>Builds a scene: the build adds objects and components, then every null field is
-        /// filled and only then the first Awake runs, as when the engine loads a scene.</summary>
-        internal static void BuildScene(Action build)
+        /// filled, the links between them are set, and only then the first Awake runs, as when the
+        /// engine loads a scene.</summary>
+        internal static void BuildScene(Action build, Action link)
         {
             UseFrameContext();
             var added = new List<Component>();
@@ -287,6 +288,8 @@ namespace UnityEngine
             try
             {
                 build();
+                for (int i = 0; i < added.Count; i++) Fill(added[i]);
+                link?.Invoke();
                 for (int i = 0; i < added.Count; i++) Fill(added[i]);
             }
             finally
@@ -452,6 +455,7 @@ namespace UnityEngine
             if (type == typeof(string)) return "";
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (type == typeof(AnimationCurve) || type == typeof(Gradient)) return Activator.CreateInstance(type);
             if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
             if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;
             if (typeof(Component).IsAssignableFrom(type) && IsSingletonType(type))
@@ -459,11 +463,16 @@ namespace UnityEngine
                 Object scene = FindAll(type, true).FirstOrDefault();
                 if (scene != null) return scene;
             }
-            if (depth >= MaxFillDepth) return null;
+            if (depth >= MaxFillDepth || type.IsInstanceOfType(c)) return null;
             string objectName = c.owner.name + "." + f.Name;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(objectName) { fillDepth = depth + 1, isAsset = c.owner.isAsset || f.Name.ToLowerInvariant().Contains("prefab") };
+                // Widgets sit in a parent of their own under their view, as in the scene.
+                bool prefab = c.owner.isAsset || f.Name.ToLowerInvariant().Contains("prefab");
+                var holder = new GameObject(objectName + ".parent") { fillDepth = depth + 1, isAsset = prefab };
+                if (!prefab) holder.transform.SetParent(c.transform, false);
+                var go = new GameObject(objectName) { fillDepth = depth + 1, isAsset = prefab };
+                go.transform.SetParent(holder.transform, false);
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
                 return go.AddComponent(type);

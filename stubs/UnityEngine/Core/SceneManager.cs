@@ -20,7 +20,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
+        static readonly Dictionary<int, (string name, Action build, Action link)> scenes = new Dictionary<int, (string, Action, Action)>();
         static Scene active = new Scene { buildIndex = -1, name = "" };
         static int? pending;
 
@@ -28,8 +28,9 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static int sceneCountInBuildSettings => scenes.Count;
 
-        /// <summary>Stand-in only: what scene <paramref name="index"/> holds.</summary>
-        public static void Register(int index, string name, Action build) => scenes[index] = (name, build);
+        /// <summary>Stand-in only: what scene <paramref name="index"/> holds: the build adds its
+        /// objects; the link, run once the null fields are filled, sets the links between them.</summary>
+        public static void Register(int index, string name, Action build, Action link = null) => scenes[index] = (name, build, link);
 
         public static Scene GetActiveScene() => active;
 
@@ -48,7 +49,7 @@ namespace UnityEngine.SceneManagement
             }
             Scene old = active;
             active = new Scene { buildIndex = index, name = scenes[index].name };
-            Engine.BuildScene(scenes[index].build);
+            Engine.BuildScene(scenes[index].build, scenes[index].link);
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             activeSceneChanged?.Invoke(old, active);
         }
