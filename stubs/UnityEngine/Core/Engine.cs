@@ -431,7 +431,7 @@ namespace UnityEngine
 
         /// <summary>Gives each null serialized field the object that the missing scene data would
         /// have held: a fresh object named Owner.field (a singleton type gets the scene's
-        /// instance), a blank asset, an empty list or string.</summary>
+        /// instance), a blank asset, an empty list or string, a [Serializable] class.</summary>
         internal static void Fill(Component c)
         {
             if (c.destroyed || c is Transform) return;
@@ -457,7 +457,21 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
             if (type == typeof(AnimationCurve) || type == typeof(Gradient)) return Activator.CreateInstance(type);
             if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract) return Activator.CreateInstance(type);
-            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract) return null;
+            if (!typeof(Object).IsAssignableFrom(type))
+            {
+                bool serializable = type.IsClass && !type.IsAbstract && type.IsSerializable && type.GetConstructor(Type.EmptyTypes) != null;
+                if (!serializable || typeof(Delegate).IsAssignableFrom(type) || depth >= MaxFillDepth) return null;
+                object plain = Activator.CreateInstance(type);
+                foreach (FieldInfo pf in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (IsSerialized(pf) && !pf.IsInitOnly && pf.GetValue(plain) == null && !typeof(Object).IsAssignableFrom(pf.FieldType))
+                    {
+                        pf.SetValue(plain, Make(pf, c, depth + 1));
+                    }
+                }
+                return plain;
+            }
+            if (type.IsAbstract) return null;
             if (typeof(Component).IsAssignableFrom(type) && IsSingletonType(type))
             {
                 Object scene = FindAll(type, true).FirstOrDefault();
