@@ -33,6 +33,15 @@ public sealed class GameRun : IDisposable
         return this;
     }
 
+    /// <summary>From the menu: plays the default map and randomizes the world.</summary>
+    public GameRun RandomWorld(int nations = 20, int cities = 10)
+    {
+        return Do("click MainMenu.newGameTgl", "wait 1", "click ListingPage_NewGame.mapRowPrefab(Clone).selfToggle",
+            "click ListingPage_NewGame.showcase.playButton", "wait 2", "click ModalWindowPanel.declineButton",
+            "slide SetupUI._nationCountSlider " + nations, "slide SetupUI._cityCountSlider " + cities,
+            "click SetupUI._playRandomButton", "wait 1");
+    }
+
     public string File(params string[] parts) => Path.Combine(dataPath, Path.Combine(parts));
 
     public void Dispose()
