@@ -1701,8 +1701,8 @@ public class Events : MySingleton<Events>
         else
         {
             Map.Instance.UpdateNationTilesOnMap(newNation);
-            MySingleton<PopupCommands>.Instance.RevoltText(originNation, newNation);
-            MySingleton<PopupCommands>.Instance.RevoltSprite(newNation);
+            PopupCommands.Instance.RevoltText(originNation, newNation);
+            PopupCommands.Instance.RevoltSprite(newNation);
         }
 
         // The revolt takes a share of the origin's positive bonuses equal to its share of the old

@@ -20,42 +20,18 @@ namespace Steamworks
 
     public static class SteamFriends
     {
-        static readonly Dictionary<string, string> richPresence = new Dictionary<string, string>();
-
-        public static string GetPersonaName() => Environment.UserName;
-
         /// <summary>The local user's name is always known, so no request is ever pending.</summary>
         public static bool RequestUserInformation(CSteamID steamIDUser, bool bRequireNameOnly) => false;
 
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
-            return steamIDFriend.m_SteamID == SteamUser.GetSteamID().m_SteamID ? GetPersonaName() : "[unknown]";
+            return steamIDFriend.m_SteamID == SteamUser.GetSteamID().m_SteamID ? Environment.UserName : "[unknown]";
         }
 
-        /// <summary>A null or empty value removes the key.</summary>
         public static bool SetRichPresence(string pchKey, string pchValue)
         {
-            lock (SteamAPI.gate)
-            {
-                if (string.IsNullOrEmpty(pchValue)) richPresence.Remove(pchKey);
-                else richPresence[pchKey] = pchValue;
-            }
             Debug.Log($"[Steam] rich presence {pchKey}={pchValue}");
             return true;
-        }
-
-        public static void ClearRichPresence()
-        {
-            lock (SteamAPI.gate) richPresence.Clear();
-            Debug.Log("[Steam] rich presence cleared");
-        }
-
-        public static string GetFriendRichPresence(CSteamID steamIDFriend, string pchKey)
-        {
-            lock (SteamAPI.gate)
-            {
-                return steamIDFriend.m_SteamID == SteamUser.GetSteamID().m_SteamID && richPresence.TryGetValue(pchKey, out string value) ? value : "";
-            }
         }
 
         public static void ActivateGameOverlayToWebPage(string pchURL, EActivateGameOverlayToWebPageMode eMode = EActivateGameOverlayToWebPageMode.k_EActivateGameOverlayToWebPageMode_Default)

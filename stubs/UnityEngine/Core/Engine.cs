@@ -297,6 +297,8 @@ namespace UnityEngine
                 loading = null;
             }
             foreach (Component c in added) if (!c.destroyed) Awaken(c);
+            foreach (Object o in destroyQueue.ToArray()) DestroyNow(o);
+            destroyQueue.Clear();
         }
 
         internal static Transform TransformOf(Object o) => o is GameObject g ? g.transform : ((Component)o).transform;
