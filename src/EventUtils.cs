@@ -116,6 +116,7 @@ public static class EventUtils
         }
 
         AddNationToWar(newNation, war, isAttacker);
+        MySingleton<NationDiplomacy>.Instance.CheckDiplomacyUpdate(newNation);
 
         MySingleton<GameSounds>.Instance.PlayWarSound();
         // The sprite is drawn against the other side's first listed nation, which is always the

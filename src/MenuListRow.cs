@@ -89,7 +89,7 @@ public class MenuListRow : MonoBehaviour
 		if (!isSubRow) {
 			// Either map size at or below 500000 pixels, for example 700 x 700 = 490000, hides the
 			// warning and pulls the title back to a 20 unit left margin.
-			if (collection.dataType == DataType.Scenario && collection.mapTexture.width * collection.mapTexture.height <= 500000) {
+			if (collection.dataType == DataType.Map && collection.mapTexture.width * collection.mapTexture.height <= 500000) {
 				warning.SetActive(false);
 				title.margin = new Vector4(20, 3, 3, 3);
 			}

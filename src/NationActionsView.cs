@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -111,7 +112,7 @@ public class NationActionsView : MySingleton<NationActionsView>
     internal void LeftClickOverrideCheck(LandTile clickedTile)
     {
         Nation nation = selectedNation;
-        if (clickToggles == null || !System.Array.Exists(clickToggles, toggle => toggle.isOn))
+        if (clickToggles == null || !clickToggles.Any(toggle => toggle.isOn))
             return;
 
         if (nation == null || nation.destroyed)

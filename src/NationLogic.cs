@@ -80,11 +80,7 @@ public class NationLogic : MonoBehaviour
         }
         attackTimer = Mathf.Max(attackTimer, 0);
 
-        // The attacks may have ended the nation.
-        if (!nation.destroyed)
-        {
-            UpdatePuppetIntegration();
-        }
+        UpdatePuppetIntegration();
     }
 
     /// <summary>

@@ -411,7 +411,7 @@ public class TerrainEditor : MySingleton<TerrainEditor>
       // Out-of-grid neighbours are queued as well. This check relies on the grid returning
       // something other than before for them, otherwise the colour index below would fall outside
       // the buffer.
-      if (grid.GetValue(pos.x, pos.y) == before)
+      if (!grid.IsOutsideGrid(xx, yy) && grid.GetValue(xx, yy) == before)
       {
         count++;
         if (!undoSections[0].ContainsKey(pos))

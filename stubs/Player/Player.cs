@@ -71,6 +71,9 @@ public static class Player
             case "tap":
                 Tap(int.Parse(parts[1]), int.Parse(parts[2]), parts.Length > 3 && parts[3] == "right");
                 return !Engine.quitRequested;
+            case "drag":
+                Drag(parts.Skip(1).Select(int.Parse).ToArray());
+                return !Engine.quitRequested;
             case "wait":
                 Engine.RunSeconds(float.Parse(parts[1], inv));
                 return !Engine.quitRequested;
@@ -185,31 +188,55 @@ public static class Player
         return System.Convert.ChangeType(s, t, inv);
     }
 
+    /// <summary>Presses and releases a key; NAME+NAME (ctrl+z) presses them together, in that order.</summary>
     static void Key(string name)
     {
-        if (!Keyboard.TryParseKey(name, out UnityEngine.InputSystem.Key key))
+        var keys = new List<Key>();
+        foreach (string part in name.Split('+'))
         {
-            Console.WriteLine("? no key " + name);
-            return;
+            if (!Keyboard.TryParseKey(part, out Key key))
+            {
+                Console.WriteLine("? no key " + part);
+                return;
+            }
+            keys.Add(key);
         }
-        Keyboard.current.Press(key);
+        foreach (Key key in keys) Keyboard.current.Press(key);
         Engine.RunFrame();
-        Keyboard.current.Release(key);
+        foreach (Key key in keys) Keyboard.current.Release(key);
     }
 
-    /// <summary>Clicks the map at tile X,Y: the mouse goes to the tile's place on the screen.</summary>
-    static void Tap(int x, int y, bool right)
+    /// <summary>The mouse goes to tile X,Y's place on the screen.</summary>
+    static void Point(int x, int y)
     {
         Vector3 world = Map.Instance != null && Map.grid != null
             ? Map.grid.GetWorldPosition(x, y, true)
             : TerrainEditor.grid.GetWorldPosition(x, y, true);
         Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(world));
         Engine.RunFrame();
+    }
+
+    /// <summary>Clicks the map at tile X,Y.</summary>
+    static void Tap(int x, int y, bool right)
+    {
+        Point(x, y);
         MouseButton button = right ? MouseButton.Right : MouseButton.Left;
         Mouse.current.Press(button);
         Engine.RunFrame();
         Engine.RunFrame();
         Mouse.current.Release(button);
+        Settle();
+    }
+
+    /// <summary>Holds the left button down from tile X1,Y1 to X2,Y2, a tile a frame.</summary>
+    static void Drag(int[] p)
+    {
+        int steps = Math.Max(Math.Abs(p[2] - p[0]), Math.Abs(p[3] - p[1]));
+        Point(p[0], p[1]);
+        Mouse.current.Press(MouseButton.Left);
+        Engine.RunFrame();
+        for (int i = 1; i <= steps; i++) Point(p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps);
+        Mouse.current.Release(MouseButton.Left);
         Settle();
     }
 

@@ -44,6 +44,9 @@ public static partial class SceneTable
 
     static void GameLinks()
     {
+        var inputs = Get<Inputs>();
+        Link(inputs, "cameraMovement", Camera.main.gameObject.AddComponent<CameraFollowZoom>());
+        Link(Get<NationActionsView>(), "clickActionsGroup", Field<UnityEngine.UI.ToggleGroup>(inputs, "leftClickPreventerToggles"));
         var window = Get<ModalFlagWindow>();
         Link(Field<ModalFlagDefaultFlags>(window, "defaultFlags"), "painter", Field<ModalFlagPainter>(window, "painter"));
         var nationView = Get<NationView>();

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 public static partial class SceneTable
@@ -14,6 +15,8 @@ public static partial class SceneTable
         ListingPage newGame = Add<ListingPage_NewGame>();
         ListingPage loadGame = Add<ListingPage_LoadGame>();
         ListingPage scenarios = Add<ListingPage_Scenarios>();
+        loadGame.listType = ListingPage.ListType.Saves;
+        scenarios.listType = ListingPage.ListType.Scenarios;
         SettingsMenu settings = Add<SettingsMenu>();
         Add(typeof(BackgroundManager), typeof(MenuDataManager), typeof(ModalRandomNames));
         foreach (ListingPage page in new[] { newGame, loadGame, scenarios })
@@ -26,4 +29,39 @@ public static partial class SceneTable
         Link(menu, "settingsView", settings.transform);
     }
 
+    static void MainMenuLinks()
+    {
+        var menu = Get<MainMenu>();
+        // The five tabs are one group; Load Game and Scenarios open once their lists have loaded.
+        var tabs = new GameObject("MainMenu.tabs").AddComponent<ToggleGroup>();
+        foreach (string tab in new[] { "newGameTgl", "loadGameTgl", "scenariosTgl", "settingsTgl", "creditsTgl" }) Field<Toggle>(menu, tab).group = tabs;
+        Field<Toggle>(menu, "loadGameTgl").interactable = Field<Toggle>(menu, "scenariosTgl").interactable = false;
+        // The pages wait below the screen, where the first one shown rises from.
+        foreach (string view in new[] { "newGameView", "loadGameView", "scenariosView", "settingsView", "creditsView" }) Field<RectTransform>(menu, view).anchoredPosition = new Vector2(0, -100);
+        // The tab toggles that the listing pages switch are the menu's own.
+        Link(Get<ListingPage_LoadGame>(), "loadGameMainTgl", Field<Toggle>(menu, "loadGameTgl"));
+        Link(Get<ListingPage_LoadGame>(), "newGameMainTgl", Field<Toggle>(menu, "newGameTgl"));
+        Link(Get<ListingPage_Scenarios>(), "scenariosMainTgl", Field<Toggle>(menu, "scenariosTgl"));
+        Link(Get<ListingPage_Scenarios>(), "newGameMainTgl", Field<Toggle>(menu, "newGameTgl"));
+        // The language box: a button for each language, each calling ChangeLanguage with its name.
+        var box = Field<RectTransform>(menu, "languageView");
+        foreach (string language in Enum.GetNames(typeof(LocalizationSystem.Language)))
+        {
+            Button button = language == "English" ? Field<Button>(menu, "englishButton") : new GameObject("MainMenu." + language.ToLower() + "Button").AddComponent<Button>();
+            button.transform.SetParent(box, false);
+            button.onClick.AddListener(() => menu.ChangeLanguage(language));
+        }
+        var names = Get<ModalRandomNames>();
+        foreach (string widget in new[] { "prefixes", "suffixes", "fullNames", "allianceNames", "confirmButton", "declineButton" })
+        {
+            Under(Field<Component>(names, widget), Field<Transform>(names, "modalWindow").gameObject);
+        }
+        foreach (DataShowcase showcase in Object.FindObjectsByType<DataShowcase>(FindObjectsSortMode.None))
+        {
+            foreach (string toggle in new[] { "presetDiplomacyAlliances", "presetDiplomacyPuppets", "presetDiplomacyWars" })
+            {
+                Under(Field<Toggle>(showcase, toggle), Field<GameObject>(showcase, "presetDiplomacy"));
+            }
+        }
+    }
 }
