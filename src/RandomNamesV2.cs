@@ -85,7 +85,8 @@ public class RandomNamesV2 : MySingletonPersistent<RandomNamesV2>
         };
 
         bool anyNames = newSettings.firstNames.Length + newSettings.lastNames.Length + newSettings.fullNames.Length > 0;
-        if (anyNames && !newSettings.CanUseCustomNames())
+        // First names alone can't make a name: a two-part name with no first name drawn needs a last name.
+        if ((anyNames && !newSettings.CanUseCustomNames()) || (newSettings.firstNames.Length > 0 && newSettings.lastNames.Length == 0))
         {
             ModalAlertPanel.Instance.Show("Names not saved.", "Give at least one full name, or both first names and last names.", true);
             return false;

@@ -14,11 +14,18 @@ public sealed class GameRun : IDisposable
     readonly StringWriter output = new StringWriter();
     readonly TextWriter console = Console.Out;
     public readonly string dataPath;
+    static readonly string link = Path.Combine(Path.GetTempPath(), "game-test-link-" + Guid.NewGuid().ToString("N"));
 
     public GameRun(int scene = 0, string dataPath = null)
     {
         this.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(this.dataPath);
+        // The game keeps its data folders (Constants) from the first run of the process: they are
+        // made under a link that each run points at its own folder.
+        if (Directory.Exists(link)) System.IO.File.Delete(link);
+        Directory.CreateSymbolicLink(link, this.dataPath);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", link);
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Constants).TypeHandle);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", this.dataPath);
         Console.SetOut(output);
         Engine.Reset();

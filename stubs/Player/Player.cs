@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -74,6 +75,9 @@ public static class Player
             case "drag":
                 Drag(parts.Skip(1).Select(int.Parse).ToArray());
                 return !Engine.quitRequested;
+            case "press":
+                Press(parts[1], parts.Skip(2).ToArray());
+                break;
             case "wait":
                 Engine.RunSeconds(float.Parse(parts[1], inv));
                 return !Engine.quitRequested;
@@ -132,6 +136,8 @@ public static class Player
             if (!t.interactable) Console.WriteLine("? " + name + " is not interactable");
             else if (!(t.isOn && t.group != null && !t.group.allowSwitchOff)) t.isOn = !t.isOn;
         }
+        else if (g.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerDownHandler p)
+            p.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
         else Console.WriteLine("? " + name + " can't be clicked");
     }
 
@@ -238,6 +244,32 @@ public static class Player
         for (int i = 1; i <= steps; i++) Point(p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps);
         Mouse.current.Release(MouseButton.Left);
         Settle();
+    }
+
+    /// <summary>Presses the pointer on UI object NAME at X,Y from its position, drags it through any
+    /// further points and lets go there; a last word `right` presses the right button, a key name
+    /// (shift, alt) holds that key throughout.</summary>
+    static void Press(string name, string[] p)
+    {
+        GameObject g = Find(name);
+        if (g == null) return;
+        int n = p.Length - p.Length % 2;
+        var data = new PointerEventData(EventSystem.current)
+        {
+            button = n < p.Length && p[n] == "right" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left,
+        };
+        var key = UnityEngine.InputSystem.Key.None;
+        bool hold = n < p.Length && p[n] != "right" && Keyboard.TryParseKey(p[n], out key);
+        if (hold) Keyboard.current.Press(key);
+        Engine.RunFrame();
+        for (int i = 0; i < n; i += 2)
+        {
+            data.position = (Vector2)g.transform.position + new Vector2(int.Parse(p[i]), int.Parse(p[i + 1]));
+            if (i == 0) foreach (var h in g.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            else foreach (var h in g.GetComponents<IDragHandler>()) h.OnDrag(data);
+        }
+        foreach (var h in g.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        if (hold) Keyboard.current.Release(key);
     }
 
     static void Show(string name)

@@ -47,14 +47,48 @@ public static partial class SceneTable
         var inputs = Get<Inputs>();
         Link(inputs, "cameraMovement", Camera.main.gameObject.AddComponent<CameraFollowZoom>());
         Link(Get<NationActionsView>(), "clickActionsGroup", Field<UnityEngine.UI.ToggleGroup>(inputs, "leftClickPreventerToggles"));
-        var window = Get<ModalFlagWindow>();
-        Link(Field<ModalFlagDefaultFlags>(window, "defaultFlags"), "painter", Field<ModalFlagPainter>(window, "painter"));
+        FlagLinks();
         var nationView = Get<NationView>();
+        Link(nationView, "crownList", Blank(3));
         Under(Field<AllianceInfo>(nationView, "allianceInfo"), Field<GameObject>(nationView, "yesAllianceSection"));
         Under(Field<GameObject>(nationView, "yesAllianceSection").transform, Field<GameObject>(nationView, "panelObject"));
         var setupNationView = Get<SetupNationView>();
         Under(Field<AllianceInfo>(setupNationView, "allianceInfo"), Field<GameObject>(setupNationView, "allianceBox"));
         Under(Field<GameObject>(setupNationView, "allianceBox").transform, Field<GameObject>(setupNationView, "nationViewGO"));
+        SetupLinks();
     }
 
+    /// <summary>The setup views' links: the map-click tools and modes share the click preventer group.</summary>
+    static void SetupLinks()
+    {
+        var clickGroup = Field<UnityEngine.UI.ToggleGroup>(Get<Inputs>(), "leftClickPreventerToggles");
+        foreach (string tool in new[] { "_spawnToggle", "_territoryToggle", "_spawnCitiesToggle", "_terrainToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupUI>(), tool).group = clickGroup;
+        foreach (string mode in new[] { "createJoinAllianceToggle", "addAllyToggle", "claimPuppetToggle", "addPuppetToggle", "annexToggle", "createWarToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupNationView>(), mode).group = clickGroup;
+        foreach (var (slider, max, value) in new[] { ("_spawnSize", 10, 2), ("_territoryBrushSize", 50, 5), ("_terrainBrushSize", 50, 5) }) 
+        {
+            var brush = Field<UnityEngine.UI.Slider>(Get<SetupUI>(), slider);
+            Range(brush, 1, max);
+            brush.value = value;
+        }
+    }
+
+    /// <summary>The flag window: one painter, its flag area, the tool group (brush first) and the brush sizes.</summary>
+    static void FlagLinks()
+    {
+        var window = Get<ModalFlagWindow>();
+        var painter = Field<ModalFlagPainter>(window, "painter");
+        var defaultFlags = Field<ModalFlagDefaultFlags>(window, "defaultFlags");
+        Object.Destroy(Field<ModalFlagPainter>(defaultFlags, "painter").transform.parent.gameObject);
+        Link(defaultFlags, "painter", painter);
+        var flagImage = Field<UnityEngine.UI.Image>(painter, "flagImage");
+        flagImage.rectTransform.sizeDelta = new Vector2(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
+        Link(flagImage.gameObject.AddComponent<FlagPainterFlag>(), "flagPainterModal", painter);
+        var tools = painter.gameObject.AddComponent<UnityEngine.UI.ToggleGroup>();
+        foreach (string tool in new[] { "brushToggle", "eraserToggle", "bucketToggle", "pipetteToggle" })
+            Field<UnityEngine.UI.Toggle>(painter, tool).group = tools;
+        Field<UnityEngine.UI.Toggle>(painter, "brushToggle").isOn = true;
+        var brushSize = Field<UnityEngine.UI.Slider>(painter, "brushSizeSlider");
+        brushSize.wholeNumbers = true;
+        (brushSize.minValue, brushSize.maxValue, brushSize.value) = (1, 9, 2);
+    }
 }
