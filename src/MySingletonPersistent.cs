@@ -4,24 +4,14 @@ using UnityEngine;
 /// A MySingleton that survives scene loads; the copy that a reloaded scene brings destroys
 /// itself.
 /// </summary>
-public class MySingletonPersistent<T> : MonoBehaviour where T : MonoBehaviour
+public class MySingletonPersistent<T> : MySingleton<T> where T : MonoBehaviour
 {
-    public static T Instance { get; private set; }
-
-    public static bool HasInstance()
+    public override void Awake()
     {
-        return Instance != null;
-    }
-
-    public virtual void Awake()
-    {
-        if (Instance != null && Instance != this)
+        base.Awake();
+        if (Instance == this)
         {
-            Destroy(gameObject);
-            return;
+            DontDestroyOnLoad(gameObject);
         }
-
-        Instance = this as T;
-        DontDestroyOnLoad(gameObject);
     }
 }

@@ -11,11 +11,22 @@ public class FlagTests
         using var run = new GameRun().RandomWorld(5, 5);
         var n = Events.activeNations[0];
         run.Do($"tap {n.capital.x} {n.capital.y}", "click NationView.flagButton", "wait 1",
-            "type ModalFlagWindow.painter.colorPicker.hexInput #00FF00", "press ModalFlagWindow.painter.flagImage 5 5", "click ModalFlagWindow.confirmButton", "wait 1",
-            "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Flagged", "wait 1",
-            "click PauseManager.quit", "wait 1", "list ModalWindow", "click ModalWindowPanel.confirmButton", "wait 2", "click MainMenu.loadGameTgl", "wait 1", "click ListingPage_LoadGame.mapRowPrefab(Clone).selfToggle", "click ListingPage_LoadGame.showcase.playButton", "wait 2");
-        var m = Events.activeNations.First(x => x.name == n.name);
-        foreach (var a in Object.FindObjectsByType<AllianceInfo>(FindObjectsSortMode.None)) System.Console.WriteLine("AI " + a.name + " " + a.transform.parent.parent?.name+ " " + a.transform.parent.parent?.parent?.name + " " + a.transform.parent.parent?.parent?.parent?.name);
-        File.WriteAllText("/tmp/flag/out.txt", run.Output + string.Join(",", Directory.GetFiles(run.dataPath, "*", SearchOption.AllDirectories)) + m.flag.GetPixel(5,5) + m.flag.GetPixel(3,3) + Events.activeNations.Count + " errors " + Engine.errors);
+            "click ModalFlagWindow.defaultFlags.newGroupBtn", "list ModalInputPanel._input", "type ModalInputPanel._inputField My/Pack", "wait 1",
+            "list ModalFlagWindow.defaultFlags", "click ModalFlagWindow.defaultFlags.toggleViewBtn",
+            "type ModalFlagWindow.painter.colorPicker.hexInput #00FF00", "click ModalFlagWindow.painter.randomFlagButton",
+            "click ModalFlagWindow.defaultFlags.addFlagBtn", "type ModalInputPanel._inputField Green", "wait 1",
+            "click ModalFlagWindow.defaultFlags.saveGroupBtn", "wait 1",
+            "click ModalFlagWindow.painter.clearFlagButton", "click ModalFlagWindow.defaultFlags.addFlagBtn", "type ModalInputPanel._inputField Blue", "wait 1",
+            "show ModalFlagWindow.defaultFlags.flagCountText", "click ModalFlagWindow.defaultFlags.revertChangesBtn", "wait 1", "show ModalFlagWindow.defaultFlags.flagCountText",
+            "click ModalFlagWindow.defaultFlags.addFlagBtn", "type ModalInputPanel._inputField Blue", "wait 1",
+            "click ModalFlagWindow.defaultFlags.flagTogglePrefab(Clone)#1", "click ModalFlagWindow.defaultFlags.removeFlagBtn", "wait 1", "list ModalWindowPanel", "click ModalWindowPanel.confirmButton", "wait 1",
+            "show ModalFlagWindow.defaultFlags.flagCountText", "click ModalFlagWindow.defaultFlags.saveGroupBtn", "wait 1",
+            "click ModalFlagWindow.defaultFlags.flagTogglePrefab(Clone)#1", "click ModalFlagWindow.defaultFlags.applyFlagButton",
+            "type ModalFlagWindow.defaultFlags.search xyz", "list flagTogglePrefab", "type ModalFlagWindow.defaultFlags.search BL", "list flagTogglePrefab",
+            "click ModalFlagWindow.defaultFlags.shareGroupBtn", "wait 1", "list ModalWorkshopShare", "type ModalWorkshopShare._titleInput Shared/Pack", "click ModalWorkshopShare._confirmButton", "wait 2",
+            "click ModalFlagWindow.defaultFlags.deleteGroupBtn", "click ModalWindowPanel.confirmButton", "wait 1", "list ModalFlagWindow.defaultFlags.group",
+            "click ModalFlagWindow.confirmButton", "wait 1");
+        System.Console.WriteLine("flag " + n.flag?.GetPixel(1,1));
+        File.WriteAllText("/tmp/flag/out.txt", run.Output + string.Join(",", Directory.GetFiles(run.dataPath, "*", SearchOption.AllDirectories)) + " errors " + Engine.errors);
     }
 }

@@ -27,7 +27,6 @@ public class MapEditorTests
         Assert.Equal((120, 100), (TerrainEditor.grid.width, TerrainEditor.grid.height));
         Assert.True(TerrainEditor.grid.GetMatrix().Cast<Terrain>().All(t => t == Terrain.Water));
         Assert.Contains("#Status_PaintingMap", run.Output);
-        File.WriteAllText("/tmp/out1.txt", run.Output);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -66,7 +65,7 @@ public class MapEditorTests
         run.Do("click MapEditorHandler.saveBtn", "type ModalInputPanel._inputField Painted", "wait 2", "list mapRowPrefab");
         Assert.Contains("title: Painted", run.Output);
         var png = new Texture2D(1, 1);
-        png.LoadImage(File.ReadAllBytes(Path.Combine(Constants.MAP_PATH, "Painted.png")));
+        png.LoadImage(File.ReadAllBytes(run.File("Custom Maps", "Painted.png")));
         Assert.Equal((100, 60), (png.width, png.height));
         for (int x = 0; x < 100; x++)
         {
@@ -76,23 +75,21 @@ public class MapEditorTests
                 Assert.Equal(painted[x, y], MapUtils.GetLandType(png.GetPixel(x, y)));
             }
         }
-        File.WriteAllText("/tmp/out2.txt", run.Output);
         Assert.Equal(0, Engine.errors);
     }
 
     [Fact]
     public void ACustomMapReopensWithItsTerrainQuitsToTheMenuAndPlays()
     {
-        using (new GameRun()) { }                                     // the game reads its data folder once a process
         var tex = new Texture2D(80, 50);
         tex.SetPixels(Enumerable.Range(0, 80 * 50).Select(i => (x: i % 80, y: i / 80))         // an island with a sea border, hills in the east
             .Select(p => MapUtils.GetTerrainImageColor(p.x < 1 || p.x >= 70 || p.y < 1 || p.y >= 49 ? Terrain.Water : p.x < 60 ? Terrain.Land : Terrain.Hill)).ToArray());
-        Directory.CreateDirectory(Constants.MAP_PATH);
-        foreach (string old in Directory.GetFiles(Constants.MAP_PATH)) File.Delete(old);
-        File.WriteAllBytes(Path.Combine(Constants.MAP_PATH, "Halves.png"), tex.EncodeToPNG());
-        using var run = new GameRun();
+        string data = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(data, "Custom Maps"));
+        File.WriteAllBytes(Path.Combine(data, "Custom Maps", "Halves.png"), tex.EncodeToPNG());
+        using var run = new GameRun(0, data);
         run.Do("click MainMenu.newGameTgl", "click ListingPage_NewGame.mapRowPrefab(Clone).selfToggle#2", "click ListingPage_NewGame.showcase.editButton", "wait 2");
-        File.WriteAllText("/tmp/outC.txt", run.Output);Assert.Equal((80, 50), (TerrainEditor.grid.width, TerrainEditor.grid.height));
+        Assert.Equal((80, 50), (TerrainEditor.grid.width, TerrainEditor.grid.height));
         Assert.Equal((Terrain.Water, Terrain.Land, Terrain.Hill, Terrain.Water), (At(0, 0), At(1, 1), At(65, 48), At(70, 20)));
         Assert.Equal(69 * 48, TerrainEditor.Instance.LandCount);
         run.Do("click MapEditorHandler.quitBtn", "click ModalWindowPanel.confirmButton", "wait 2");
@@ -100,9 +97,7 @@ public class MapEditorTests
         run.Do("click ListingPage_NewGame.mapRowPrefab(Clone).selfToggle#2", "click ListingPage_NewGame.showcase.playButton", "wait 2",
             "click ModalWindowPanel.declineButton", "slide SetupUI._nationCountSlider 4", "slide SetupUI._cityCountSlider 2", "click SetupUI._playRandomButton", "wait 1");
         Assert.Equal((80, 50), (Map.grid.width, Map.grid.height));
-        File.WriteAllText("/tmp/outP.txt", run.Output + Events.activeNations.Count);
         Assert.Equal(4, Events.activeNations.Count);
-        File.WriteAllText("/tmp/out3.txt", run.Output);
         Assert.Equal(0, Engine.errors);
     }
 }

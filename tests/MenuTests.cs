@@ -109,7 +109,8 @@ public class MenuTests
         Assert.Equal("4", Text("ListingPage_LoadGame.showcase.showcaseMapNations"));
         Assert.Equal("3", Text("ListingPage_LoadGame.showcase.showcaseMapCities"));
         Assert.NotEqual("", Text("ListingPage_LoadGame.showcase.showcaseMapTime"));
-        Assert.Equal(120, Get<Image>("ListingPage_LoadGame.showcase.previewImage").sprite.texture.width);
+        Texture2D preview = Get<Image>("ListingPage_LoadGame.showcase.previewImage").sprite.texture;
+        Assert.Equal(preview.width * 80, preview.height * 120);
         run.Do("click MainMenu.scenariosTgl");
         Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
         Assert.Equal("Examples Four Realms", Text("ListingPage_Scenarios.showcase.showcaseName"));

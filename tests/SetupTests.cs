@@ -51,21 +51,28 @@ public class SetupTests
         run.Do("tap 30 40", "click SetupNationView.createJoinAllianceToggle", "tap 30 43", "click SetupNationView.allianceInfo.renameAllianceBtn",
             "type ModalInputPanel._inputField North Pact", "click SetupNationView.allianceInfo.unityEditButton", "type SetupNationView.allianceInfo.unityInput 55");
         Alliance pact = Events.alliances.Single();
-        Assert.Equal(("North Pact", 55f, new[] { 1, 3 }), (pact.name, pact.Unity, pact.ids.OrderBy(i => i).ToArray()));
-        run.Do("tap 33 40", "click SetupNationView.claimPuppetToggle", "tap 36 40", "click SetupNationView.createWarToggle", "tap 30 40",
-            "list SetupNationView.warsPrefab");
+        Assert.Equal(("North Pact", 55f, "1 3"), (pact.name, pact.Unity, string.Join(" ", pact.ids.OrderBy(i => i))));
+        run.Do("tap 33 40", "slide SetupUI._territoryBrushSize 1", "click SetupUI._territoryToggle", "tap 31 40", "click SetupUI._territoryToggle",
+            "click SetupNationView.claimPuppetToggle", "tap 36 40", "click SetupNationView.createWarToggle", "tap 30 40");
         Assert.Equal(2, N(4).liegeId);
         War war = Events.activeWars.Single();
-        Assert.Equal((new[] { 2 }, new[] { 1 }), (war.attackers.ToArray(), war.defenders.ToArray()));
-        File.WriteAllText("/tmp/s9/explore.txt", run.Output);
+        Assert.Equal(("2", "1"), (string.Join(" ", war.attackers), string.Join(" ", war.defenders)));
+        run.Do("list SetupNationView.warsPrefab", "click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43");
+        Assert.Equal("1 3", string.Join(" ", war.defenders));
+        run.Do("click SetupNationView.annexToggle", "tap 36 40");
+        Assert.True(N(4).destroyed);
+        Assert.Same(N(2), At(36, 40).owner);
+        run.Do("click SetupNationView.warsPrefab(Clone).deleteButton");
+        Assert.DoesNotContain(2, war.attackers);
+        run.Do("click SetupUI._spawnCitiesToggle", "tap 32 40", "tap 34 40", "click SetupUI._spawnCitiesToggle");
+        run.Do("click CityLogic " + At(32, 40).city.name,
+            "click SetupCityView.renameCity", "type ModalInputPanel._inputField Harbor", "click SetupCityView.turnIntoCapital",
+            "click CityLogic " + At(34, 40).city.name, "click SetupCityView.selectRightfulOwnerButton", "click ModalNationSelect.newPresetRevoltButton",
+            "type ModalInputPanel._inputField Rebels", "wait 1", "click SetupCityView.reviveButton");
+        Assert.Equal(("Harbor", At(32, 40)), (At(32, 40).city.name, N(2).capital));
+        Nation rebels = Events.allNations.Last();
+        Assert.Equal(("Rebels", false, rebels), (rebels.name, rebels.destroyed, At(34, 40).owner));
+        File.WriteAllText("/tmp/s9/explore.txt", run.Output + string.Join("\n", Events.activeNations.Select(n => n.name)));
         Assert.Equal(0, Engine.errors);
-    }
-
-    [Fact]
-    public void Explore()
-    {
-        using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "tap 20 20", "tap 100 60", "tap 80 25", "click SetupUI._spawnToggle",
-            "list SetupNationView", "click SetupNationView.createWarToggle", "tap 30 40", "list SetupNationView.warsPrefab", "list CityPopup", "list SetupCityView", "list ModalNationSelect");
-        File.WriteAllText("/tmp/s9/explore.txt", run.Output + "\n" + string.Join("\n", Events.allNations.Select(n => n.id + " " + n.name + " " + n.capital?.x + "," + n.capital?.y + " area " + n.area + " city " + n.capital?.city.name)));
     }
 }

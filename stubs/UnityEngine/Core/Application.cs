@@ -5,8 +5,6 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, Android, IPhonePlayer, WindowsEditor }
-
     public enum SystemLanguage
     {
         English, German, French, Spanish, Italian, Portuguese, Russian, Ukrainian, Polish, Finnish,
@@ -29,17 +27,11 @@ namespace UnityEngine
             }
         }
         public static string dataPath => Path.Combine(persistentDataPath, "Data");
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         /// <summary>Set once by the player.</summary>
         public static string version { get; set; } = "";
-        public static string productName => "Game";
-        public static string companyName => "";
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool runInBackground;
         public static int targetFrameRate = -1;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static void Quit()
@@ -49,7 +41,5 @@ namespace UnityEngine
             Engine.quitRequested = true;
             Debug.Log("Application.Quit");
         }
-
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 }

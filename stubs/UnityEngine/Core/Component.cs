@@ -4,7 +4,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner != null ? owner.name : base.name; set { if (owner != null) owner.name = value; else base.name = value; } }
-        public string tag { get => owner.tag; set => owner.tag = value; }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
@@ -25,7 +23,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => owner.GetComponentInParent<T>(includeInactive);
-        public bool CompareTag(string t) => owner.tag == t;
     }
 
     public class Behaviour : Component
@@ -57,30 +54,9 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-        public Coroutine StartCoroutine(string methodName)
-            => StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName).Invoke(this, null));
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines) if (c.root == routine) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
-
-        public void Invoke(string methodName, float time) => StartCoroutine(Delayed(methodName, time, -1f));
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(Delayed(methodName, time, repeatRate));
-        public void CancelInvoke() { foreach (var c in coroutines) if (c.invokeName != null) c.done = true; }
-        public void CancelInvoke(string methodName) { foreach (var c in coroutines) if (c.invokeName == methodName) c.done = true; }
-        public bool IsInvoking(string methodName) => coroutines.Exists(c => c.invokeName == methodName && !c.done);
-
-        IEnumerator Delayed(string methodName, float time, float repeat)
-        {
-            coroutines[coroutines.Count - 1].invokeName = methodName;
-            yield return new WaitForSeconds(time);
-            MethodInfo m = Engine.FindMethod(GetType(), methodName);
-            do
-            {
-                m.Invoke(this, null);
-                if (repeat >= 0f) yield return new WaitForSeconds(repeat);
-            }
-            while (repeat >= 0f);
-        }
 
         public static void print(object message) => Debug.Log(message);
     }

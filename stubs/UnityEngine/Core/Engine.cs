@@ -358,7 +358,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject original, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(original.name) { activeSelfFlag = original.activeSelfFlag, tag = original.tag, layer = original.layer, isAsset = true };
+            var copy = new GameObject(original.name) { activeSelfFlag = original.activeSelfFlag, isAsset = true };
             map[original] = copy;
             map[original.transform] = copy.transform;
             foreach (Component c in original.components.Skip(1))

@@ -15,8 +15,6 @@ namespace UnityEngine
         internal bool keptOnLoad;
         internal bool isAsset;
         internal int fillDepth;
-        public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Array.Empty<Type>()) { }
@@ -40,8 +38,6 @@ namespace UnityEngine
             activeSelfFlag = value;
             Engine.ActivationChanged(this, before);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type) => Engine.AddComponent(this, type);

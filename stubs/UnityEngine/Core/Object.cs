@@ -17,8 +17,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public int GetInstanceID() => id;
-
         internal Object ShallowCopy()
         {
             var copy = (Object)MemberwiseClone();
@@ -45,7 +43,6 @@ namespace UnityEngine
             if (t > 0f) Engine.DestroyLater(obj, t);
             else Engine.QueueDestroy(obj);
         }
-        public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -75,9 +72,6 @@ namespace UnityEngine
             => Engine.FindAll(type, inactive == FindObjectsInactive.Include).ToArray();
         public static T FindFirstObjectByType<T>() where T : Object => Find<T>(false).FirstOrDefault();
         public static T FindFirstObjectByType<T>(FindObjectsInactive inactive) where T : Object => Find<T>(inactive == FindObjectsInactive.Include).FirstOrDefault();
-        public static T FindAnyObjectByType<T>() where T : Object => FindFirstObjectByType<T>();
-        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object => Find<T>(includeInactive).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Find<T>(includeInactive).ToArray();
 
         internal static IEnumerable<T> Find<T>(bool includeInactive) where T : Object => Engine.FindAll(typeof(T), includeInactive).Cast<T>();
     }

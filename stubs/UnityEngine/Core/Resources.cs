@@ -72,8 +72,6 @@ namespace UnityEngine
             if (textExtensions.Contains(ext) && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(data);
             return null;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 
     /// <summary>Reads a resource path given in JSON as the asset it names.</summary>
@@ -139,6 +137,5 @@ namespace UnityEngine
             => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
         public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
     }
 }

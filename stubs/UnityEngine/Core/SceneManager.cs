@@ -8,14 +8,10 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public struct Scene
     {
         public int buildIndex { get; internal set; }
         public string name { get; internal set; }
-        public bool isLoaded => buildIndex >= 0;
-        public bool IsValid() => buildIndex >= 0;
     }
 
     public static class SceneManager
@@ -25,8 +21,6 @@ namespace UnityEngine.SceneManagement
         static int? pending;
 
         public static event Action<Scene, Scene> activeSceneChanged;
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => scenes.Count;
 
         /// <summary>Stand-in only: what scene <paramref name="index"/> holds: the build adds its
         /// objects; the link, run once the null fields are filled, sets the links between them.</summary>
@@ -35,7 +29,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => active;
 
         public static void LoadScene(int index) => pending = index;
-        public static void LoadScene(string name) => pending = scenes.First(s => s.Value.name == name).Key;
 
         /// <summary>Stand-in only: loads a requested scene now (the engine does it at the end of the frame).</summary>
         public static void LoadPending()
@@ -50,7 +43,6 @@ namespace UnityEngine.SceneManagement
             Scene old = active;
             active = new Scene { buildIndex = index, name = scenes[index].name };
             Engine.BuildScene(scenes[index].build, scenes[index].link);
-            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
             activeSceneChanged?.Invoke(old, active);
         }
     }

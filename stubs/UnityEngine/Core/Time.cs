@@ -8,10 +8,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; } = Engine.FrameTime;
         public static float time { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; internal set; }
-        public static float fixedDeltaTime = 0.02f;
-        public static float smoothDeltaTime => deltaTime;
     }
 }
