@@ -225,6 +225,7 @@ public class ModalFlagDefaultFlags : MonoBehaviour
             selectedGroup.addedNames.Clear();
             selectedGroup.addedFlags.Clear();
             selectedGroup.deletedNames.Clear();
+            selectedGroup.savedLocally = true;
             selectedGroup.UnsavedChanges(false);
 
             //Redraw all childrens in flagListContent with saved state

@@ -84,69 +84,12 @@ namespace UnityEngine.InputSystem
         public ButtonControl altKey { get; }
 
         public KeyControl spaceKey => keys[Key.Space];
-        public KeyControl enterKey => keys[Key.Enter];
-        public KeyControl tabKey => keys[Key.Tab];
-        public KeyControl escapeKey => keys[Key.Escape];
-        public KeyControl backspaceKey => keys[Key.Backspace];
-        public KeyControl deleteKey => keys[Key.Delete];
-        public KeyControl leftShiftKey => keys[Key.LeftShift];
-        public KeyControl rightShiftKey => keys[Key.RightShift];
-        public KeyControl leftCtrlKey => keys[Key.LeftCtrl];
-        public KeyControl rightCtrlKey => keys[Key.RightCtrl];
-        public KeyControl leftAltKey => keys[Key.LeftAlt];
-        public KeyControl rightAltKey => keys[Key.RightAlt];
-        public KeyControl upArrowKey => keys[Key.UpArrow];
-        public KeyControl downArrowKey => keys[Key.DownArrow];
-        public KeyControl leftArrowKey => keys[Key.LeftArrow];
-        public KeyControl rightArrowKey => keys[Key.RightArrow];
-        public KeyControl aKey => keys[Key.A];
-        public KeyControl bKey => keys[Key.B];
-        public KeyControl cKey => keys[Key.C];
-        public KeyControl dKey => keys[Key.D];
-        public KeyControl eKey => keys[Key.E];
-        public KeyControl fKey => keys[Key.F];
-        public KeyControl gKey => keys[Key.G];
-        public KeyControl hKey => keys[Key.H];
-        public KeyControl iKey => keys[Key.I];
-        public KeyControl jKey => keys[Key.J];
-        public KeyControl kKey => keys[Key.K];
-        public KeyControl lKey => keys[Key.L];
-        public KeyControl mKey => keys[Key.M];
-        public KeyControl nKey => keys[Key.N];
-        public KeyControl oKey => keys[Key.O];
-        public KeyControl pKey => keys[Key.P];
-        public KeyControl qKey => keys[Key.Q];
-        public KeyControl rKey => keys[Key.R];
-        public KeyControl sKey => keys[Key.S];
-        public KeyControl tKey => keys[Key.T];
-        public KeyControl uKey => keys[Key.U];
-        public KeyControl vKey => keys[Key.V];
-        public KeyControl wKey => keys[Key.W];
-        public KeyControl xKey => keys[Key.X];
-        public KeyControl yKey => keys[Key.Y];
-        public KeyControl zKey => keys[Key.Z];
-        public KeyControl digit0Key => keys[Key.Digit0];
-        public KeyControl digit1Key => keys[Key.Digit1];
-        public KeyControl digit2Key => keys[Key.Digit2];
-        public KeyControl digit3Key => keys[Key.Digit3];
-        public KeyControl digit4Key => keys[Key.Digit4];
-        public KeyControl digit5Key => keys[Key.Digit5];
-        public KeyControl digit6Key => keys[Key.Digit6];
-        public KeyControl digit7Key => keys[Key.Digit7];
-        public KeyControl digit8Key => keys[Key.Digit8];
-        public KeyControl digit9Key => keys[Key.Digit9];
         public KeyControl f1Key => keys[Key.F1];
         public KeyControl f2Key => keys[Key.F2];
         public KeyControl f3Key => keys[Key.F3];
         public KeyControl f4Key => keys[Key.F4];
         public KeyControl f5Key => keys[Key.F5];
         public KeyControl f6Key => keys[Key.F6];
-        public KeyControl f7Key => keys[Key.F7];
-        public KeyControl f8Key => keys[Key.F8];
-        public KeyControl f9Key => keys[Key.F9];
-        public KeyControl f10Key => keys[Key.F10];
-        public KeyControl f11Key => keys[Key.F11];
-        public KeyControl f12Key => keys[Key.F12];
 
         // Stand-in only: a key name as typed ("space", "escape", "f11", "z", "leftShift", "1", "shift").
         public static bool TryParseKey(string keyName, out Key key)
@@ -169,9 +112,9 @@ namespace UnityEngine.InputSystem
         void Set(Key key, bool down)
         {
             keys[key].SetPressed(down);
-            shiftKey.SetPressed(leftShiftKey.isPressed || rightShiftKey.isPressed);
-            ctrlKey.SetPressed(leftCtrlKey.isPressed || rightCtrlKey.isPressed);
-            altKey.SetPressed(leftAltKey.isPressed || rightAltKey.isPressed);
+            shiftKey.SetPressed(keys[Key.LeftShift].isPressed || keys[Key.RightShift].isPressed);
+            ctrlKey.SetPressed(keys[Key.LeftCtrl].isPressed || keys[Key.RightCtrl].isPressed);
+            altKey.SetPressed(keys[Key.LeftAlt].isPressed || keys[Key.RightAlt].isPressed);
         }
     }
 
