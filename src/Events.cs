@@ -1555,6 +1555,7 @@ public class Events : MySingleton<Events>
         owner.SetOriginalPos(city.tile.position);
         owner.startYear = inGameTime;
         owner.destroyed = false;
+        activeNations.Add(owner);
         owner.StoredBns = 50;
         owner.combatEfficiency = 5;
 

@@ -81,6 +81,9 @@ public class InputControls
                 .With("Down", "<Keyboard>/downArrow")
                 .With("Left", "<Keyboard>/leftArrow")
                 .With("Right", "<Keyboard>/rightArrow");
+            ZoomCamera.AddCompositeBinding("1DAxis")
+                .With("Negative", "<Keyboard>/q")
+                .With("Positive", "<Keyboard>/e");
         }
 
         protected override InputAction[] Actions => new[] { FocusOnNation, MoveCamera, DragCamera, ZoomCamera };

@@ -43,7 +43,9 @@ public class MapEditorTests
         Assert.Equal(0, TerrainEditor.Instance.LandCount);
         run.Do("click MapEditorHandler.saveBtn");
         Assert.Contains("saveBtn is not interactable", run.Output);  // fewer than 2500 land tiles
-        run.Do("click TerrainEditor.bucketTgl", "tap 0 0", "click TerrainEditor.undoButton", "tap 0 0");
+        run.Do("click TerrainEditor.bucketTgl", "tap 0 0", "click TerrainEditor.undoButton");
+        Assert.Equal(0, TerrainEditor.Instance.LandCount);
+        run.Do("tap 0 0");
         Assert.Equal(6000, TerrainEditor.Instance.LandCount);
         string[] toggles = { "forest", "hills", "grassland", "desert", "tundra", "mountains", "water" };
         Terrain[] terrains = { Terrain.Forest, Terrain.Hill, Terrain.Grassland, Terrain.Desert, Terrain.Tundra, Terrain.Mountain, Terrain.Water };

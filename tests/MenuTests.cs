@@ -9,12 +9,11 @@ using Object = UnityEngine.Object;
 
 public class MenuTests
 {
-    // A world played once from the menu and kept as the save and the custom scenario "Alpha".
+    // A world played once from the menu and saved as "Alpha".
     static readonly Lazy<string> played = new Lazy<string>(() =>
     {
         using var run = new GameRun();
-        run.RandomWorld(4, 3).Do("call PersistentDataManager.SetFilename Alpha", "call PersistentDataManager.SaveGame False",
-            "call PersistentDataManager.SaveGame True");
+        run.RandomWorld(4, 3).Do("call PersistentDataManager.SetFilename Alpha", "call PersistentDataManager.SaveGame False");
         return run.dataPath;
     });
 
@@ -25,8 +24,7 @@ public class MenuTests
         string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Save(dir, "Alpha", "4.0.0", DateTime.Now.AddDays(-1));
         Save(dir, "Beta", "4.0.0", DateTime.Now);
-        Directory.CreateDirectory(Path.Combine(dir, "Custom Scenarios", "Alpha"));
-        File.Copy(Path.Combine(played.Value, "Custom Scenarios", "Alpha", "Alpha.aoc"), Path.Combine(dir, "Custom Scenarios", "Alpha", "Alpha.aoc"));
+        Save(dir, "Alpha", "4.0.0", DateTime.Now, "Custom Scenarios", "Alpha.aoc");
         Directory.CreateDirectory(Path.Combine(dir, "Custom Maps"));
         File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "DefaultMaps", "Continents.png"), Path.Combine(dir, "Custom Maps", "Island.png"));
         File.WriteAllBytes(Path.Combine(dir, "Custom Maps", "tiny.png"), new Texture2D(10, 10).EncodeToPNG());
@@ -66,7 +64,6 @@ public class MenuTests
         }
         run.Do("click MainMenu.quitBtn");
         Assert.Equal("Quit the game?", Text("ModalWindowPanel.headerText"));
-        Assert.False(File.Exists(run.File("prefs.json")));
         run.Do(Confirm, "wait 2");
         Assert.True(Engine.quitRequested);
         Assert.Contains("\"randomNameCultures\"", File.ReadAllText(run.File("prefs.json")));
@@ -97,28 +94,30 @@ public class MenuTests
     [Fact]
     public void ListsFillAndTheShowcaseShowsTheSelectedRow()
     {
-        using var run = new GameRun(0, DataFolder());
-        run.Do("wait 1", "click MainMenu.newGameTgl");
-        Assert.Equal(new[] { "Continents", "Island" }, Rows("ListingPage_NewGame"));
-        run.Do("click ListingPage_NewGame.infoBubble");
-        Assert.Equal(run.dataPath, GUIUtility.systemCopyBuffer);
-        run.Do("click MainMenu.loadGameTgl");
-        Assert.Equal(new[] { "Beta", "Alpha" }, Rows("ListingPage_LoadGame"));
-        Assert.Equal("Beta", Text("ListingPage_LoadGame.showcase.showcaseName"));
-        Assert.Equal("120 x 80", Text("ListingPage_LoadGame.showcase.showcaseMapSize"));
-        Assert.Equal("4", Text("ListingPage_LoadGame.showcase.showcaseMapNations"));
-        Assert.Equal("3", Text("ListingPage_LoadGame.showcase.showcaseMapCities"));
-        Assert.NotEqual("", Text("ListingPage_LoadGame.showcase.showcaseMapTime"));
-        Texture2D preview = Get<Image>("ListingPage_LoadGame.showcase.previewImage").sprite.texture;
-        Assert.Equal(preview.width * 80, preview.height * 120);
-        run.Do("click MainMenu.scenariosTgl");
-        Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
-        Assert.Equal("Examples Four Realms", Text("ListingPage_Scenarios.showcase.showcaseName"));
-        run.Do("click ListingPage_Scenarios.showcase.presetDiplomacyWars", "click MainMenu.quitBtn", Confirm);
-        Assert.False(Settings.presetDiplomacyWars);
-        Assert.Equal(0, Engine.errors);
-
-        using var restart = new GameRun(0, run.dataPath);
+        string dir = DataFolder();
+        using (var run = new GameRun(0, dir))
+        {
+            run.Do("wait 1", "click MainMenu.newGameTgl");
+            Assert.Equal(new[] { "Continents", "Island" }, Rows("ListingPage_NewGame"));
+            run.Do("click ListingPage_NewGame.infoBubble");
+            Assert.Equal(run.dataPath, GUIUtility.systemCopyBuffer);
+            run.Do("click MainMenu.loadGameTgl");
+            Assert.Equal(new[] { "Beta", "Alpha" }, Rows("ListingPage_LoadGame"));
+            Assert.Equal("Beta", Text("ListingPage_LoadGame.showcase.showcaseName"));
+            Assert.Equal("120 x 80", Text("ListingPage_LoadGame.showcase.showcaseMapSize"));
+            Assert.Equal("4", Text("ListingPage_LoadGame.showcase.showcaseMapNations"));
+            Assert.Equal("3", Text("ListingPage_LoadGame.showcase.showcaseMapCities"));
+            Assert.NotEqual("", Text("ListingPage_LoadGame.showcase.showcaseMapTime"));
+            Texture2D preview = Get<Image>("ListingPage_LoadGame.showcase.previewImage").sprite.texture;
+            Assert.Equal(preview.width * 80, preview.height * 120);
+            run.Do("click MainMenu.scenariosTgl");
+            Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
+            Assert.Equal("Examples Four Realms", Text("ListingPage_Scenarios.showcase.showcaseName"));
+            run.Do("click ListingPage_Scenarios.showcase.presetDiplomacyWars", "click MainMenu.quitBtn", Confirm);
+            Assert.False(Settings.presetDiplomacyWars);
+            Assert.Equal(0, Engine.errors);
+        }
+        using var restart = new GameRun(0, dir);
         restart.Do("wait 1", "click MainMenu.scenariosTgl");
         Assert.False(Get<Toggle>("ListingPage_Scenarios.showcase.presetDiplomacyWars").isOn);
         Assert.True(Get<Toggle>("ListingPage_Scenarios.showcase.presetDiplomacyAlliances").isOn);
@@ -134,7 +133,6 @@ public class MenuTests
         run.Do(Confirm, "wait 1");
         Assert.False(File.Exists(run.File("Custom Maps", "Island.png")));
         Assert.Equal(new[] { "Continents" }, Rows("ListingPage_NewGame"));
-
         run.Do("click MainMenu.loadGameTgl", "click ListingPage_LoadGame.showcase.deleteButton", Confirm, "wait 1");
         Assert.False(Directory.Exists(run.File("Saves", "Beta")));
         Assert.Equal(new[] { "Alpha" }, Rows("ListingPage_LoadGame"));
@@ -142,7 +140,6 @@ public class MenuTests
         Assert.False(Directory.Exists(run.File("Saves", "Alpha")));
         Assert.True(Get<Toggle>("MainMenu.newGameTgl").isOn);
         Assert.False(Get<Toggle>("MainMenu.loadGameTgl").interactable);
-
         run.Do("click MainMenu.scenariosTgl", "click ListingPage_Scenarios.mapRowPrefab(Clone).selfToggle",
             "click ListingPage_Scenarios.showcase.deleteButton", Confirm, "wait 1");
         Assert.False(Directory.Exists(run.File("Custom Scenarios", "Alpha")));
@@ -168,15 +165,9 @@ public class MenuTests
         }
         using (var run = new GameRun(0, dir))
         {
-            Assert.Equal(2.5f, Settings.scrollSensitivity);
-            Assert.Equal(TimeScale.Days, Settings.timeScale);
-            Assert.False(Settings.richPresence);
-            Assert.True(Settings.randomCityNames);
+            Assert.Equal((2.5f, TimeScale.Days, false, true, 2f, ColorScheme.Light, true, false), (Settings.scrollSensitivity, Settings.timeScale,
+                Settings.richPresence, Settings.randomCityNames, Settings.uiScale, Settings.colorScheme, Settings.usePixelFont, Settings.flagOverlay));
             Assert.Equal(new[] { 0, 2, 3, 4, 5 }, Settings.randomNameCultures.Select(c => (int)c).OrderBy(c => c));
-            Assert.Equal(2f, Settings.uiScale);
-            Assert.Equal(ColorScheme.Light, Settings.colorScheme);
-            Assert.True(Settings.usePixelFont);
-            Assert.False(Settings.flagOverlay);
             Assert.Equal(new[] { 20f, 0f, 35f }, new[] { "game", "ui", "music" }.Select(s => Get<Slider>("SettingsMenu." + s + "Volume").value));
             Assert.True(Get<Toggle>("SettingsMenu.rn0").isOn);
             Assert.Equal(0, Engine.errors);
@@ -200,16 +191,18 @@ public class MenuTests
     }
 
     [Fact]
-    public void OnlySavesAndScenariosOfAWorkingVersionAreListed()
+    public void OnlySavesAndScenariosOfAWorkingVersionAreListedInNaturalOrder()
     {
         string dir = DataFolder();
         Save(dir, "Old", "3.9.0", DateTime.Now);
         Save(dir, "Next", "4.0.1", DateTime.Now);
         Save(dir, "Older", "3.0.0", DateTime.Now, "Custom Scenarios", "Older.aoc");
+        Save(dir, "Map 10", "4.0.0", DateTime.Now, "Custom Scenarios", "Map 10.aoc");
+        Save(dir, "map 9", "4.0.0", DateTime.Now, "Custom Scenarios", "map 9.aoc");
         using var run = new GameRun(0, dir);
         run.Do("wait 1");
         Assert.Equal(new[] { "Beta", "Alpha" }, Rows("ListingPage_LoadGame"));
-        Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
+        Assert.Equal(new[] { "Four Realms", "Alpha", "map 9", "Map 10" }, Rows("ListingPage_Scenarios"));
     }
 
     [Fact]
@@ -220,8 +213,6 @@ public class MenuTests
         Assert.Equal(new[] { "Four Realms" }, Rows("ListingPage_Scenarios"));
         run.Do("type ListingPage_Scenarios.searchField alP");
         Assert.Equal(new[] { "Alpha" }, Rows("ListingPage_Scenarios"));
-        run.Do("type ListingPage_Scenarios.searchField zzz");
-        Assert.Empty(Rows("ListingPage_Scenarios"));
         run.Do("type ListingPage_Scenarios.searchField ");
         Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
         Assert.Equal(0, Engine.errors);

@@ -72,7 +72,89 @@ public class SetupTests
         Assert.Equal(("Harbor", At(32, 40)), (At(32, 40).city.name, N(2).capital));
         Nation rebels = Events.allNations.Last();
         Assert.Equal(("Rebels", false, rebels), (rebels.name, rebels.destroyed, At(34, 40).owner));
-        File.WriteAllText("/tmp/s9/explore.txt", run.Output + string.Join("\n", Events.activeNations.Select(n => n.name)));
+        Assert.Contains(rebels, Events.activeNations);
+        Assert.Null(rebels.flag);
+        run.Do("click SetupUI._fillEmptyFlags", "click ModalWindowPanel.confirmButton", "wait 1", "click SetupUI._coreAllButton", "click ModalWindowPanel.confirmButton");
+        Assert.NotNull(rebels.flag);
+        Assert.All(Events.allCities.Where(c => c.owner != null), c => Assert.True(c.isCore()));
+        run.Do("wait 1", "click SetupUI._cityAllButton", "click ModalWindowPanel.confirmButton");
+        Assert.All(Events.allCities, c => Assert.Equal(c.tile.isTheCapital(), c.isCore()));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void RandomWorldStartsWithNamedNationsTheirCapitalsAndTheCities()
+    {
+        using var run = new GameRun().RandomWorld(30, 10);
+        Assert.True(Session.Instance.activeStateOn);
+        Assert.Equal(31, Events.allNations.Count);
+        Assert.All(Events.allNations.Skip(1), n => Assert.True(n.name.Length > 0 && n.capital.city.owner == n));
+        Assert.Equal(40, Events.allCities.Count);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void ScenarioIsSavedByNameOverwrittenOnlyWhenConfirmedAndAutosaved()
+    {
+        using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "click SetupUI.autosaveButton", "list ModalAlertPanel");
+        Assert.Contains("autosave_warning", run.Output);
+        string aoc = run.File("Custom Scenarios", "My World", "My World.aoc");
+        run.Do("click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World");
+        Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        Assert.True(File.Exists(run.File("Custom Scenarios", "My World", "flags.png")));
+        Assert.Contains(Events.allNations[2].name, File.ReadAllText(run.File("Custom Scenarios", "My World", "flagNames.txt")));
+        run.Do("tap 20 20", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World", "list ModalWindowPanel.headerText");
+        Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        run.Do("click ModalWindowPanel.confirmButton", "wait 1");
+        Assert.Equal(3, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        run.Do("click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField  ", "wait 1");
+        Assert.True(ModalInputPanel.Instance.isActive);
+        run.Do("click ModalInputPanel._declineButton", "click SetupUI.autosaveButton", "tap 100 60", "wait 100");
+        Assert.Equal(3, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        run.Do("wait 21");
+        Assert.Equal(4, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void TerrainIsSavedAsAMapUnlessTooLittleLandIsLeft()
+    {
+        using var run = Create().Do("click SetupUI._saveMapButton", "type ModalInputPanel._inputField Map One");
+        var png = new Texture2D(2, 2);
+        png.LoadImage(File.ReadAllBytes(run.File("Custom Maps", "Map One.png")));
+        Assert.Equal((120, 80), (png.width, png.height));
+        run.Do("click SetupUI._terrainToggle", "tap 5 5 right", "slide SetupUI._terrainBrushSize 50", "drag 25 25 95 25", "drag 25 55 95 55",
+            "click SetupUI._saveMapButton");
+        Assert.True(Map.Instance.landArea < 2500);
+        Assert.Contains("_saveMapButton is not interactable", run.Output);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void SavedScenarioIsEditedAndPlayedFromTheMenuAndTheHomeButtonLeavesTheSetup()
+    {
+        using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "click SetupUI._spawnToggle", "choose SetupUI.startMonthDropdown 2",
+            "type SetupUI._yearInput 1200", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField Pair",
+            "click SetupUI.homeButton", "click PauseManager.quit", "click ModalWindowPanel.confirmButton", "wait 2");
+        Assert.Equal(0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+        string[] names = Events.allNations.Select(n => n.name).ToArray();
+        run.Do("click MainMenu.scenariosTgl", "wait 1", "click ListingPage_Scenarios.mapRowPrefab(Clone).selfToggle",
+            "click ListingPage_Scenarios.showcase.editButton", "wait 2");
+        Assert.False(Session.Instance.activeStateOn);
+        Assert.Equal(names, Events.allNations.Select(n => n.name));
+        run.Do("show SetupUI._yearInput", "show SetupUI.startMonthDropdown");
+        Assert.Contains("SetupUI._yearInput: 1200\nSetupUI.startMonthDropdown: 2 March", run.Output);
+        run.Do("click SetupUI._playScenarioButton", "click ModalWindowPanel.confirmButton", "wait 1", "list ModalAlertPanel._description");
+        Assert.True(Session.Instance.activeStateOn && Session.Instance.gamePaused);
+        Assert.Contains("Press <sprite name=space> to start", run.Output);
+        run.Do("key space", "wait 1");
+        Assert.False(Session.Instance.gamePaused);
+        run.Do("key escape", "click PauseManager.quit", "click ModalWindowPanel.confirmButton", "wait 2", "click MainMenu.scenariosTgl", "wait 1",
+            "click ListingPage_Scenarios.mapRowPrefab(Clone).selfToggle", "click ListingPage_Scenarios.showcase.playButton", "wait 2");
+        Assert.True(Session.Instance.activeStateOn && Session.Instance.gamePaused);
+        Assert.Equal(names, Events.allNations.Select(n => n.name));
+        Assert.Equal((1200, 2), (Events.Instance.startYear, Events.Instance.startMonth));
+        File.WriteAllText("/tmp/s9/explore.txt", run.Output);
         Assert.Equal(0, Engine.errors);
     }
 }

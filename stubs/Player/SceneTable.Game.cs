@@ -55,7 +55,9 @@ public static partial class SceneTable
         var setupNationView = Get<SetupNationView>();
         Under(Field<AllianceInfo>(setupNationView, "allianceInfo"), Field<GameObject>(setupNationView, "allianceBox"));
         Under(Field<GameObject>(setupNationView, "allianceBox").transform, Field<GameObject>(setupNationView, "nationViewGO"));
+        Field<GameObject>(setupNationView, "nationViewGO").SetActive(false);
         SetupLinks();
+        SimulationLinks();
     }
 
     /// <summary>The setup views' links: the map-click tools and modes share the click preventer group.</summary>
@@ -88,7 +90,19 @@ public static partial class SceneTable
             Field<UnityEngine.UI.Toggle>(painter, tool).group = tools;
         Field<UnityEngine.UI.Toggle>(painter, "brushToggle").isOn = true;
         var brushSize = Field<UnityEngine.UI.Slider>(painter, "brushSizeSlider");
-        brushSize.wholeNumbers = true;
-        (brushSize.minValue, brushSize.maxValue, brushSize.value) = (1, 9, 2);
+        Range(brushSize, 1, 9);
+        brushSize.value = 2;
+    }
+
+    /// <summary>The running game's links: god mode tools share the click preventer group; the font
+    /// library's outline materials that the history rows name.</summary>
+    static void SimulationLinks()
+    {
+        var clickGroup = Field<UnityEngine.UI.ToggleGroup>(Get<Inputs>(), "leftClickPreventerToggles");
+        foreach (string tool in new[] { "_t_spawnNations", "_t_editTerritory", "_t_spawnCities", "_t_editTerrain" }) Field<UnityEngine.UI.Toggle>(Get<GodModePanel>(), tool).group = clickGroup;
+        var fonts = Get<FontManager>().baseFontFamily;
+        Material Outline(string name) { var m = (Material)Activator.CreateInstance(typeof(Material), true); m.name = name; return m; }
+        fonts.basicTextMaterialOutlineBlack ??= Outline("OutlineBlack");
+        fonts.pixelTextMaterialOutlineBlack ??= Outline("PixelOutlineBlack");
     }
 }

@@ -40,6 +40,10 @@ namespace UnityEngine
         {
             internal readonly ConcurrentQueue<(SendOrPostCallback, object)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
             public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+            // Started async methods (the game's background loads) not yet ended.
+            internal int operations;
+            public override void OperationStarted() => Interlocked.Increment(ref operations);
+            public override void OperationCompleted() => Interlocked.Decrement(ref operations);
         }
 
         static readonly FrameContext context = new FrameContext();
@@ -52,6 +56,8 @@ namespace UnityEngine
         public static void RunFrame()
         {
             UseFrameContext();
+            // Background work that the game awaits ends within the frame, however fast frames run here.
+            SpinWait.SpinUntil(() => context.operations <= 0 || !context.posted.IsEmpty, 5000);
             while (context.posted.TryDequeue(out var work))
             {
                 try

@@ -1,5 +1,5 @@
 // Stand-in for the Input System's InputAction: bindings to device controls by path
-// ("<Keyboard>/f11", "<Mouse>/scroll/y", a "2DVector" composite), and started/performed/canceled
+// ("<Keyboard>/f11", "<Mouse>/scroll/y", a "2DVector" or "1DAxis" composite), and started/performed/canceled
 // as the engine raises them: a Button action on press and release, a Value action when its value
 // changes. Only enabled actions react.
 using System;
@@ -128,7 +128,9 @@ namespace UnityEngine.InputSystem
                     float x = Part(b, "right") - Part(b, "left"), y = Part(b, "up") - Part(b, "down");
                     m = (float)Math.Sqrt(x * x + y * y);
                     if (m > 0f) bv = new Vector2(x / m, y / m);
-                    m = Math.Min(m, 1f);
+                    // A "1DAxis" composite: positive minus negative.
+                    ba = Part(b, "positive") - Part(b, "negative");
+                    m = Math.Min(Math.Max(m, Math.Abs(ba)), 1f);
                 }
                 else if (b.control is Vector2Control vc)
                 {
