@@ -154,7 +154,42 @@ public class SetupTests
         Assert.True(Session.Instance.activeStateOn && Session.Instance.gamePaused);
         Assert.Equal(names, Events.allNations.Select(n => n.name));
         Assert.Equal((1200, 2), (Events.Instance.startYear, Events.Instance.startMonth));
-        File.WriteAllText("/tmp/s9/explore.txt", run.Output);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    /// <summary>The live world: date, every tile, nations, cities, alliances and wars.</summary>
+    static string World()
+    {
+        var world = new System.Text.StringBuilder($"{Events.Instance.startYear}/{Events.Instance.startMonth}\n");
+        for (int y = 0; y < Map.grid.height; y++)
+            for (int x = 0; x < Map.grid.width; x++)
+                world.Append($"{(int)At(x, y).type}{At(x, y).owner?.id}{(At(x, y).occupied ? "o" : "")},");
+        foreach (Nation n in Events.allNations)
+            world.Append($"\n{n.id} {n.name} {n.destroyed} {(Color32)n.color} {n.capital?.x},{n.capital?.y} {n.liegeId} [{string.Join(" ", n.puppetIds)}] {n.storedBns} {n.customBns} {n.flag != null}");
+        world.Append("\nactive " + string.Join(" ", Events.activeNations.Select(n => n.id)));
+        foreach (City c in Events.allCities.OrderBy(c => c.tile.x).ThenBy(c => c.tile.y))
+            world.Append($"\n{c.name} {c.tile.x},{c.tile.y} {c.owner?.id} {c.rightfulOwner?.id} {c.revoltProgress}");
+        foreach (Alliance a in Events.alliances) world.Append($"\n{a.name} [{string.Join(" ", a.ids)}] {a.Unity} {a.unified}");
+        foreach (War w in Events.activeWars) world.Append($"\nwar [{string.Join(" ", w.attackers)}] [{string.Join(" ", w.defenders)}]");
+        return world.ToString();
+    }
+
+    [Fact]
+    public void ScenarioSavedAndLoadedBackIsTheSameWorld()
+    {
+        using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 33 40", "tap 30 43", "tap 36 40", "tap 90 40", "click SetupUI._spawnToggle",
+            "tap 33 40", "slide SetupUI._territoryBrushSize 1", "click SetupUI._territoryToggle", "tap 31 40", "click SetupUI._territoryToggle",
+            "click SetupNationView.createJoinAllianceToggle", "tap 90 40", "click SetupNationView.allianceInfo.renameAllianceBtn", "type ModalInputPanel._inputField Twin Pact",
+            "click SetupNationView.claimPuppetToggle", "tap 36 40", "click SetupNationView.createWarToggle", "tap 30 40", "click SetupUI._territoryToggle", "tap 30 41",
+            "type SetupNationView.goldInput 321", "click SetupUI._spawnCitiesToggle", "tap 40 50", "tap 32 40", "click SetupUI._terrainToggle", "tap 5 5 right",
+            "tap 42 60", "click SetupUI._terrainToggle", "choose SetupUI.startMonthDropdown 7", "type SetupUI._yearInput 800");
+        run.Do("click CityLogic " + At(40, 50).city.name, "click SetupCityView.selectRightfulOwnerButton", "click ModalNationSelect.newPresetRevoltButton",
+            "type ModalInputPanel._inputField Old Kingdom", "wait 1", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField Round Trip");
+        Assert.True(At(30, 41).occupied);
+        string saved = World();
+        run.Do("click SetupUI.homeButton", "click PauseManager.quit", "click ModalWindowPanel.confirmButton", "wait 2", "click MainMenu.scenariosTgl", "wait 1",
+            "click ListingPage_Scenarios.mapRowPrefab(Clone).selfToggle", "click ListingPage_Scenarios.showcase.editButton", "wait 2");
+        Assert.Equal(saved, World());
         Assert.Equal(0, Engine.errors);
     }
 }

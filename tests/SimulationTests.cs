@@ -175,4 +175,31 @@ public class SimulationTests
         File.WriteAllText("/tmp/h10/probe2_out.txt", run.Output);
         }
     }
+
+    [Theory]
+    [InlineData(60, 20, 1)]
+    [InlineData(60, 20, 2)]
+    [InlineData(60, 20, 3)]
+    [InlineData(60, 20, 4)]
+    [InlineData(40, 20, 5)]
+    [InlineData(40, 20, 6)]
+    public void Probe3(int nations, int cities, int k)
+    {
+        var L = new List<string>();
+        var sw = System.Diagnostics.Stopwatch.StartNew();
+        using var run = new GameRun().RandomWorld(nations, cities);
+        run.Do("click SpeedAdjust.faster", "click SpeedAdjust.faster", "click SpeedAdjust.faster", "click SpeedAdjust.faster");
+        L.Add("setup " + sw.Elapsed);
+        var first = new Dictionary<string, float>();
+        void Seen(string s) { if (!first.ContainsKey(s)) first[s] = Events.Instance.inGameTime; }
+        for (int i = 0; i < 36; i++)
+        {
+            run.Do("wait 5");
+            foreach (var l in Log()) Seen(l.type.ToString());
+            foreach (var n in Events.allNations) { foreach (var h in n.temporaryBonuses) Seen(h.bonus.GetType().Name); if (n.truces.Count > 0) Seen("truce"); if (n.IsPuppet()) Seen("puppet"); if (n.puppetIntegration > 0) Seen("integration"); }
+            if (i % 10 == 9) L.Add($"t={Events.Instance.inGameTime} {sw.Elapsed} nations={Events.activeNations.Count}");
+        }
+        L.AddRange(first.OrderBy(p => p.Value).Select(p => p.Key + " " + p.Value));
+        File.WriteAllLines("/tmp/h10/probe3_" + k + ".txt", L);
+    }
 }

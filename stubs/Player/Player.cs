@@ -15,7 +15,7 @@ using Object = UnityEngine.Object;
 
 public static class Player
 {
-    public const string Version = "4.0.0";
+    public const string Version = "4.3.0";
     static readonly CultureInfo inv = CultureInfo.InvariantCulture;
 
     /// <summary>Registers the scene table and loads the scene, as the engine does at its start.</summary>

@@ -57,7 +57,6 @@ namespace UnityEngine
         {
             UseFrameContext();
             // Background work that the game awaits ends within the frame, however fast frames run here.
-            SpinWait.SpinUntil(() => context.operations <= 0 || !context.posted.IsEmpty, 5000);
             while (context.posted.TryDequeue(out var work))
             {
                 try
@@ -318,6 +317,7 @@ namespace UnityEngine
                 return copy.components[c.gameObject.components.IndexOf(c)];
             }
             Object o = original.ShallowCopy();
+            if (o is Texture2D texture) texture.pixels = (Color32[])texture.pixels.Clone();
             o.name = original.name + "(Clone)";
             return o;
         }
