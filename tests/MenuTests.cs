@@ -36,7 +36,7 @@ public class MenuTests
         string path = Path.Combine(dir, folder, name, file);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         string data = File.ReadAllText(Path.Combine(played.Value, "Saves", "Alpha", "Save.aoc"));
-        File.WriteAllText(path, data.Replace("\"version\":\"4.0.0\"", "\"version\":\"" + version + "\""));
+        File.WriteAllText(path, data.Replace("\"version\":\"" + Player.Version + "\"", "\"version\":\"" + version + "\""));
         File.SetLastWriteTime(path, time);
     }
 

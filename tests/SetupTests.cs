@@ -16,6 +16,18 @@ public class SetupTests
     static string Text(string name) => Player.Find(name).GetComponent<TMPro.TMP_Text>().text;
 
     [Fact]
+    public void RandomWorldStartsWithNamedNationsTheirCapitalsAndTheCities()
+    {
+        using var run = new GameRun().RandomWorld(30, 10);
+        Assert.True(Session.Instance.activeStateOn);
+        Assert.Equal(31, Events.allNations.Count);
+        Assert.All(Events.allNations.Skip(1), n => Assert.True(n.name.Length > 0 && n.capital.city.owner == n));
+        Assert.Equal(40, Events.allCities.Count);
+        Assert.All(Events.allCities.Where(c => !c.tile.isTheCapital()), c => Assert.True(c.name.Length > 0));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
     public void ScenarioIsBuiltByClickingTheMap()
     {
         using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "tap 20 20");
@@ -44,8 +56,10 @@ public class SetupTests
     {
         using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 33 40", "tap 30 43", "tap 36 40", "tap 90 40", "click SetupUI._spawnToggle",
             "click SetupNationView.renameButton", "type ModalInputPanel._inputField Avalon", "click SetupNationView.recolorToggle",
-            "type SetupNationView.colorPicker.hexInput #FF0000", "type SetupNationView.goldInput 500", "type SetupNationView.bonusInput 250");
+            "type SetupNationView.colorPicker.hexInput #FF0000", "type SetupNationView.goldInput 500", "type SetupNationView.bonusInput 250",
+            "click SetupNationView.cePlus", "click SetupNationView.cePlus", "click SetupNationView.ceMinus", "click SetupNationView.ceLock");
         Assert.Equal(("Avalon", Color.red, 500, 100), (N(5).name, N(5).color, N(5).storedBns, N(5).customBns));
+        Assert.Equal((3, true), (N(5).combatEfficiency, N(5).ceLock));
         run.Do("click SetupNationView.deleteButton");
         Assert.True(N(5).destroyed);
         run.Do("tap 30 40", "click SetupNationView.createJoinAllianceToggle", "tap 30 43", "click SetupNationView.allianceInfo.renameAllianceBtn",
@@ -57,7 +71,7 @@ public class SetupTests
         Assert.Equal(2, N(4).liegeId);
         War war = Events.activeWars.Single();
         Assert.Equal(("2", "1"), (string.Join(" ", war.attackers), string.Join(" ", war.defenders)));
-        run.Do("list SetupNationView.warsPrefab", "click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43");
+        run.Do("click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43");
         Assert.Equal("1 3", string.Join(" ", war.defenders));
         run.Do("click SetupNationView.annexToggle", "tap 36 40");
         Assert.True(N(4).destroyed);
@@ -65,8 +79,7 @@ public class SetupTests
         run.Do("click SetupNationView.warsPrefab(Clone).deleteButton");
         Assert.DoesNotContain(2, war.attackers);
         run.Do("click SetupUI._spawnCitiesToggle", "tap 32 40", "tap 34 40", "click SetupUI._spawnCitiesToggle");
-        run.Do("click CityLogic " + At(32, 40).city.name,
-            "click SetupCityView.renameCity", "type ModalInputPanel._inputField Harbor", "click SetupCityView.turnIntoCapital",
+        run.Do("click CityLogic " + At(32, 40).city.name, "click SetupCityView.renameCity", "type ModalInputPanel._inputField Harbor", "click SetupCityView.turnIntoCapital",
             "click CityLogic " + At(34, 40).city.name, "click SetupCityView.selectRightfulOwnerButton", "click ModalNationSelect.newPresetRevoltButton",
             "type ModalInputPanel._inputField Rebels", "wait 1", "click SetupCityView.reviveButton");
         Assert.Equal(("Harbor", At(32, 40)), (At(32, 40).city.name, N(2).capital));
@@ -83,17 +96,6 @@ public class SetupTests
     }
 
     [Fact]
-    public void RandomWorldStartsWithNamedNationsTheirCapitalsAndTheCities()
-    {
-        using var run = new GameRun().RandomWorld(30, 10);
-        Assert.True(Session.Instance.activeStateOn);
-        Assert.Equal(31, Events.allNations.Count);
-        Assert.All(Events.allNations.Skip(1), n => Assert.True(n.name.Length > 0 && n.capital.city.owner == n));
-        Assert.Equal(40, Events.allCities.Count);
-        Assert.Equal(0, Engine.errors);
-    }
-
-    [Fact]
     public void ScenarioIsSavedByNameOverwrittenOnlyWhenConfirmedAndAutosaved()
     {
         using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "click SetupUI.autosaveButton", "list ModalAlertPanel");
@@ -103,7 +105,8 @@ public class SetupTests
         Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
         Assert.True(File.Exists(run.File("Custom Scenarios", "My World", "flags.png")));
         Assert.Contains(Events.allNations[2].name, File.ReadAllText(run.File("Custom Scenarios", "My World", "flagNames.txt")));
-        run.Do("tap 20 20", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World", "list ModalWindowPanel.headerText");
+        run.Do("tap 20 20", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World");
+        Assert.Equal("Replace scenario?", Text("ModalWindowPanel.headerText"));
         Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
         run.Do("click ModalWindowPanel.confirmButton", "wait 1");
         Assert.Equal(3, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);

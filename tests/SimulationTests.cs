@@ -2,204 +2,404 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using Kind = HistoryLogItem.HistoryLogType;
 
 public class SimulationTests
 {
-    static List<HistoryLogItem> Log() => (List<HistoryLogItem>)typeof(HistoryLogManager).GetField("logItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HistoryLogManager.Instance);
-    static string Tap(LandTile t) => $"tap {t.x} {t.y}";
-    static IEnumerable<LandTile> Tiles() => Enumerable.Range(0, Map.grid.width * Map.grid.height).Select(i => Map.grid.GetValue(i % Map.grid.width, i / Map.grid.width));
-    static List<string> lines = new List<string>();
-    static void P(string s) => lines.Add(s);
+    const string Confirm = "click ModalWindowPanel.confirmButton";
+    static readonly string[] Fastest = Enumerable.Repeat("click SpeedAdjust.faster", 4).ToArray();
 
-    [Fact]
-    public void Probe1()
-    {
-        using var run = new GameRun().RandomWorld(10, 5);
-        try {
-        float t0 = Events.Instance.inGameTime;
-        run.Do("key space", "wait 2");
-        P($"paused {Session.Instance.gamePaused} dt={Events.Instance.inGameTime - t0}");
-        t0 = Events.Instance.inGameTime;
-        run.Do("key space", "wait 2");
-        P($"resumed {Session.Instance.gamePaused} dt={Events.Instance.inGameTime - t0}");
-        t0 = Events.Instance.inGameTime;
-        run.Do("click SpeedAdjust.faster", "click SpeedAdjust.faster", "wait 2", "show SpeedAdjust.speedText");
-        P($"faster dt={Events.Instance.inGameTime - t0} ts={Time.timeScale}");
-        run.Do("key space");
-        var cam = Camera.main.transform.position; float size = Camera.main.orthographicSize;
-        run.Do("key d", "key d", "key w", "wait 0.5");
-        P($"cam {cam} -> {Camera.main.transform.position} size {size}");
-        run.Do("key e", "key e", "wait 0.5");
-        var inp = typeof(Inputs).GetField("inputs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Inputs.Instance) as InputControls;
-        UnityEngine.InputSystem.Keyboard.current.Press(UnityEngine.InputSystem.Key.E); Engine.RunFrame(); Engine.RunFrame();
-        P("zoomval " + inp.CameraControls.ZoomCamera.ReadValue<float>() + " zoom " + typeof(Inputs).GetField("zoom", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Inputs.Instance) + " blockers " + Inputs.Instance.movementBlockers.Count);
-        UnityEngine.InputSystem.Keyboard.current.Release(UnityEngine.InputSystem.Key.E);
-        run.Do("key e", "key e", "key e", "wait 0.5");
-        P($"zoom {size} -> {Camera.main.orthographicSize}");
-        var a = Events.activeNations.First(n => n.neighbours.Count > 0);
-        var b = a.neighbours[0];
-        run.Do(Tap(a.capital), "show NationView.nationName");
-        P($"selected {Session.Instance.selectedNation?.name} a={a.name}");
-        var water = Tiles().First(t => !t.isLand);
-        run.Do($"tap {water.x} {water.y}");
-        P($"after water {Session.Instance.selectedNation?.name}");
-        run.Do(Tap(a.capital), "list NationView", "list NationViewPanelButtons", "click NationViewPanelButtons.actionsToggle", "list NationActionsView", "click NationViewPanelButtons.economyToggle", "list NationEconomyView");
-        int gold = a.StoredBns;
-        run.Do("click NationView.goldPlus");
-        P($"gold {gold} -> {a.StoredBns}");
-        int ce = a.combatEfficiency;
-        run.Do("click NationView.luckPlus");
-        P($"ce {ce} -> {a.combatEfficiency}");
-        run.Do("click NationActionsView.attackToggle", Tap(b.capital));
-        P($"war {a.IsWarEnemyOf(b)} sel={Session.Instance.selectedNation?.name}");
-        run.Do("click NationActionsView.peaceToggle", Tap(b.capital));
-        P($"peace {!a.IsWarEnemyOf(b)}");
-        run.Do("click NationActionsView.allyToggle", Tap(b.capital));
-        P($"ally {a.IsAlliedTo(b)}");
-        run.Do("click NationActionsView.donateToggle", Tap(b.capital));
-        run.Do("click NationActionsView.breakAllyButton");
-        P($"break {a.alliance}");
-        run.Do("click NationActionsView.puppetToggle", Tap(b.capital));
-        P($"puppet {b.liegeId == a.id}");
-        run.Do("click NationActionsView.releaseToggle", Tap(b.capital));
-        P($"release {b.liegeId}");
-        int nn = Events.activeNations.Count;
-        run.Do("click NationActionsView.revoltButton");
-        P($"revolt {nn} -> {Events.activeNations.Count}");
-        run.Do("click NationActionsView.annexToggle", Tap(b.capital));
-        P($"annex {b.destroyed}");
-        run.Do("click NationActionsView.nukeToggle", Tap(a.capital));
-        var c = Events.activeNations.First(n => n != a);
-        run.Do(Tap(c.capital), "click NationActionsView.killButton");
-        P($"kill {c.destroyed}");
-        P(string.Join(",", Log().Select(l => l.type)));
-        } finally {
-        File.WriteAllLines("/tmp/h10/probe1.txt", lines);
-        File.WriteAllText("/tmp/h10/probe1_out.txt", run.Output);
-        }
-    }
+    static List<HistoryLogItem> Log() => (List<HistoryLogItem>)typeof(HistoryLogManager)
+        .GetField("logItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HistoryLogManager.Instance);
 
     static Color[] Pixels() => ((Texture2D)typeof(Map).GetField("mainTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.Instance)).GetPixels();
-    static int Active(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == name);
 
-    [Fact]
-    public void Probe2()
+    static string Tap(LandTile t) => $"tap {t.x} {t.y}";
+
+    static string Text(string name) => Player.Find(name).GetComponentInChildren<TMP_Text>().text;
+
+    static int Count(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == name);
+
+    static IEnumerable<LandTile> Tiles() => Enumerable.Range(0, Map.grid.width * Map.grid.height).Select(i => Map.grid.GetValue(i % Map.grid.width, i / Map.grid.width));
+
+    /// <summary>A random world that has filled its land, paused.</summary>
+    static GameRun Paused(int nations = 10, int cities = 10) => new GameRun().RandomWorld(nations, cities).Do("wait 8", "key space");
+
+    /// <summary>The nation with the most cities that can revolt with a neighbour that neither is allied, at war with or a puppet of.</summary>
+    static (Nation, Nation) Neighbours() => Events.activeNations.OrderByDescending(n => n.GetCityCount()).SelectMany(a => a.neighbours.Select(b => (a, b)))
+        .First(p => !p.b.destroyed && p.b.neighbours.Contains(p.a) && !p.a.IsAllied() && !p.b.IsAllied() && !p.a.IsWarEnemyOf(p.b)
+            && !p.a.IsPuppet() && !p.b.IsPuppet() && !p.a.IsLiege() && !p.b.IsLiege());
+
+    static bool Recolours(GameRun run, params string[] commands)
     {
-        lines.Clear();
-        using var run = new GameRun().RandomWorld(10, 10);
-        try {
-        run.Do("wait 15", "key space");
-        P("cities " + string.Join(",", Events.allCities.Select(c => c.name + ":" + c.owner?.name + ":" + c.tile.isTheCapital())));
-        var city = Events.allCities.First(c => c.owner != null && c.name != "" && !c.tile.isTheCapital());
-        var owner = city.owner;
-        run.Do("click CityLogic " + city.name, "list CityPopup");
-        run.Do("click CityPopup.renameButton", "type ModalInputPanel._inputField Newtown");
-        P($"rename {city.name}");
-        run.Do("click CityPopup.revoltProgressPlus");
-        P($"revolt {city.RevoltProgress}");
-        run.Do("click CityPopup.coreButton");
-        P($"core {city.rightfulOwner?.name} owner {owner.name}");
-        run.Do("click CityPopup.revertButton");
-        P($"revert {city.rightfulOwner?.name}");
-        run.Do("click CityPopup.selectRightfulOwner", "list ModalNationSelect");
-        run.Do("click ModalNationSelect.currentOwnerButton");
-        P($"rightful {city.rightfulOwner?.name}");
-        run.Do("click CityPopup.revertButton");
-        int n0 = Events.activeNations.Count;
-        run.Do("click CityPopup.revoltButton");
-        P($"spawnrevolt {n0} -> {Events.activeNations.Count} cityowner {city.owner.name}");
-        var city2 = Events.allCities.First(c => c.owner != null && c.name != "" && !c.tile.isTheCapital() && c.rightfulOwner != c.owner);
-        run.Do("click CityLogic " + city2.name, "click CityPopup.puppetButton");
-        P($"spawnpuppet owner {city2.owner.name} puppet {city2.owner.IsPuppet()}");
-        var city3 = Events.allCities.First(c => c.owner != null && c.name != "" && !c.tile.isTheCapital());
-        run.Do("click CityLogic " + city3.name, "click CityPopup.makeCapitalButton");
-        P($"capital {city3.tile.isTheCapital()}");
-        var city4 = Events.allCities.First(c => c.owner != null && c.name != "" && !c.tile.isTheCapital());
-        run.Do("click CityLogic " + city4.name, "click CityPopup.deleteButton");
-        P($"delete {Events.allCities.Contains(city4)}");
-        // P8
-        var before = Pixels();
-        foreach (var k in new[] { "f1", "f2", "f3", "f4", "f5", "f6" })
-        {
-            var b = Pixels();
-            run.Do("key " + k, "wait 0.5");
-            P($"{k} changed={!b.SequenceEqual(Pixels())}");
-            run.Do("key " + k, "wait 0.5");
-        }
-        run.Do(Tap(Events.activeNations[0].capital), "wait 0.5");
-        before = Pixels();
-        run.Do("key f1", "wait 0.5");
-        P($"diplo sel changed={!before.SequenceEqual(Pixels())}");
-        run.Do("key f1");
-        // P9
-        run.Do("click BottomCanvas.settingsToggle", "list BottomCanvas");
-        run.Do("click BottomCanvas.do_puppet_colors", "click BottomCanvas.pu_toggleAll");
-        P($"puppetcolors {Settings.displayPuppetColors} wars {Settings.popupWars}");
-        // P10
-        run.Do("click BottomCanvas.godMode", "list GodModePanel");
-        run.Do("click GodModePanel._wai_startWars");
-        P($"startWars {WorldAISettings.Instance.aiSettings.startWars}");
-        var free = Tiles().First(t => t.isLand && t.owner == null && t.x > 5 && t.y > 5);
-        n0 = Events.activeNations.Count;
-        run.Do("click GodModePanel._t_spawnNations", Tap(free), "click GodModePanel._t_spawnNations");
-        P($"spawn {n0} -> {Events.activeNations.Count} owner {free.owner?.name}");
-        // P19
-        run.Do("key f11");
-        P("shots " + string.Join(",", Directory.GetFiles(run.File("Data", "Screenshots"))));
-        // P11
-        run.Do("key space", "wait 20", "click BottomCanvas.history");
-        int rows = Active("HistoryLogManager.itemRowPrefab(Clone)");
-        P($"rows {rows} log {Log().Count}");
-        run.Do("list HistoryLogManager.itemRowPrefab");
-        run.Do("click HistoryLogManager.warToggle");
-        P($"rows after war filter {Active("HistoryLogManager.itemRowPrefab(Clone)")}");
-        run.Do("click HistoryLogManager.warToggle", "type HistoryLogManager.search " + Events.activeNations[0].name, "wait 1");
-        P($"rows after search {Active("HistoryLogManager.itemRowPrefab(Clone)")}");
-        run.Do("click HistoryLogManager.saveHistoryButton", "click ModalWindowPanel.confirmButton");
-        P("history file " + File.Exists(run.File("History Log.txt")));
-        run.Do("click HistoryLogManager.closeButton", "wait 1");
-        // P14
-        run.Do("click BottomCanvas.statistics", "wait 1", "list StatsManager");
-        run.Do("choose StatsManager.dropdown 3", "wait 1", "list StatsManager");
-        // P15-18
-        run.Do("key escape", "list PauseManager", "click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField World");
-        P("save " + File.Exists(run.File("Saves", "World", "Save.aoc")) + File.Exists(run.File("Saves", "World", "flags.png")));
-        run.Do("click PauseManager.save", "type ModalInputPanel._inputField World", "list ModalWindowPanel", "click ModalWindowPanel.confirmButton");
-        run.Do("click PauseManager.save", "type ModalInputPanel._inputField  ", "list Modal");
-        P(string.Join(",", Log().Select(l => l.type)));
-        } finally {
-        File.WriteAllLines("/tmp/h10/probe2.txt", lines);
-        File.WriteAllText("/tmp/h10/probe2_out.txt", run.Output);
-        }
+        Color[] before = Pixels();
+        run.Do(commands).Do("wait 0.1");
+        return !before.SequenceEqual(Pixels());
     }
 
-    [Theory]
-    [InlineData(60, 20, 1)]
-    [InlineData(60, 20, 2)]
-    [InlineData(60, 20, 3)]
-    [InlineData(60, 20, 4)]
-    [InlineData(40, 20, 5)]
-    [InlineData(40, 20, 6)]
-    public void Probe3(int nations, int cities, int k)
+    [Fact]
+    public void TheWorldRunsOnItsOwnAndTheHistoryLogRecordsIt()
     {
-        var L = new List<string>();
-        var sw = System.Diagnostics.Stopwatch.StartNew();
-        using var run = new GameRun().RandomWorld(nations, cities);
-        run.Do("click SpeedAdjust.faster", "click SpeedAdjust.faster", "click SpeedAdjust.faster", "click SpeedAdjust.faster");
-        L.Add("setup " + sw.Elapsed);
-        var first = new Dictionary<string, float>();
-        void Seen(string s) { if (!first.ContainsKey(s)) first[s] = Events.Instance.inGameTime; }
-        for (int i = 0; i < 36; i++)
+        using var run = new GameRun().RandomWorld(60, 20).Do(Fastest);
+        var startArea = Events.activeNations.ToDictionary(n => n, n => n.area);
+        var kinds = new[] { Kind.DeclaredWar, Kind.ConqueredBy, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.AllianceDisband, Kind.UnionFormed };
+        var held = new Dictionary<BonusHit, Nation>();
+        bool truce = false, battle = false, bonusGone = false;
+        for (int i = 0; i < 120 && !(truce && battle && bonusGone && kinds.All(k => Log().Any(l => l.type == k))); i++)
         {
-            run.Do("wait 5");
-            foreach (var l in Log()) Seen(l.type.ToString());
-            foreach (var n in Events.allNations) { foreach (var h in n.temporaryBonuses) Seen(h.bonus.GetType().Name); if (n.truces.Count > 0) Seen("truce"); if (n.IsPuppet()) Seen("puppet"); if (n.puppetIntegration > 0) Seen("integration"); }
-            if (i % 10 == 9) L.Add($"t={Events.Instance.inGameTime} {sw.Elapsed} nations={Events.activeNations.Count}");
+            run.Do("wait 1");
+            truce |= Events.activeNations.Any(n => n.truces.Any(t => t.endDate > Events.Instance.inGameTime));
+            battle |= Object.FindObjectsByType<BattleLogic>(FindObjectsSortMode.None).Length > 0;
+            bonusGone |= held.Any(p => !p.Value.destroyed && !p.Value.temporaryBonuses.Contains(p.Key));
+            foreach (Nation n in Events.activeNations) n.temporaryBonuses.ForEach(h => held[h] = n);
         }
-        L.AddRange(first.OrderBy(p => p.Value).Select(p => p.Key + " " + p.Value));
-        File.WriteAllLines("/tmp/h10/probe3_" + k + ".txt", L);
+        Assert.Subset(Log().Select(l => l.type).ToHashSet(), kinds.ToHashSet());
+        Assert.True(truce && battle && bonusGone);
+        Assert.Contains(startArea, p => p.Key.area > p.Value);
+        Assert.Contains(held.Keys, h => BonusManager.Instance.RandomBasedTemporaries.Contains(h.bonus));
+        Assert.Contains(Events.activeNations, n => n.incomeHistory.Count > 0 && n.staticBonuses.Any(h => h.bonus is SpendatureBase));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void SpacePausesAndSpeedSetsThePaceOfTime()
+    {
+        using var run = new GameRun().RandomWorld(10, 5).Do("key space");
+        float t = Events.Instance.inGameTime;
+        run.Do("wait 2");
+        Assert.True(Session.Instance.gamePaused);
+        Assert.Equal(t, Events.Instance.inGameTime);
+        run.Do("key space", "wait 2");
+        Assert.Equal(t + 2, Events.Instance.inGameTime, 0.1f);
+        run.Do(Fastest).Do("click BottomCanvas.pause");
+        Assert.Equal("5x", Text("SpeedAdjust.speedText"));
+        Assert.True(Session.Instance.gamePaused);
+        t = Events.Instance.inGameTime;
+        run.Do("click BottomCanvas.pause", "wait 2");
+        Assert.Equal(t + 10, Events.Instance.inGameTime, 0.5f);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void CameraKeysMoveAndZoomAndClicksSelectANation()
+    {
+        using var run = Paused();
+        Vector3 position = Camera.main.transform.position;
+        float size = Camera.main.orthographicSize;
+        run.Do("key d", "key w", "key e", "key e", "wait 1");
+        Assert.True(Camera.main.transform.position.x > position.x && Camera.main.transform.position.y > position.y);
+        Assert.True(Camera.main.orthographicSize < size);
+        var (a, b) = Neighbours();
+        run.Do(Tap(a.capital), "key f", "wait 3");
+        Assert.Same(a, Session.Instance.selectedNation);
+        Assert.Equal(a.name, Text("NationView.nationName"));
+        Assert.Equal((Vector2)Map.grid.GetWorldPosition(a.capital), (Vector2)Camera.main.transform.position, new Vector2Comparer());
+        LandTile water = Tiles().First(t => !t.isLand);
+        run.Do(Tap(water));
+        Assert.Null(Session.Instance.selectedNation);
+        run.Do(Tap(b.capital) + " right");
+        Assert.Same(b, Session.Instance.selectedNation);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void TheNationViewAndItsActionsChangeTheNationTheMapAndTheLog()
+    {
+        using var run = Paused();
+        var (a, b) = Neighbours();
+        run.Do(Tap(a.capital), "click NationView.goldPlus", "click NationView.goldEdit", "type NationView.goldInput 777");
+        Assert.Equal(777, a.StoredBns);
+        int ce = a.combatEfficiency;
+        run.Do("click NationView.luckMinus", "click NationView.ceLock");
+        Assert.True(a.combatEfficiency != ce && a.ceLock);
+        run.Do("click NationViewPanelButtons.economyToggle");
+        Assert.Equal(a.staticBonuses.Count + a.temporaryBonuses.Count, Count("NationEconomyView.bonusBlockPrefab(Clone)"));
+        run.Do("click NationViewPanelButtons.actionsToggle");
+        Assert.True(Recolours(run, "click NationActionsView.attackToggle", Tap(b.capital)));
+        Assert.True(a.IsWarEnemyOf(b));
+        run.Do("click NationActionsView.peaceToggle", Tap(b.capital), "click NationActionsView.allyToggle", Tap(b.capital));
+        Assert.True(!a.IsWarEnemyOf(b) && a.IsAlliedTo(b));
+        run.Do("click NationActionsView.donateToggle", Tap(b.capital));
+        Assert.True(a.StoredBns < 777);
+        run.Do("click NationActionsView.breakAllyButton", "click NationActionsView.puppetToggle", Tap(b.capital));
+        Assert.True(!a.IsAllied() && b.GetLiege() == a);
+        run.Do("click NationActionsView.releaseToggle", Tap(b.capital), "click NationActionsView.puppetToggle", Tap(b.capital), Tap(b.capital), "click NationView.removeMasterBtn");
+        Assert.False(b.IsPuppet());
+        int nations = Events.activeNations.Count;
+        run.Do(Tap(a.capital), "click NationActionsView.revoltButton");
+        Nation revolt = Events.activeNations.Last();
+        Assert.True(Events.activeNations.Count == nations + 1 && revolt.originId == a.id);
+        run.Do(Tap(revolt.capital), "click NationView.originButton");
+        Assert.Same(a, Session.Instance.selectedNation);
+        Assert.True(Recolours(run, "click NationActionsView.annexToggle", Tap(b.capital)));
+        Assert.True(b.destroyed && b.killerId == a.id);
+        LandTile target = a.tiles.First(t => t.x > 20 && t.y > 20 && t.x < Map.grid.width - 20 && t.y < Map.grid.height - 20 && !t.isTheCapital());
+        Assert.True(Recolours(run, "click NationActionsView.nukeToggle", Tap(target)));
+        Assert.Null(target.owner);
+        Assert.True(Recolours(run, Tap(revolt.capital), "click NationActionsView.killButton"));
+        Assert.True(revolt.destroyed);
+        var kinds = new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.LeftAlliance, Kind.GainedPuppet, Kind.ReleasedPuppet, Kind.Revolted };
+        Assert.Subset(Log().Select(l => l.type).ToHashSet(), kinds.ToHashSet());
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void TheCityPopupRenamesCoresMovesTheCapitalAndSpawnsAPuppet()
+    {
+        using var run = Paused();
+        City Free() => Events.allCities.First(c => c.owner != null && c.name != "" && c.isCity());
+        City city = Free();
+        Nation owner = city.owner;
+        float progress = city.RevoltProgress;
+        run.Do("click CityLogic " + city.name, "click CityPopup.renameButton", "type ModalInputPanel._inputField Newtown", "click CityPopup.revoltProgressPlus");
+        Assert.Equal(("Newtown", "Newtown"), (city.name, Text("CityPopup.cityName")));
+        Assert.Equal(Mathf.Min(progress + 20, 100), city.RevoltProgress);
+        Assert.Equal(Mathf.RoundToInt(city.RevoltProgress) + "%", Text("CityPopup.revoltProgress"));
+        run.Do("click CityPopup.coreButton");
+        Assert.Same(owner, city.rightfulOwner);
+        run.Do("click CityPopup.revertButton");
+        Assert.Null(city.rightfulOwner);
+        run.Do("click CityPopup.selectRightfulOwner", "click ModalNationSelect.currentOwnerButton");
+        Assert.Same(owner, city.rightfulOwner);
+        run.Do("click CityPopup.makeCapitalButton");
+        Assert.Same(city.tile, owner.capital);
+        City other = Free();
+        Nation liege = other.owner;
+        run.Do("click CityLogic " + other.name, "click CityPopup.puppetButton");
+        Assert.True(other.owner.GetLiege() == liege && other.owner.capital == other.tile);
+        City doomed = Free();
+        run.Do("click CityLogic " + doomed.name, "click CityPopup.deleteButton");
+        Assert.DoesNotContain(doomed, Events.allCities);
+        Assert.Null(doomed.tile.city);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void MapModesRecolourTheMapAndTheDisplayOptionsPersist()
+    {
+        using var run = Paused().Do(Tap(Events.activeNations[0].capital));
+        Assert.True(Recolours(run, "key f1"));
+        run.Do("key f1", "key escape");
+        foreach (string key in new[] { "f2", "f3", "f4", "f5", "f6" })
+        {
+            Assert.True(Recolours(run, "key " + key), key);
+            run.Do("key " + key);
+        }
+        run.Do("click DoubleToggleManager.nationNamesInGame", "choose DoubleToggleManager.nameDropdownInGame 2", "click BottomCanvas.settingsToggle");
+        Assert.True(!Settings.displayNationNames && Settings.displayNameLook == (Settings.NationDisplay)2);
+        Assert.True(Recolours(run, "click BottomCanvas.do_faint_borders"));
+        run.Do("click BottomCanvas.do_puppet_colors", "click BottomCanvas.pu_toggleAll", "click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
+        var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("prefs.json")));
+        Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { "do_faint_borders", "do_puppet_colors", "pu_wars", "pu_peace_deals" }.Select(k => (int)prefs[k]));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void GodModeSwitchesReachTheAISettingsAndPersistAndItsToolsPaint()
+    {
+        var toggles = new[] { "loopingMap", "startWars", "alwaysAnnex", "majorBattles", "joinAlliances", "createAlliances", "leaveAlliances", "revolts",
+            "revoltNewNations", "coresFromRevolts", "createPuppets", "puppetIntegration", "puppetRevolts", "corePurchases", "donations", "unions", "allowRazing" };
+        string before = JsonUtility.ToJson(new AISettings());
+        using var run = Paused().Do("click BottomCanvas.godMode");
+        run.Do(toggles.Select(t => "click GodModePanel._wai_" + t).ToArray())
+            .Do("slide GodModePanel._wai_allianceSize 4", "choose GodModePanel._wai_combatEfficiency 3", "choose GodModePanel._wai_revoltGeneration 3");
+        AISettings ai = WorldAISettings.Instance.aiSettings;
+        foreach (FieldInfo f in typeof(AISettings).GetFields().Where(f => f.FieldType == typeof(bool)))
+            Assert.NotEqual(f.GetValue(new AISettings()), f.GetValue(ai));
+        Assert.Equal((4, AISettings.CombatEfficiencyType.Static, AISettings.RevoltGenerationType.Classic), (ai.allianceSize, ai.combatEfficiency, ai.revoltGeneration));
+
+        LandTile free = Tiles().First(t => t.isOwnableLand() && t.owner == null && t.city == null && t.x > 5 && t.y > 5);
+        run.Do("click GodModePanel._t_spawnNations", Tap(free), "click GodModePanel._t_spawnNations");
+        Nation spawned = free.owner;
+        Assert.True(spawned != null && Session.Instance.selectedNation == spawned && !Events.Instance.achievementData.ironMan);
+        LandTile site = spawned.tiles.First(t => t.city == null && !t.isTheCapital());
+        LandTile other = Tiles().First(t => t.isOwnableLand() && t.owner != null && t.owner != spawned && t.city == null);
+        LandTile rough = Tiles().First(t => t.isOwnableLand() && t.type != Terrain.Land && t.city == null && t.x > 5 && t.y > 5);
+        run.Do("click GodModePanel._t_spawnCities", Tap(site), "click GodModePanel._t_editTerritory", $"drag {other.x} {other.y} {other.x} {other.y}",
+            "click GodModePanel._t_editTerrain", $"drag {rough.x} {rough.y} {rough.x} {rough.y}");
+        Assert.True(site.city != null && other.owner == spawned && rough.type == Terrain.Land);
+        run.Do("click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
+        Assert.Equal(JsonUtility.ToJson(ai), Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("prefs.json")))["worldAISettings"].ToString());
+        Assert.NotEqual(before, JsonUtility.ToJson(ai));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void F11WritesTheMapScreenshot()
+    {
+        using var run = Paused().Do("key f11");
+        string shot = Directory.GetFiles(run.File("Data", "Screenshots"), "*.png").Single();
+        var image = new Texture2D(2, 2);
+        image.LoadImage(File.ReadAllBytes(shot));
+        Assert.Equal((Map.grid.width, Map.grid.height), (image.width, image.height));
+        Assert.Equal(Pixels().Select(c => (Color32)c), image.GetPixels().Select(c => (Color32)c));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void TheHistoryLogFiltersSearchesExportsAndGoesIntoSaves()
+    {
+        const string Row = "HistoryLogManager.itemRowPrefab(Clone)";
+        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 6", "click BottomCanvas.history");
+        List<HistoryLogItem> log = Log();
+        Assert.True(HistoryLogManager.Instance.isActive && Session.Instance.gamePaused);
+        Assert.Equal(log.Count, Count(Row));
+        run.Do("click HistoryLogManager.warToggle", "click HistoryLogManager.deathToggle");
+        Assert.Equal(log.Count(l => l.type != Kind.DeclaredWar && l.type != Kind.ConqueredBy), Count(Row));
+        string name = Events.allNations[(int)log[0].parameters[0]].name;
+        run.Do("click HistoryLogManager.warToggle", "click HistoryLogManager.deathToggle", "type HistoryLogManager.search " + name, "wait 1");
+        bool Names(HistoryLogItem l) => l.parameters.Any(p => (p is int id ? Events.allNations[id].name : p.ToString()).Contains(name, System.StringComparison.OrdinalIgnoreCase));
+        Assert.Equal(log.Count(Names), Count(Row));
+        Assert.All(Object.FindObjectsByType<HistoryLogRow>(FindObjectsSortMode.None), r => Assert.Contains(name, r.GetComponentsInChildren<TMP_Text>()[1].text));
+        run.Do("click HistoryLogManager.saveHistoryButton", Confirm, "key escape");
+        string[] lines = File.ReadAllLines(run.File("History Log.txt"));
+        Assert.Equal(log.Count + 2, lines.Length);
+        Assert.Contains(name, lines[2]);
+        Assert.False(HistoryLogManager.Instance.isActive);
+        run.Do("key escape", "click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField Kept");
+        var saved = JsonUtility.FromJson<GameData>(File.ReadAllText(run.File("Saves", "Kept", "Save.aoc")));
+        Assert.Equal(log.Select(l => (l.type, string.Join(",", l.strings))), saved.history.Select(l => (l.type, string.Join(",", l.strings))));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void StatisticsRankNationsAlliancesAndCitiesAndARowSelectsIt()
+    {
+        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 8", "key space", "click BottomCanvas.statistics", "wait 0.1");
+        string[] Rows() => Player.Find("StatsManager.rowContainer").transform.Cast<Transform>().Select(t => t.GetComponentInChildren<TMP_Text>().text)
+            .Select(t => t.Substring(0, t.LastIndexOf(" ("))).ToArray();
+        var ranks = new System.Func<IEnumerable<Nation>>[] { () => Events.activeNations.OrderByDescending(n => n.area),
+            () => Events.allNations.Skip(1).OrderByDescending(n => n.maxArea), () => Events.activeNations.OrderByDescending(n => n.GetAge()),
+            () => Events.activeNations.OrderByDescending(n => n.storedBns), () => Events.activeNations.OrderByDescending(n => EconomyManager.Instance.GetNationIncome(n)) };
+        for (int graph = 0; graph < ranks.Length; graph++)
+        {
+            run.Do("choose StatsManager.dropdown " + graph, "wait 0.1");
+            Assert.Equal(ranks[graph]().Select(n => n.name), Rows());
+        }
+        run.Do("choose StatsManager.dropdown 1", "wait 0.1");
+        List<Nation> byMaxArea = ranks[1]().ToList();
+        int dead = byMaxArea.FindIndex(n => n.destroyed && n.killerId > 0);
+        run.Do($"click StatsManager.rowPrefabWithFlag(Clone)#{dead + 1}", "click NationView.killerButton");
+        Assert.Same(Events.GetN(byMaxArea[dead].killerId), Session.Instance.selectedNation);
+        run.Do("choose StatsManager.dropdown 5", "wait 0.1", "click StatsManager.rowPrefab(Clone)#1");
+        Alliance top = Events.alliances.OrderByDescending(a => a.GetArea()).First();
+        Assert.Equal(Events.alliances.OrderByDescending(a => a.GetArea()).Select(a => a.name), Rows());
+        Assert.Same(Events.GetN(top.ids[0]), Session.Instance.selectedNation);
+        run.Do("choose StatsManager.dropdown 6", "wait 0.1", "click StatsManager.rowPrefab(Clone)#1");
+        Assert.Equal(Events.allCities.Count(c => c.revoltProgress > 0), Rows().Length);
+        Assert.True(CityPopup.Instance.gameObject.activeSelf);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    /// <summary>What a save must give back: time, nations, their land, alliances, wars and cities (gold earns
+    /// an income as the game starts).</summary>
+    static string World() => string.Join("\n", new[] { $"{Events.Instance.inGameTime:F2} wars {Events.activeWars.Count}" }
+        .Concat(Events.allNations.Skip(1).Select(n => $"{n.id} {n.name} {n.destroyed} {n.area} {n.combatEfficiency} {n.liegeId} {n.alliance?.name} {n.capital?.position}"))
+        .Concat(Events.allCities.OrderBy(c => c.tile.x * 1000 + c.tile.y).Select(c => $"{c.name} {c.tile.position} {c.owner?.id} {c.rightfulOwner?.id} {Mathf.RoundToInt(c.RevoltProgress)}"))
+        .Concat(new[] { string.Join("", Tiles().Select(t => (char)('0' + (t.owner?.id ?? 0)))) }));
+
+    [Fact]
+    public void ThePauseMenuSavesRestartsAndQuitsAndTheSaveLoadsTheSameWorld()
+    {
+        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 4", "key escape");
+        Assert.True(Session.Instance.showMenu && Session.Instance.gamePaused);
+        run.Do("click PauseManager.controls");
+        Assert.Equal(LocalizationSystem.Localize("pm_controls"), Text("ModalWindowPanel.headerText"));
+        run.Do(Confirm, "click PauseManager.settings");
+        Assert.True(Object.FindFirstObjectByType<SettingsMenu>() != null);
+        run.Do("key escape");
+        Assert.True(Object.FindFirstObjectByType<SettingsMenu>() == null && Session.Instance.showMenu);
+        run.Do("click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField World");
+        Assert.True(File.Exists(run.File("Saves", "World", "Save.aoc")) && File.Exists(run.File("Saves", "World", "flags.png")));
+        run.Do("click PauseManager.save", "type ModalInputPanel._inputField World");
+        Assert.Equal(LocalizationSystem.Localize("pm_save_replace_h"), Text("ModalWindowPanel.headerText"));
+        run.Do(Confirm, "click PauseManager.save", "type ModalInputPanel._inputField ");
+        Assert.True(ModalInputPanel.Instance.isActive);
+        Assert.Contains(LocalizationSystem.Localize("nv_rename_disclaimer", "1"), Text("ModalInputPanel._description"));
+        run.Do("click ModalInputPanel._declineButton");
+        string world = World();
+        int logged = Log().Count;
+
+        run.Do("click PauseManager.restart", Confirm, "wait 2");
+        Assert.Equal(world, World());
+        run.Do(Tap(Events.activeNations[0].capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.killButton");
+        run.Do("click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
+        Assert.NotNull(Object.FindFirstObjectByType<MainMenu>());
+        var stats = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("steam", "stats.json")))["stats"];
+        Assert.True((int)stats["actions_taken"] > 0 && (float)stats["playtime"] > 0);
+
+        run.Do("click MainMenu.loadGameTgl", "wait 1", "click ListingPage_LoadGame.showcase.playButton", "wait 2");
+        Assert.Equal(world, World());
+        Assert.Equal(logged, Log().Count);
+        Assert.True(Session.Instance.gamePaused);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void AWarEndsInTrucesAndThenACityAtFullRevoltProgressBreaksAway()
+    {
+        using var run = Paused().Do("click BottomCanvas.godMode", "click GodModePanel._wai_startWars", "click BottomCanvas.godMode");
+        var (a, b) = Neighbours();
+        City city = a.cities.First(c => c.isCity());
+        run.Do("click CityLogic " + city.name).Do(Enumerable.Repeat("click CityPopup.revoltProgressPlus", 5).ToArray())
+            .Do(Tap(a.capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital));
+        War war = Events.activeWars.Single(w => w.attackers.Contains(a.id) && w.defenders.Contains(b.id));
+        float end = war.startTime + war.targetLength;
+        run.Do(Fastest).Do("key space");
+        while (Events.activeWars.Contains(war)) run.Do("wait 0.5");
+        Assert.False(a.destroyed || b.destroyed);
+        Assert.Equal(end + 10, a.truces.Single(t => t.nationId == b.id).endDate, 0.2f);
+        Assert.Equal(end + 10, b.truces.Single(t => t.nationId == a.id).endDate, 0.2f);
+        Assert.DoesNotContain(a.wars, w => w.defendersLeft.Contains(b.id) || w.attackersLeft.Contains(b.id));
+        Nation revolt = city.owner;
+        Assert.True(revolt != a && revolt.originId == a.id && revolt.capital == city.tile);
+        Assert.Contains(Log(), l => l.type == Kind.Revolted && (int)l.parameters[1] == revolt.id);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void ARevoltMakesANewNationFromTheCitysTiles()
+    {
+        using var run = Paused();
+        City city = Events.allCities.Where(c => c.owner != null && c.isCity()).OrderByDescending(c => c.owner.area).First();
+        Nation origin = city.owner;
+        var before = origin.tiles.ToHashSet();
+        int gold = origin.StoredBns, nations = Events.allNations.Count;
+        run.Do("click CityLogic " + city.name, "click CityPopup.revoltButton");
+        Nation revolt = city.owner;
+        Assert.True(Events.allNations.Count == nations + 1 && Events.activeNations.Contains(revolt) && revolt.originId == origin.id);
+        Assert.True(revolt.capital == city.tile && city.rightfulOwner == origin && revolt.tiles.Contains(city.tile));
+        Assert.Subset(before, revolt.tiles.ToHashSet());
+        Assert.Equal(before.Except(revolt.tiles).ToHashSet(), origin.tiles.ToHashSet());
+        Assert.All(revolt.tiles, t => Assert.Same(revolt, t.owner));
+        Assert.Equal(gold, origin.StoredBns + revolt.StoredBns);
+        Assert.True(revolt.HasTempBonus(typeof(Temporary_NewNation)) && origin.HasTempBonus(typeof(Temporary_RevoltSpawned)));
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
+    public void TheAISwitchesStopTheirBehaviour()
+    {
+        using var run = new GameRun().RandomWorld(20, 10).Do("wait 3", "key space", "click BottomCanvas.godMode");
+        var (liege, puppet) = Neighbours();
+        run.Do(new[] { "startWars", "createAlliances", "joinAlliances", "revolts", "createPuppets", "puppetIntegration" }.Select(t => "click GodModePanel._wai_" + t).ToArray())
+            .Do("click BottomCanvas.godMode", Tap(liege.capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.puppetToggle", Tap(puppet.capital));
+        Assert.Same(liege, puppet.GetLiege());
+        int logged = Log().Count;
+        run.Do(Fastest).Do("key space", "wait 20");
+        var stopped = new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.Revolted, Kind.GainedPuppet };
+        Assert.DoesNotContain(Log().Skip(logged), l => stopped.Contains(l.type));
+        Assert.True(puppet.destroyed || puppet.puppetIntegration == 0);
+        Assert.Equal(0, Engine.errors);
+    }
+
+    class Vector2Comparer : IEqualityComparer<Vector2>
+    {
+        public bool Equals(Vector2 x, Vector2 y) => (x - y).magnitude < 0.5f;
+        public int GetHashCode(Vector2 v) => 0;
     }
 }

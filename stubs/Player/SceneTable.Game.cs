@@ -66,7 +66,7 @@ public static partial class SceneTable
         var clickGroup = Field<UnityEngine.UI.ToggleGroup>(Get<Inputs>(), "leftClickPreventerToggles");
         foreach (string tool in new[] { "_spawnToggle", "_territoryToggle", "_spawnCitiesToggle", "_terrainToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupUI>(), tool).group = clickGroup;
         foreach (string mode in new[] { "createJoinAllianceToggle", "addAllyToggle", "claimPuppetToggle", "addPuppetToggle", "annexToggle", "createWarToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupNationView>(), mode).group = clickGroup;
-        foreach (var (slider, max, value) in new[] { ("_spawnSize", 10, 2), ("_territoryBrushSize", 50, 5), ("_terrainBrushSize", 50, 5) }) 
+        foreach (var (slider, max, value) in new[] { ("_spawnSize", 10, 2), ("_territoryBrushSize", 50, 5), ("_terrainBrushSize", 50, 5) })
         {
             var brush = Field<UnityEngine.UI.Slider>(Get<SetupUI>(), slider);
             Range(brush, 1, max);
@@ -94,12 +94,29 @@ public static partial class SceneTable
         brushSize.value = 2;
     }
 
-    /// <summary>The running game's links: god mode tools share the click preventer group; the font
-    /// library's outline materials that the history rows name.</summary>
+    /// <summary>The running game's links: god mode tools share the click preventer group, the god mode
+    /// sliders' ranges; the pause menu holds its buttons and opens the settings panel (hidden, with
+    /// the menu scene's slider ranges); the font library's outline materials that the history rows name.</summary>
     static void SimulationLinks()
     {
         var clickGroup = Field<UnityEngine.UI.ToggleGroup>(Get<Inputs>(), "leftClickPreventerToggles");
         foreach (string tool in new[] { "_t_spawnNations", "_t_editTerritory", "_t_spawnCities", "_t_editTerrain" }) Field<UnityEngine.UI.Toggle>(Get<GodModePanel>(), tool).group = clickGroup;
+        foreach (var (slider, min, max, value) in new[] { ("_spawnSize", 1, 10, 2), ("_t_territorySlider", 1, 50, 5), ("_t_terrainSlider", 1, 50, 5), ("_wai_allianceSize", 2, 21, 10) })
+        {
+            var s = Field<UnityEngine.UI.Slider>(Get<GodModePanel>(), slider);
+            Range(s, min, max);
+            s.value = value;
+        }
+        var pause = Get<PauseManager>();
+        foreach (Component widget in new Component[] { pause.resume, pause.save, pause.settings, pause.controls, pause.restart, pause.quit,
+            Field<UnityEngine.UI.Toggle>(pause, "saveHistoryToggle") }) Under(widget, pause.menu);
+        pause.menu.SetActive(false);
+        var settings = Get<SettingsMenu>();
+        foreach (string volume in new[] { "gameVolume", "uiVolume", "musicVolume" }) Range(Field<UnityEngine.UI.Slider>(settings, volume), 0, 40);
+        Range(Field<UnityEngine.UI.Slider>(settings, "uiScale"), -3, 3);
+        Range(Field<UnityEngine.UI.Slider>(settings, "zoomSensitivity"), 0.1f, 3, false);
+        Link(pause, "settingsMenu", settings.gameObject);
+        settings.gameObject.SetActive(false);
         var fonts = Get<FontManager>().baseFontFamily;
         Material Outline(string name) { var m = (Material)Activator.CreateInstance(typeof(Material), true); m.name = name; return m; }
         fonts.basicTextMaterialOutlineBlack ??= Outline("OutlineBlack");

@@ -57,6 +57,7 @@ namespace UnityEngine
         {
             UseFrameContext();
             // Background work that the game awaits ends within the frame, however fast frames run here.
+            SpinWait.SpinUntil(() => context.operations <= 0 || !context.posted.IsEmpty, 5000);
             while (context.posted.TryDequeue(out var work))
             {
                 try
