@@ -29,6 +29,7 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", this.dataPath);
         Console.SetOut(output);
         Engine.Reset();
+        UnityEngine.Random.InitState(1);
         Player.Boot(scene);
     }
 

@@ -30,7 +30,7 @@ public class ViewTests
     {
         using var run = new GameRun().RandomWorld(20, 0);
         run.Do("key space", "wait 2");
-        Nation a = Events.activeNations.First(n => n.wars.Count == 0 && n.neighbours.Any(b => b.wars.Count == 0 && b.alliance == null));
+        Nation a = Events.activeNations.OrderByDescending(n => n.area).First(n => n.wars.Count == 0 && n.neighbours.Any(b => b.wars.Count == 0 && b.alliance == null));
         Nation b = a.neighbours.First(x => x.wars.Count == 0 && x.alliance == null);
         run.Do($"tap {a.pos.x} {a.pos.y}");
         Assert.Same(a, Session.Instance.selectedNation);
