@@ -133,6 +133,7 @@ public class AreaPainter : MySingleton<AreaPainter>
             for (int yOffset = -Mathf.FloorToInt(brushSize / 2f); yOffset <= Mathf.CeilToInt(brushSize / 2f) - 1; yOffset++)
             {
                 LandTile t = Map.grid.GetValue(x + xOffset, y + yOffset);
+                if (t == null) continue;
                 if (paintType == PaintType.Territory && !usingBucket)
                 {
                     if (AllowTerritoryPainting(t) && t.PaintTile(Session.Instance.selectedNation))

@@ -1396,6 +1396,7 @@ public class Events : MySingleton<Events>
                 int dist = (x - originX) * (x - originX) + (y - originY) * (y - originY);
                 int radiusSquared = size * size;
                 LandTile t = Map.grid.GetValue(x, y);
+                if (t == null) continue;
 
                 // Tiles within size/√2 (about 10.6) always burn, and tiles out to the full radius
                 // of 15 burn with a 1 in 4 chance. Capitals turn into desert instead of being
@@ -1445,17 +1446,17 @@ public class Events : MySingleton<Events>
         {
             for (int j = 0; j < range - i; j++)
             {
-                Map.grid.GetValue(tile.x + i, tile.y + j).NewNationOnTile(newNation);
+                Map.grid.GetValue(tile.x + i, tile.y + j)?.NewNationOnTile(newNation);
                 if (i != 0)
                 {
-                    Map.grid.GetValue(tile.x - i, tile.y + j).NewNationOnTile(newNation);
+                    Map.grid.GetValue(tile.x - i, tile.y + j)?.NewNationOnTile(newNation);
                 }
                 if (j != 0)
                 {
-                    Map.grid.GetValue(tile.x + i, tile.y - j).NewNationOnTile(newNation);
+                    Map.grid.GetValue(tile.x + i, tile.y - j)?.NewNationOnTile(newNation);
                     if (i != 0)
                     {
-                        Map.grid.GetValue(tile.x - i, tile.y - j).NewNationOnTile(newNation);
+                        Map.grid.GetValue(tile.x - i, tile.y - j)?.NewNationOnTile(newNation);
                     }
                 }
             }
@@ -1796,7 +1797,7 @@ public class Events : MySingleton<Events>
             {
                 var t = Map.grid.GetValue(centerTile.x + i, centerTile.y + j);
 
-                if (t.owner == origin && !t.isTheCapital())
+                if (t?.owner == origin && !t.isTheCapital())
                 {
                     t.RevoltOnTile(myNation);
                 }
@@ -1804,7 +1805,7 @@ public class Events : MySingleton<Events>
                 if (i != 0)
                 {
                     var t2 = Map.grid.GetValue(centerTile.x - i, centerTile.y + j);
-                    if (t2.owner == origin && !t2.isTheCapital())
+                    if (t2?.owner == origin && !t2.isTheCapital())
                     {
                         t2.RevoltOnTile(myNation);
                     }
@@ -1812,14 +1813,14 @@ public class Events : MySingleton<Events>
                 if (j != 0)
                 {
                     var t3 = Map.grid.GetValue(centerTile.x + i, centerTile.y - j);
-                    if (t3.owner == origin && !t3.isTheCapital())
+                    if (t3?.owner == origin && !t3.isTheCapital())
                     {
                         t3.RevoltOnTile(myNation);
                     }
                     if (i != 0)
                     {
                         var t4 = Map.grid.GetValue(centerTile.x - i, centerTile.y - j);
-                        if (t4.owner == origin && !t4.isTheCapital())
+                        if (t4?.owner == origin && !t4.isTheCapital())
                         {
                             t4.RevoltOnTile(myNation);
                         }

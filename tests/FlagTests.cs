@@ -74,7 +74,7 @@ public class FlagTests
     {
         using var run = FlagWindow(out Nation nation, 12);
         run.Do("click " + P + "clearFlagButton", "press " + P + "flagImage 1 1", "click ModalFlagWindow.confirmButton", "wait 1",
-            "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Flagged", "wait 1");
+            "key escape", "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Flagged", "wait 1");
         var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
         DataCollection save = files.LoadSave(run.File("Saves", "Flagged"));
         Texture2D sheet = files.LoadFlagCanvasTexture(save);

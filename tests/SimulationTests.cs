@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -12,27 +13,26 @@ public class SimulationTests
 {
     const string Confirm = "click ModalWindowPanel.confirmButton";
     static readonly string[] Fastest = Enumerable.Repeat("click SpeedAdjust.faster", 4).ToArray();
+    static readonly string[] QuitToMenu = { "click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2" };
 
     static List<HistoryLogItem> Log() => (List<HistoryLogItem>)typeof(HistoryLogManager)
         .GetField("logItems", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(HistoryLogManager.Instance);
 
+    static HashSet<Kind> Kinds(IEnumerable<HistoryLogItem> log) => log.Select(l => l.type).ToHashSet();
     static Color[] Pixels() => ((Texture2D)typeof(Map).GetField("mainTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.Instance)).GetPixels();
-
     static string Tap(LandTile t) => $"tap {t.x} {t.y}";
-
     static string Text(string name) => Player.Find(name).GetComponentInChildren<TMP_Text>().text;
-
     static int Count(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == name);
-
     static IEnumerable<LandTile> Tiles() => Enumerable.Range(0, Map.grid.width * Map.grid.height).Select(i => Map.grid.GetValue(i % Map.grid.width, i / Map.grid.width));
+    static JObject Json(GameRun run, params string[] path) => JObject.Parse(File.ReadAllText(run.File(path)));
 
     /// <summary>A random world that has filled its land, paused.</summary>
-    static GameRun Paused(int nations = 10, int cities = 10) => new GameRun().RandomWorld(nations, cities).Do("wait 8", "key space");
+    static GameRun Paused() => new GameRun().RandomWorld(10, 10).Do("wait 8", "key space");
 
-    /// <summary>The nation with the most cities that can revolt with a neighbour that neither is allied, at war with or a puppet of.</summary>
+    /// <summary>The nation with the most cities that can revolt, and a neighbour that neither is allied, at war with or a puppet of.</summary>
     static (Nation, Nation) Neighbours() => Events.activeNations.OrderByDescending(n => n.GetCityCount()).SelectMany(a => a.neighbours.Select(b => (a, b)))
-        .First(p => !p.b.destroyed && p.b.neighbours.Contains(p.a) && !p.a.IsAllied() && !p.b.IsAllied() && !p.a.IsWarEnemyOf(p.b)
-            && !p.a.IsPuppet() && !p.b.IsPuppet() && !p.a.IsLiege() && !p.b.IsLiege());
+        .First(p => !p.b.destroyed && p.b.neighbours.Contains(p.a) && !p.a.IsWarEnemyOf(p.b)
+            && new[] { p.a, p.b }.All(n => !n.IsAllied() && !n.IsPuppet() && !n.IsLiege()));
 
     static bool Recolours(GameRun run, params string[] commands)
     {
@@ -46,10 +46,10 @@ public class SimulationTests
     {
         using var run = new GameRun().RandomWorld(60, 20).Do(Fastest);
         var startArea = Events.activeNations.ToDictionary(n => n, n => n.area);
-        var kinds = new[] { Kind.DeclaredWar, Kind.ConqueredBy, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.AllianceDisband, Kind.UnionFormed };
+        var kinds = new[] { Kind.DeclaredWar, Kind.ConqueredBy, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.AllianceDisband, Kind.UnionFormed }.ToHashSet();
         var held = new Dictionary<BonusHit, Nation>();
         bool truce = false, battle = false, bonusGone = false;
-        for (int i = 0; i < 120 && !(truce && battle && bonusGone && kinds.All(k => Log().Any(l => l.type == k))); i++)
+        for (int i = 0; i < 120 && !(truce && battle && bonusGone && kinds.IsSubsetOf(Kinds(Log()))); i++)
         {
             run.Do("wait 1");
             truce |= Events.activeNations.Any(n => n.truces.Any(t => t.endDate > Events.Instance.inGameTime));
@@ -57,7 +57,7 @@ public class SimulationTests
             bonusGone |= held.Any(p => !p.Value.destroyed && !p.Value.temporaryBonuses.Contains(p.Key));
             foreach (Nation n in Events.activeNations) n.temporaryBonuses.ForEach(h => held[h] = n);
         }
-        Assert.Subset(Log().Select(l => l.type).ToHashSet(), kinds.ToHashSet());
+        Assert.Empty(kinds.Except(Kinds(Log())));
         Assert.True(truce && battle && bonusGone);
         Assert.Contains(startArea, p => p.Key.area > p.Value);
         Assert.Contains(held.Keys, h => BonusManager.Instance.RandomBasedTemporaries.Contains(h.bonus));
@@ -71,13 +71,11 @@ public class SimulationTests
         using var run = new GameRun().RandomWorld(10, 5).Do("key space");
         float t = Events.Instance.inGameTime;
         run.Do("wait 2");
-        Assert.True(Session.Instance.gamePaused);
-        Assert.Equal(t, Events.Instance.inGameTime);
+        Assert.True(Session.Instance.gamePaused && Events.Instance.inGameTime == t);
         run.Do("key space", "wait 2");
         Assert.Equal(t + 2, Events.Instance.inGameTime, 0.1f);
         run.Do(Fastest).Do("click BottomCanvas.pause");
-        Assert.Equal("5x", Text("SpeedAdjust.speedText"));
-        Assert.True(Session.Instance.gamePaused);
+        Assert.True(Session.Instance.gamePaused && Text("SpeedAdjust.speedText") == "5x");
         t = Events.Instance.inGameTime;
         run.Do("click BottomCanvas.pause", "wait 2");
         Assert.Equal(t + 10, Events.Instance.inGameTime, 0.5f);
@@ -91,15 +89,12 @@ public class SimulationTests
         Vector3 position = Camera.main.transform.position;
         float size = Camera.main.orthographicSize;
         run.Do("key d", "key w", "key e", "key e", "wait 1");
-        Assert.True(Camera.main.transform.position.x > position.x && Camera.main.transform.position.y > position.y);
-        Assert.True(Camera.main.orthographicSize < size);
+        Assert.True(Camera.main.transform.position.x > position.x && Camera.main.transform.position.y > position.y && Camera.main.orthographicSize < size);
         var (a, b) = Neighbours();
         run.Do(Tap(a.capital), "key f", "wait 3");
-        Assert.Same(a, Session.Instance.selectedNation);
-        Assert.Equal(a.name, Text("NationView.nationName"));
-        Assert.Equal((Vector2)Map.grid.GetWorldPosition(a.capital), (Vector2)Camera.main.transform.position, new Vector2Comparer());
-        LandTile water = Tiles().First(t => !t.isLand);
-        run.Do(Tap(water));
+        Assert.True(Session.Instance.selectedNation == a && Text("NationView.nationName") == a.name);
+        Assert.True(((Vector2)(Map.grid.GetWorldPosition(a.capital) - Camera.main.transform.position)).magnitude < 0.5f);
+        run.Do(Tap(Tiles().First(t => !t.isLand)));
         Assert.Null(Session.Instance.selectedNation);
         run.Do(Tap(b.capital) + " right");
         Assert.Same(b, Session.Instance.selectedNation);
@@ -111,22 +106,16 @@ public class SimulationTests
     {
         using var run = Paused();
         var (a, b) = Neighbours();
-        run.Do(Tap(a.capital), "click NationView.goldPlus", "click NationView.goldEdit", "type NationView.goldInput 777");
-        Assert.Equal(777, a.StoredBns);
         int ce = a.combatEfficiency;
-        run.Do("click NationView.luckMinus", "click NationView.ceLock");
-        Assert.True(a.combatEfficiency != ce && a.ceLock);
-        run.Do("click NationViewPanelButtons.economyToggle");
+        run.Do(Tap(a.capital), "click NationView.goldPlus", "click NationView.goldEdit", "type NationView.goldInput 777", "click NationView.luckMinus",
+            "click NationView.ceLock", "click NationViewPanelButtons.economyToggle");
+        Assert.True(a.StoredBns == 777 && a.combatEfficiency != ce && a.ceLock);
         Assert.Equal(a.staticBonuses.Count + a.temporaryBonuses.Count, Count("NationEconomyView.bonusBlockPrefab(Clone)"));
-        run.Do("click NationViewPanelButtons.actionsToggle");
-        Assert.True(Recolours(run, "click NationActionsView.attackToggle", Tap(b.capital)));
-        Assert.True(a.IsWarEnemyOf(b));
+        Assert.True(Recolours(run, "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital)) && a.IsWarEnemyOf(b));
         run.Do("click NationActionsView.peaceToggle", Tap(b.capital), "click NationActionsView.allyToggle", Tap(b.capital));
         Assert.True(!a.IsWarEnemyOf(b) && a.IsAlliedTo(b));
-        run.Do("click NationActionsView.donateToggle", Tap(b.capital));
-        Assert.True(a.StoredBns < 777);
-        run.Do("click NationActionsView.breakAllyButton", "click NationActionsView.puppetToggle", Tap(b.capital));
-        Assert.True(!a.IsAllied() && b.GetLiege() == a);
+        run.Do("click NationActionsView.donateToggle", Tap(b.capital), "click NationActionsView.breakAllyButton", "click NationActionsView.puppetToggle", Tap(b.capital));
+        Assert.True(a.StoredBns < 777 && !a.IsAllied() && b.GetLiege() == a);
         run.Do("click NationActionsView.releaseToggle", Tap(b.capital), "click NationActionsView.puppetToggle", Tap(b.capital), Tap(b.capital), "click NationView.removeMasterBtn");
         Assert.False(b.IsPuppet());
         int nations = Events.activeNations.Count;
@@ -134,16 +123,11 @@ public class SimulationTests
         Nation revolt = Events.activeNations.Last();
         Assert.True(Events.activeNations.Count == nations + 1 && revolt.originId == a.id);
         run.Do(Tap(revolt.capital), "click NationView.originButton");
-        Assert.Same(a, Session.Instance.selectedNation);
-        Assert.True(Recolours(run, "click NationActionsView.annexToggle", Tap(b.capital)));
-        Assert.True(b.destroyed && b.killerId == a.id);
+        Assert.True(Session.Instance.selectedNation == a && Recolours(run, "click NationActionsView.annexToggle", Tap(b.capital)) && b.destroyed && b.killerId == a.id);
         LandTile target = a.tiles.First(t => t.x > 20 && t.y > 20 && t.x < Map.grid.width - 20 && t.y < Map.grid.height - 20 && !t.isTheCapital());
-        Assert.True(Recolours(run, "click NationActionsView.nukeToggle", Tap(target)));
-        Assert.Null(target.owner);
-        Assert.True(Recolours(run, Tap(revolt.capital), "click NationActionsView.killButton"));
-        Assert.True(revolt.destroyed);
-        var kinds = new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.LeftAlliance, Kind.GainedPuppet, Kind.ReleasedPuppet, Kind.Revolted };
-        Assert.Subset(Log().Select(l => l.type).ToHashSet(), kinds.ToHashSet());
+        Assert.True(Recolours(run, "click NationActionsView.nukeToggle", Tap(target)) && target.owner == null);
+        Assert.True(Recolours(run, Tap(revolt.capital), "click NationActionsView.killButton") && revolt.destroyed);
+        Assert.Subset(Kinds(Log()), new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.LeftAlliance, Kind.GainedPuppet, Kind.ReleasedPuppet, Kind.Revolted }.ToHashSet());
         Assert.Equal(0, Engine.errors);
     }
 
@@ -157,24 +141,20 @@ public class SimulationTests
         float progress = city.RevoltProgress;
         run.Do("click CityLogic " + city.name, "click CityPopup.renameButton", "type ModalInputPanel._inputField Newtown", "click CityPopup.revoltProgressPlus");
         Assert.Equal(("Newtown", "Newtown"), (city.name, Text("CityPopup.cityName")));
-        Assert.Equal(Mathf.Min(progress + 20, 100), city.RevoltProgress);
-        Assert.Equal(Mathf.RoundToInt(city.RevoltProgress) + "%", Text("CityPopup.revoltProgress"));
+        Assert.Equal((Mathf.Min(progress + 20, 100), Mathf.RoundToInt(city.RevoltProgress) + "%"), (city.RevoltProgress, Text("CityPopup.revoltProgress")));
         run.Do("click CityPopup.coreButton");
-        Assert.Same(owner, city.rightfulOwner);
+        Nation core = city.rightfulOwner;
         run.Do("click CityPopup.revertButton");
-        Assert.Null(city.rightfulOwner);
-        run.Do("click CityPopup.selectRightfulOwner", "click ModalNationSelect.currentOwnerButton");
-        Assert.Same(owner, city.rightfulOwner);
-        run.Do("click CityPopup.makeCapitalButton");
-        Assert.Same(city.tile, owner.capital);
+        Assert.True(core == owner && city.rightfulOwner == null);
+        run.Do("click CityPopup.selectRightfulOwner", "click ModalNationSelect.currentOwnerButton", "click CityPopup.makeCapitalButton");
+        Assert.True(city.rightfulOwner == owner && owner.capital == city.tile);
         City other = Free();
         Nation liege = other.owner;
         run.Do("click CityLogic " + other.name, "click CityPopup.puppetButton");
         Assert.True(other.owner.GetLiege() == liege && other.owner.capital == other.tile);
         City doomed = Free();
         run.Do("click CityLogic " + doomed.name, "click CityPopup.deleteButton");
-        Assert.DoesNotContain(doomed, Events.allCities);
-        Assert.Null(doomed.tile.city);
+        Assert.True(!Events.allCities.Contains(doomed) && doomed.tile.city == null);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -192,8 +172,8 @@ public class SimulationTests
         run.Do("click DoubleToggleManager.nationNamesInGame", "choose DoubleToggleManager.nameDropdownInGame 2", "click BottomCanvas.settingsToggle");
         Assert.True(!Settings.displayNationNames && Settings.displayNameLook == (Settings.NationDisplay)2);
         Assert.True(Recolours(run, "click BottomCanvas.do_faint_borders"));
-        run.Do("click BottomCanvas.do_puppet_colors", "click BottomCanvas.pu_toggleAll", "click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
-        var prefs = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("prefs.json")));
+        run.Do("click BottomCanvas.do_puppet_colors", "click BottomCanvas.pu_toggleAll").Do(QuitToMenu);
+        JObject prefs = Json(run, "prefs.json");
         Assert.Equal(new[] { 0, 1, 1, 1 }, new[] { "do_faint_borders", "do_puppet_colors", "pu_wars", "pu_peace_deals" }.Select(k => (int)prefs[k]));
         Assert.Equal(0, Engine.errors);
     }
@@ -201,17 +181,13 @@ public class SimulationTests
     [Fact]
     public void GodModeSwitchesReachTheAISettingsAndPersistAndItsToolsPaint()
     {
-        var toggles = new[] { "loopingMap", "startWars", "alwaysAnnex", "majorBattles", "joinAlliances", "createAlliances", "leaveAlliances", "revolts",
-            "revoltNewNations", "coresFromRevolts", "createPuppets", "puppetIntegration", "puppetRevolts", "corePurchases", "donations", "unions", "allowRazing" };
-        string before = JsonUtility.ToJson(new AISettings());
         using var run = Paused().Do("click BottomCanvas.godMode");
-        run.Do(toggles.Select(t => "click GodModePanel._wai_" + t).ToArray())
+        run.Do(new[] { "loopingMap", "startWars", "alwaysAnnex", "majorBattles", "joinAlliances", "createAlliances", "leaveAlliances", "revolts", "revoltNewNations",
+            "coresFromRevolts", "createPuppets", "puppetIntegration", "puppetRevolts", "corePurchases", "donations", "unions", "allowRazing" }.Select(t => "click GodModePanel._wai_" + t).ToArray())
             .Do("slide GodModePanel._wai_allianceSize 4", "choose GodModePanel._wai_combatEfficiency 3", "choose GodModePanel._wai_revoltGeneration 3");
         AISettings ai = WorldAISettings.Instance.aiSettings;
-        foreach (FieldInfo f in typeof(AISettings).GetFields().Where(f => f.FieldType == typeof(bool)))
-            Assert.NotEqual(f.GetValue(new AISettings()), f.GetValue(ai));
+        Assert.All(typeof(AISettings).GetFields().Where(f => f.FieldType == typeof(bool)), f => Assert.NotEqual(f.GetValue(new AISettings()), f.GetValue(ai)));
         Assert.Equal((4, AISettings.CombatEfficiencyType.Static, AISettings.RevoltGenerationType.Classic), (ai.allianceSize, ai.combatEfficiency, ai.revoltGeneration));
-
         LandTile free = Tiles().First(t => t.isOwnableLand() && t.owner == null && t.city == null && t.x > 5 && t.y > 5);
         run.Do("click GodModePanel._t_spawnNations", Tap(free), "click GodModePanel._t_spawnNations");
         Nation spawned = free.owner;
@@ -222,9 +198,8 @@ public class SimulationTests
         run.Do("click GodModePanel._t_spawnCities", Tap(site), "click GodModePanel._t_editTerritory", $"drag {other.x} {other.y} {other.x} {other.y}",
             "click GodModePanel._t_editTerrain", $"drag {rough.x} {rough.y} {rough.x} {rough.y}");
         Assert.True(site.city != null && other.owner == spawned && rough.type == Terrain.Land);
-        run.Do("click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
-        Assert.Equal(JsonUtility.ToJson(ai), Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("prefs.json")))["worldAISettings"].ToString());
-        Assert.NotEqual(before, JsonUtility.ToJson(ai));
+        run.Do(QuitToMenu);
+        Assert.Equal(JsonUtility.ToJson(ai), (string)Json(run, "prefs.json")["worldAISettings"]);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -232,9 +207,8 @@ public class SimulationTests
     public void F11WritesTheMapScreenshot()
     {
         using var run = Paused().Do("key f11");
-        string shot = Directory.GetFiles(run.File("Data", "Screenshots"), "*.png").Single();
         var image = new Texture2D(2, 2);
-        image.LoadImage(File.ReadAllBytes(shot));
+        image.LoadImage(File.ReadAllBytes(Directory.GetFiles(run.File("Data", "Screenshots"), "*.png").Single()));
         Assert.Equal((Map.grid.width, Map.grid.height), (image.width, image.height));
         Assert.Equal(Pixels().Select(c => (Color32)c), image.GetPixels().Select(c => (Color32)c));
         Assert.Equal(0, Engine.errors);
@@ -246,20 +220,16 @@ public class SimulationTests
         const string Row = "HistoryLogManager.itemRowPrefab(Clone)";
         using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 6", "click BottomCanvas.history");
         List<HistoryLogItem> log = Log();
-        Assert.True(HistoryLogManager.Instance.isActive && Session.Instance.gamePaused);
-        Assert.Equal(log.Count, Count(Row));
+        Assert.True(HistoryLogManager.Instance.isActive && Session.Instance.gamePaused && Count(Row) == log.Count);
         run.Do("click HistoryLogManager.warToggle", "click HistoryLogManager.deathToggle");
         Assert.Equal(log.Count(l => l.type != Kind.DeclaredWar && l.type != Kind.ConqueredBy), Count(Row));
         string name = Events.allNations[(int)log[0].parameters[0]].name;
         run.Do("click HistoryLogManager.warToggle", "click HistoryLogManager.deathToggle", "type HistoryLogManager.search " + name, "wait 1");
-        bool Names(HistoryLogItem l) => l.parameters.Any(p => (p is int id ? Events.allNations[id].name : p.ToString()).Contains(name, System.StringComparison.OrdinalIgnoreCase));
-        Assert.Equal(log.Count(Names), Count(Row));
+        Assert.Equal(log.Count(l => l.parameters.Any(p => (p is int id ? Events.allNations[id].name : p.ToString()).Contains(name, System.StringComparison.OrdinalIgnoreCase))), Count(Row));
         Assert.All(Object.FindObjectsByType<HistoryLogRow>(FindObjectsSortMode.None), r => Assert.Contains(name, r.GetComponentsInChildren<TMP_Text>()[1].text));
         run.Do("click HistoryLogManager.saveHistoryButton", Confirm, "key escape");
         string[] lines = File.ReadAllLines(run.File("History Log.txt"));
-        Assert.Equal(log.Count + 2, lines.Length);
-        Assert.Contains(name, lines[2]);
-        Assert.False(HistoryLogManager.Instance.isActive);
+        Assert.True(lines.Length == log.Count + 2 && lines[2].Contains(name) && !HistoryLogManager.Instance.isActive);
         run.Do("key escape", "click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField Kept");
         var saved = JsonUtility.FromJson<GameData>(File.ReadAllText(run.File("Saves", "Kept", "Save.aoc")));
         Assert.Equal(log.Select(l => (l.type, string.Join(",", l.strings))), saved.history.Select(l => (l.type, string.Join(",", l.strings))));
@@ -275,67 +245,51 @@ public class SimulationTests
         var ranks = new System.Func<IEnumerable<Nation>>[] { () => Events.activeNations.OrderByDescending(n => n.area),
             () => Events.allNations.Skip(1).OrderByDescending(n => n.maxArea), () => Events.activeNations.OrderByDescending(n => n.GetAge()),
             () => Events.activeNations.OrderByDescending(n => n.storedBns), () => Events.activeNations.OrderByDescending(n => EconomyManager.Instance.GetNationIncome(n)) };
-        for (int graph = 0; graph < ranks.Length; graph++)
+        foreach (int graph in new[] { 0, 2, 3, 4, 1 })
         {
             run.Do("choose StatsManager.dropdown " + graph, "wait 0.1");
             Assert.Equal(ranks[graph]().Select(n => n.name), Rows());
         }
-        run.Do("choose StatsManager.dropdown 1", "wait 0.1");
-        List<Nation> byMaxArea = ranks[1]().ToList();
-        int dead = byMaxArea.FindIndex(n => n.destroyed && n.killerId > 0);
+        int dead = ranks[1]().ToList().FindIndex(n => n.destroyed && n.killerId > 0);
         run.Do($"click StatsManager.rowPrefabWithFlag(Clone)#{dead + 1}", "click NationView.killerButton");
-        Assert.Same(Events.GetN(byMaxArea[dead].killerId), Session.Instance.selectedNation);
+        Assert.Same(Events.GetN(ranks[1]().ElementAt(dead).killerId), Session.Instance.selectedNation);
         run.Do("choose StatsManager.dropdown 5", "wait 0.1", "click StatsManager.rowPrefab(Clone)#1");
-        Alliance top = Events.alliances.OrderByDescending(a => a.GetArea()).First();
-        Assert.Equal(Events.alliances.OrderByDescending(a => a.GetArea()).Select(a => a.name), Rows());
-        Assert.Same(Events.GetN(top.ids[0]), Session.Instance.selectedNation);
+        List<Alliance> alliances = Events.alliances.OrderByDescending(a => a.GetArea()).ToList();
+        Assert.True(Rows().SequenceEqual(alliances.Select(a => a.name)) && Session.Instance.selectedNation == Events.GetN(alliances[0].ids[0]));
         run.Do("choose StatsManager.dropdown 6", "wait 0.1", "click StatsManager.rowPrefab(Clone)#1");
-        Assert.Equal(Events.allCities.Count(c => c.revoltProgress > 0), Rows().Length);
-        Assert.True(CityPopup.Instance.gameObject.activeSelf);
+        Assert.True(Rows().Length == Events.allCities.Count(c => c.revoltProgress > 0) && CityPopup.Instance.gameObject.activeSelf);
         Assert.Equal(0, Engine.errors);
     }
 
-    /// <summary>What a save must give back: time, nations, their land, alliances, wars and cities (gold earns
-    /// an income as the game starts).</summary>
-    static string World() => string.Join("\n", new[] { $"{Events.Instance.inGameTime:F2} wars {Events.activeWars.Count}" }
+    /// <summary>What a save gives back: time, nations, land, alliances, wars and cities (gold earns an income as the game starts).</summary>
+    static string World() => string.Join("\n", new[] { $"{Events.Instance.inGameTime:F2} {Events.activeWars.Count}", string.Join("", Tiles().Select(t => (char)('0' + (t.owner?.id ?? 0)))) }
         .Concat(Events.allNations.Skip(1).Select(n => $"{n.id} {n.name} {n.destroyed} {n.area} {n.combatEfficiency} {n.liegeId} {n.alliance?.name} {n.capital?.position}"))
-        .Concat(Events.allCities.OrderBy(c => c.tile.x * 1000 + c.tile.y).Select(c => $"{c.name} {c.tile.position} {c.owner?.id} {c.rightfulOwner?.id} {Mathf.RoundToInt(c.RevoltProgress)}"))
-        .Concat(new[] { string.Join("", Tiles().Select(t => (char)('0' + (t.owner?.id ?? 0)))) }));
+        .Concat(Events.allCities.OrderBy(c => c.tile.x * 1000 + c.tile.y).Select(c => $"{c.name} {c.tile.position} {c.owner?.id} {c.rightfulOwner?.id} {Mathf.RoundToInt(c.RevoltProgress)}")));
 
     [Fact]
     public void ThePauseMenuSavesRestartsAndQuitsAndTheSaveLoadsTheSameWorld()
     {
-        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 4", "key escape");
-        Assert.True(Session.Instance.showMenu && Session.Instance.gamePaused);
-        run.Do("click PauseManager.controls");
-        Assert.Equal(LocalizationSystem.Localize("pm_controls"), Text("ModalWindowPanel.headerText"));
+        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 4", "key escape", "click PauseManager.controls");
+        Assert.True(Session.Instance.showMenu && Session.Instance.gamePaused && Text("ModalWindowPanel.headerText") == LocalizationSystem.Localize("pm_controls"));
         run.Do(Confirm, "click PauseManager.settings");
-        Assert.True(Object.FindFirstObjectByType<SettingsMenu>() != null);
-        run.Do("key escape");
+        Assert.NotNull(Object.FindFirstObjectByType<SettingsMenu>());
+        run.Do("key escape", "click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField World");
         Assert.True(Object.FindFirstObjectByType<SettingsMenu>() == null && Session.Instance.showMenu);
-        run.Do("click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField World");
         Assert.True(File.Exists(run.File("Saves", "World", "Save.aoc")) && File.Exists(run.File("Saves", "World", "flags.png")));
         run.Do("click PauseManager.save", "type ModalInputPanel._inputField World");
         Assert.Equal(LocalizationSystem.Localize("pm_save_replace_h"), Text("ModalWindowPanel.headerText"));
         run.Do(Confirm, "click PauseManager.save", "type ModalInputPanel._inputField ");
-        Assert.True(ModalInputPanel.Instance.isActive);
-        Assert.Contains(LocalizationSystem.Localize("nv_rename_disclaimer", "1"), Text("ModalInputPanel._description"));
+        Assert.True(ModalInputPanel.Instance.isActive && Text("ModalInputPanel._description").Contains(LocalizationSystem.Localize("nv_rename_disclaimer", "1")));
         run.Do("click ModalInputPanel._declineButton");
-        string world = World();
-        int logged = Log().Count;
-
+        (string world, int logged) = (World(), Log().Count);
         run.Do("click PauseManager.restart", Confirm, "wait 2");
         Assert.Equal(world, World());
-        run.Do(Tap(Events.activeNations[0].capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.killButton");
-        run.Do("click BottomCanvas.menu", "click PauseManager.quit", Confirm, "wait 2");
-        Assert.NotNull(Object.FindFirstObjectByType<MainMenu>());
-        var stats = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(run.File("steam", "stats.json")))["stats"];
-        Assert.True((int)stats["actions_taken"] > 0 && (float)stats["playtime"] > 0);
-
+        run.Do(Tap(Events.activeNations[0].capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.killButton").Do(QuitToMenu);
+        JToken stats = Json(run, "steam", "stats.json")["stats"];
+        Assert.True(Object.FindFirstObjectByType<MainMenu>() != null && (int)stats["actions_taken"] > 0 && (float)stats["playtime"] > 0);
         run.Do("click MainMenu.loadGameTgl", "wait 1", "click ListingPage_LoadGame.showcase.playButton", "wait 2");
         Assert.Equal(world, World());
-        Assert.Equal(logged, Log().Count);
-        Assert.True(Session.Instance.gamePaused);
+        Assert.True(Log().Count == logged && Session.Instance.gamePaused);
         Assert.Equal(0, Engine.errors);
     }
 
@@ -343,18 +297,17 @@ public class SimulationTests
     public void AWarEndsInTrucesAndThenACityAtFullRevoltProgressBreaksAway()
     {
         using var run = Paused().Do("click BottomCanvas.godMode", "click GodModePanel._wai_startWars", "click BottomCanvas.godMode");
-        var (a, b) = Neighbours();
+        Nation a = Events.activeNations.OrderByDescending(n => n.area).First(n => n.cities.Any(c => c.isCity()));
+        Nation b = a.neighbours.Where(n => !n.destroyed).OrderByDescending(n => n.area).First();
         City city = a.cities.First(c => c.isCity());
         run.Do("click CityLogic " + city.name).Do(Enumerable.Repeat("click CityPopup.revoltProgressPlus", 5).ToArray())
             .Do(Tap(a.capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital));
         War war = Events.activeWars.Single(w => w.attackers.Contains(a.id) && w.defenders.Contains(b.id));
         float end = war.startTime + war.targetLength;
         run.Do(Fastest).Do("key space");
-        while (Events.activeWars.Contains(war)) run.Do("wait 0.5");
-        Assert.False(a.destroyed || b.destroyed);
-        Assert.Equal(end + 10, a.truces.Single(t => t.nationId == b.id).endDate, 0.2f);
-        Assert.Equal(end + 10, b.truces.Single(t => t.nationId == a.id).endDate, 0.2f);
-        Assert.DoesNotContain(a.wars, w => w.defendersLeft.Contains(b.id) || w.attackersLeft.Contains(b.id));
+        for (int i = 0; i < 100 && Events.activeWars.Contains(war); i++) run.Do("wait 0.5");
+        Assert.False(a.destroyed || b.destroyed || a.IsWarEnemyOf(b));
+        Assert.All(new[] { a.truces.Single(t => t.nationId == b.id), b.truces.Single(t => t.nationId == a.id) }, t => Assert.Equal(end + 10, t.endDate, 0.2f));
         Nation revolt = city.owner;
         Assert.True(revolt != a && revolt.originId == a.id && revolt.capital == city.tile);
         Assert.Contains(Log(), l => l.type == Kind.Revolted && (int)l.parameters[1] == revolt.id);
@@ -373,11 +326,9 @@ public class SimulationTests
         Nation revolt = city.owner;
         Assert.True(Events.allNations.Count == nations + 1 && Events.activeNations.Contains(revolt) && revolt.originId == origin.id);
         Assert.True(revolt.capital == city.tile && city.rightfulOwner == origin && revolt.tiles.Contains(city.tile));
-        Assert.Subset(before, revolt.tiles.ToHashSet());
-        Assert.Equal(before.Except(revolt.tiles).ToHashSet(), origin.tiles.ToHashSet());
-        Assert.All(revolt.tiles, t => Assert.Same(revolt, t.owner));
+        Assert.True(revolt.tiles.IsSubsetOf(before) && origin.tiles.SetEquals(before.Except(revolt.tiles)) && revolt.tiles.All(t => t.owner == revolt));
         Assert.Equal(gold, origin.StoredBns + revolt.StoredBns);
-        Assert.True(revolt.HasTempBonus(typeof(Temporary_NewNation)) && origin.HasTempBonus(typeof(Temporary_RevoltSpawned)));
+        Assert.True(revolt.temporaryBonuses.Any(h => h.bonus is Temporary_NewNation) && origin.temporaryBonuses.Any(h => h.bonus is Temporary_RevoltSpawned));
         Assert.Equal(0, Engine.errors);
     }
 
@@ -386,20 +337,16 @@ public class SimulationTests
     {
         using var run = new GameRun().RandomWorld(20, 10).Do("wait 3", "key space", "click BottomCanvas.godMode");
         var (liege, puppet) = Neighbours();
-        run.Do(new[] { "startWars", "createAlliances", "joinAlliances", "revolts", "createPuppets", "puppetIntegration" }.Select(t => "click GodModePanel._wai_" + t).ToArray())
+        run.Do(new[] { "startWars", "createAlliances", "joinAlliances", "revolts", "createPuppets", "puppetIntegration", "puppetRevolts" }.Select(t => "click GodModePanel._wai_" + t).ToArray())
             .Do("click BottomCanvas.godMode", Tap(liege.capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.puppetToggle", Tap(puppet.capital));
         Assert.Same(liege, puppet.GetLiege());
         int logged = Log().Count;
         run.Do(Fastest).Do("key space", "wait 20");
-        var stopped = new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.Revolted, Kind.GainedPuppet };
-        Assert.DoesNotContain(Log().Skip(logged), l => stopped.Contains(l.type));
-        Assert.True(puppet.destroyed || puppet.puppetIntegration == 0);
+        Assert.Empty(Kinds(Log().Skip(logged)).Intersect(new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.Revolted, Kind.GainedPuppet }));
+        Assert.True(puppet.destroyed || (puppet.puppetIntegration == 0 && puppet.GetLiege() == liege));
+        int area = puppet.area;
+        run.Do("click BottomCanvas.godMode", "click GodModePanel._wai_puppetIntegration", "click BottomCanvas.godMode", "wait 20");
+        Assert.True(puppet.destroyed || puppet.puppetIntegration > 0 || puppet.area < area);
         Assert.Equal(0, Engine.errors);
-    }
-
-    class Vector2Comparer : IEqualityComparer<Vector2>
-    {
-        public bool Equals(Vector2 x, Vector2 y) => (x - y).magnitude < 0.5f;
-        public int GetHashCode(Vector2 v) => 0;
     }
 }
