@@ -320,7 +320,7 @@ public class TerrainEditor : MySingleton<TerrainEditor>
           continue;
         }
 
-        // With the smart brush on, crossings are only placed on tiles that are still Terrain.None.
+        // With the smart brush on, crossings are only placed on tiles that are still Terrain.Water.
         if (smartBrushToggle.isOn && chosenTerrain == Terrain.Crossing && before is not Terrain.Water)
         {
           continue;
@@ -408,9 +408,8 @@ public class TerrainEditor : MySingleton<TerrainEditor>
       int xx = pos.x, yy = pos.y;
       toChange.RemoveAt(0);
        
-      // Out-of-grid neighbours are queued as well. This check relies on the grid returning
-      // something other than before for them, otherwise the colour index below would fall outside
-      // the buffer.
+      // Out-of-grid neighbours are queued as well and skipped here, so the colour index below
+      // stays inside the buffer.
       if (!grid.IsOutsideGrid(xx, yy) && grid.GetValue(xx, yy) == before)
       {
         count++;
