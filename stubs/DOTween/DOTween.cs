@@ -27,13 +27,6 @@ namespace DG.Tweening
             return killed;
         }
 
-        public static int KillAll(bool complete = false)
-        {
-            Tween[] all = running.ToArray();
-            foreach (Tween t in all) t.Kill(complete);
-            return all.Length;
-        }
-
         internal static T Run<T>(T tween) where T : Tween
         {
             if (!ticking)
@@ -77,9 +70,6 @@ namespace DG.Tweening
 
         public static TweenerCore<Vector3> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
             => DOTween.Make(target, () => target.position, v => target.position = v, endValue, duration);
-
-        public static TweenerCore<Vector3> DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-            => DOTween.Make(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
 
         // Fast rotation: each angle takes the shorter way round.
         public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)

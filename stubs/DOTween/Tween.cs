@@ -21,7 +21,6 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
 
         public bool IsActive() => active;
-        public bool IsPlaying() => active && playing;
 
         internal bool TargetGone => target is UnityEngine.Object o && o == null;
 
@@ -143,11 +142,6 @@ namespace DG.Tweening
         public Sequence Append(Tween t) => Add(duration, t);
         public Sequence Join(Tween t) => Add(lastInsert, t);
         public Sequence Insert(float atPosition, Tween t) => Add(atPosition, t);
-        public Sequence AppendInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
 
         // A tween in a sequence runs on the sequence's clock, its delay added to its place.
         Sequence Add(float atPosition, Tween t)

@@ -29,7 +29,6 @@ namespace TMPro
         public ContentType contentType { get; set; }
         public TMP_Text textComponent { get; set; }
         public Graphic placeholder { get; set; }
-        public bool isFocused => focused;
 
         public string text { get => m_Text; set => SetText(value, true); }
         public void SetTextWithoutNotify(string input) => SetText(input, false);

@@ -25,7 +25,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position;
         public Vector2 delta;
         public GameObject pointerEnter;
-        public GameObject pointerPress;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
@@ -51,7 +50,6 @@ namespace UnityEngine.EventSystems
             set => active = value;
         }
 
-        public GameObject currentSelectedGameObject => selected;
 
         public bool IsPointerOverGameObject() => false;
         public bool IsPointerOverGameObject(int pointerId) => false;

@@ -109,8 +109,6 @@ namespace UnityEngine.InputSystem
         }
 
         public bool IsPressed() => enabled && magnitude >= 0.5f;
-        public bool WasPressedThisFrame() => enabled && pressFrame == InputUpdate.frame;
-        public bool WasReleasedThisFrame() => enabled && releaseFrame == InputUpdate.frame;
 
         // The binding actuated most drives the action.
         float Read(out float a, out Vector2 v)
@@ -222,7 +220,6 @@ namespace UnityEngine.InputSystem
             public bool performed => at == InputActionPhase.Performed;
             public bool canceled => at == InputActionPhase.Canceled;
             public TValue ReadValue<TValue>() where TValue : struct => source.ReadValue<TValue>();
-            public bool ReadValueAsButton() => source.IsPressed();
         }
     }
 

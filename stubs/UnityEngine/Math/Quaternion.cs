@@ -26,12 +26,6 @@ namespace UnityEngine
         }
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            Vector3 n = axis.normalized * MathF.Sin(angle * Mathf.Deg2Rad / 2f);
-            return new Quaternion(n.x, n.y, n.z, MathF.Cos(angle * Mathf.Deg2Rad / 2f));
-        }
-
         [JsonIgnore]
         public Vector3 eulerAngles
         {

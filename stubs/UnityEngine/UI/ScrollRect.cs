@@ -23,8 +23,6 @@ namespace UnityEngine.UI
             set => contentRect = value;
         }
 
-        public Vector2 normalizedPosition { get => position; set => position = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y)); }
-        public float horizontalNormalizedPosition { get => position.x; set => position.x = Mathf.Clamp01(value); }
         public float verticalNormalizedPosition { get => position.y; set => position.y = Mathf.Clamp01(value); }
     }
 }

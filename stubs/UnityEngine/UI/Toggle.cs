@@ -82,18 +82,5 @@ namespace UnityEngine.UI
 
         public bool AnyTogglesOn() => Members.Any(t => t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
-        public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (Toggle t in Members.ToArray())
-            {
-                if (sendCallback) t.isOn = false;
-                else t.SetIsOnWithoutNotify(false);
-            }
-            allowSwitchOff = old;
-        }
     }
 }
