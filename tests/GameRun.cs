@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -29,6 +31,11 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", this.dataPath);
         Console.SetOut(output);
         Engine.Reset();
+        // As in a new process, no handler of an earlier run is left on the game's static events.
+        foreach (var f in typeof(Session).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+        {
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.FieldType.ContainsGenericParameters && !f.DeclaringType.ContainsGenericParameters) f.SetValue(null, null);
+        }
         UnityEngine.Random.InitState(1);
         Player.Boot(scene);
     }
