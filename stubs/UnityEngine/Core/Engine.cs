@@ -82,9 +82,9 @@ namespace UnityEngine
                     if (Call(b, "Start") is IEnumerator routine) b.StartCoroutine(routine);
                 }
             }
-            foreach (MonoBehaviour b in live) if (b.started && b.isActiveAndEnabled) Call(b, "FixedUpdate");
             foreach (MonoBehaviour b in live) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
-            foreach (MonoBehaviour b in LiveBehaviours())
+            // Behaviours added during Update have stepped their new coroutines already.
+            foreach (MonoBehaviour b in live)
             {
                 if (!b.gameObject.activeInHierarchy) continue;
                 foreach (Coroutine c in b.coroutines.ToArray()) c.Step();
@@ -154,14 +154,13 @@ namespace UnityEngine
         }
 
         /// <summary>Calls one of the engine's messages on a script, logging what it throws.</summary>
-        public static object Call(Component c, string message, params object[] args)
+        internal static object Call(Component c, string message)
         {
-            MethodInfo m = args.Length == 0 ? FindMethod(c.GetType(), message)
-                : c.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            MethodInfo m = FindMethod(c.GetType(), message);
             if (m == null) return null;
             try
             {
-                return m.Invoke(c, args.Length == 0 ? null : args);
+                return m.Invoke(c, null);
             }
             catch (TargetInvocationException e)
             {
