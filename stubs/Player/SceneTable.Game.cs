@@ -112,9 +112,7 @@ public static partial class SceneTable
             Field<UnityEngine.UI.Toggle>(pause, "saveHistoryToggle") }) Under(widget, pause.menu);
         pause.menu.SetActive(false);
         var settings = Get<SettingsMenu>();
-        foreach (string volume in new[] { "gameVolume", "uiVolume", "musicVolume" }) Range(Field<UnityEngine.UI.Slider>(settings, volume), 0, 40);
-        Range(Field<UnityEngine.UI.Slider>(settings, "uiScale"), -3, 3);
-        Range(Field<UnityEngine.UI.Slider>(settings, "zoomSensitivity"), 0.1f, 3, false);
+        SettingsRanges(settings);
         Link(pause, "settingsMenu", settings.gameObject);
         settings.gameObject.SetActive(false);
         var fonts = Get<FontManager>().baseFontFamily;

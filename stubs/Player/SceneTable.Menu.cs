@@ -51,11 +51,7 @@ public static partial class SceneTable
             button.transform.SetParent(box, false);
             button.onClick.AddListener(() => menu.ChangeLanguage(language));
         }
-        // The settings sliders' ranges: volumes in steps of 1 dB above -40 dB, UI scale in steps.
-        var settings = Get<SettingsMenu>();
-        foreach (string volume in new[] { "gameVolume", "uiVolume", "musicVolume" }) Range(Field<Slider>(settings, volume), 0, 40);
-        Range(Field<Slider>(settings, "uiScale"), -3, 3);
-        Range(Field<Slider>(settings, "zoomSensitivity"), 0.1f, 3, false);
+        SettingsRanges(Get<SettingsMenu>());
         var names = Get<ModalRandomNames>();
         foreach (string widget in new[] { "prefixes", "suffixes", "fullNames", "allianceNames", "confirmButton", "declineButton" })
         {
@@ -68,12 +64,5 @@ public static partial class SceneTable
                 Under(Field<Toggle>(showcase, toggle), Field<GameObject>(showcase, "presetDiplomacy"));
             }
         }
-    }
-
-    static void Range(Slider slider, float min, float max, bool whole = true)
-    {
-        slider.minValue = min;
-        slider.maxValue = max;
-        slider.wholeNumbers = whole;
     }
 }
