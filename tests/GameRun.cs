@@ -57,6 +57,9 @@ public sealed class GameRun : IDisposable
             "click SetupUI._playRandomButton", "wait 1");
     }
 
+    /// <summary>What the widget called NAME reads.</summary>
+    public static string Text(string name) => Player.Find(name).GetComponentInChildren<TMPro.TMP_Text>().text;
+
     public string File(params string[] parts) => Path.Combine(dataPath, Path.Combine(parts));
 
     public void Dispose()

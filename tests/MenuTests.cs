@@ -46,8 +46,6 @@ public class MenuTests
 
     static T Get<T>(string name) where T : Component => Player.Find(name).GetComponent<T>();
 
-    static string Text(string name) => Player.Find(name).GetComponentInChildren<TMP_Text>().text;
-
     const string Confirm = "click ModalWindowPanel.confirmButton";
 
     [Fact]
@@ -63,7 +61,7 @@ public class MenuTests
             Assert.Equal(new[] { view }, views.Select(v => v.Item2).Where(v => ((RectTransform)Player.Find(v).transform).anchoredPosition == Vector2.zero));
         }
         run.Do("click MainMenu.quitBtn");
-        Assert.Equal("Quit the game?", Text("ModalWindowPanel.headerText"));
+        Assert.Equal("Quit the game?", GameRun.Text("ModalWindowPanel.headerText"));
         run.Do(Confirm, "wait 2");
         Assert.True(Engine.quitRequested);
         Assert.Contains("\"randomNameCultures\"", File.ReadAllText(run.File("prefs.json")));
@@ -77,16 +75,16 @@ public class MenuTests
         using (var run = new GameRun())
         {
             dir = run.dataPath;
-            Assert.Equal("Saved games", Text("ListingPage_LoadGame.headerText"));
+            Assert.Equal("Saved games", GameRun.Text("ListingPage_LoadGame.headerText"));
             run.Do("click MainMenu.languageButton", "click MainMenu.germanButton");
-            Assert.Equal("Spielstände", Text("ListingPage_LoadGame.headerText"));
+            Assert.Equal("Spielstände", GameRun.Text("ListingPage_LoadGame.headerText"));
         }
         using (var run = new GameRun(0, dir))
         {
             Assert.Equal(LocalizationSystem.Language.German, LocalizationSystem.GetDefaultLanguage());
-            Assert.Equal("Spielstände", Text("ListingPage_LoadGame.headerText"));
+            Assert.Equal("Spielstände", GameRun.Text("ListingPage_LoadGame.headerText"));
             run.Do("click MainMenu.languageButton", "click MainMenu.englishButton");
-            Assert.Equal("Saved games", Text("ListingPage_LoadGame.headerText"));
+            Assert.Equal("Saved games", GameRun.Text("ListingPage_LoadGame.headerText"));
             Assert.Equal(0, Engine.errors);
         }
     }
@@ -103,16 +101,16 @@ public class MenuTests
             Assert.Equal(run.dataPath, GUIUtility.systemCopyBuffer);
             run.Do("click MainMenu.loadGameTgl");
             Assert.Equal(new[] { "Beta", "Alpha" }, Rows("ListingPage_LoadGame"));
-            Assert.Equal("Beta", Text("ListingPage_LoadGame.showcase.showcaseName"));
-            Assert.Equal("120 x 80", Text("ListingPage_LoadGame.showcase.showcaseMapSize"));
-            Assert.Equal("4", Text("ListingPage_LoadGame.showcase.showcaseMapNations"));
-            Assert.Equal("3", Text("ListingPage_LoadGame.showcase.showcaseMapCities"));
-            Assert.NotEqual("", Text("ListingPage_LoadGame.showcase.showcaseMapTime"));
+            Assert.Equal("Beta", GameRun.Text("ListingPage_LoadGame.showcase.showcaseName"));
+            Assert.Equal("120 x 80", GameRun.Text("ListingPage_LoadGame.showcase.showcaseMapSize"));
+            Assert.Equal("4", GameRun.Text("ListingPage_LoadGame.showcase.showcaseMapNations"));
+            Assert.Equal("3", GameRun.Text("ListingPage_LoadGame.showcase.showcaseMapCities"));
+            Assert.NotEqual("", GameRun.Text("ListingPage_LoadGame.showcase.showcaseMapTime"));
             Texture2D preview = Get<Image>("ListingPage_LoadGame.showcase.previewImage").sprite.texture;
             Assert.Equal(preview.width * 80, preview.height * 120);
             run.Do("click MainMenu.scenariosTgl");
             Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
-            Assert.Equal("Examples Four Realms", Text("ListingPage_Scenarios.showcase.showcaseName"));
+            Assert.Equal("Examples Four Realms", GameRun.Text("ListingPage_Scenarios.showcase.showcaseName"));
             run.Do("click ListingPage_Scenarios.showcase.presetDiplomacyWars", "click MainMenu.quitBtn", Confirm);
             Assert.False(Settings.presetDiplomacyWars);
             Assert.Equal(0, Engine.errors);
@@ -180,7 +178,7 @@ public class MenuTests
         using var run = new GameRun();
         run.Do("click MainMenu.settingsTgl", "click SettingsMenu.rnCustomEdit", "type ModalRandomNames.prefixes Nor",
             "type ModalRandomNames.fullNames Avalon, Camelot", "click ModalRandomNames.confirmButton");
-        Assert.Equal("Names not saved.", Text("ModalAlertPanel._titleText"));
+        Assert.Equal("Names not saved.", GameRun.Text("ModalAlertPanel._titleText"));
         Assert.False(File.Exists(run.File("RandomNameSettings.json")));
         run.Do("type ModalRandomNames.prefixes ", "click ModalRandomNames.confirmButton", "click SettingsMenu.rnCustom",
             "click SettingsMenu.rn1", "click SettingsMenu.rn2", "click SettingsMenu.rn3", "click SettingsMenu.rn4", "click SettingsMenu.rn5");

@@ -13,8 +13,6 @@ public class SetupTests
 
     static Nation N(int id) => Events.allNations[id];
 
-    static string Text(string name) => Player.Find(name).GetComponent<TMPro.TMP_Text>().text;
-
     [Fact]
     public void RandomWorldStartsWithNamedNationsTheirCapitalsAndTheCities()
     {
@@ -47,7 +45,7 @@ public class SetupTests
         Assert.True(Map.Instance.landArea < land);
         run.Do("choose SetupUI.startMonthDropdown 4", "type SetupUI._yearInput 1444");
         Assert.Equal((1444, 4), (Events.Instance.startYear, Events.Instance.startMonth));
-        Assert.Equal(("3", "1", "1"), (Text("SetupUI._nationsCount"), Text("SetupUI._citiesCount"), Text("SetupUI._coresCount")));
+        Assert.Equal(("3", "1", "1"), (GameRun.Text("SetupUI._nationsCount"), GameRun.Text("SetupUI._citiesCount"), GameRun.Text("SetupUI._coresCount")));
         Assert.Equal(0, Engine.errors);
     }
 
@@ -106,7 +104,7 @@ public class SetupTests
         Assert.True(File.Exists(run.File("Custom Scenarios", "My World", "flags.png")));
         Assert.Contains(Events.allNations[2].name, File.ReadAllText(run.File("Custom Scenarios", "My World", "flagNames.txt")));
         run.Do("tap 20 20", "click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World");
-        Assert.Equal("Replace scenario?", Text("ModalWindowPanel.headerText"));
+        Assert.Equal("Replace scenario?", GameRun.Text("ModalWindowPanel.headerText"));
         Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
         run.Do("click ModalWindowPanel.confirmButton", "wait 1");
         Assert.Equal(3, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);

@@ -21,7 +21,6 @@ public class SimulationTests
     static HashSet<Kind> Kinds(IEnumerable<HistoryLogItem> log) => log.Select(l => l.type).ToHashSet();
     static Color[] Pixels() => ((Texture2D)typeof(Map).GetField("mainTexture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Map.Instance)).GetPixels();
     static string Tap(LandTile t) => $"tap {t.x} {t.y}";
-    static string Text(string name) => Player.Find(name).GetComponentInChildren<TMP_Text>().text;
     static int Count(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == name);
     static IEnumerable<LandTile> Tiles() => Enumerable.Range(0, Map.grid.width * Map.grid.height).Select(i => Map.grid.GetValue(i % Map.grid.width, i / Map.grid.width));
     static JObject Json(GameRun run, params string[] path) => JObject.Parse(File.ReadAllText(run.File(path)));
@@ -75,7 +74,7 @@ public class SimulationTests
         run.Do("key space", "wait 2");
         Assert.Equal(t + 2, Events.Instance.inGameTime, 0.1f);
         run.Do(Fastest).Do("click BottomCanvas.pause");
-        Assert.True(Session.Instance.gamePaused && Text("SpeedAdjust.speedText") == "5x");
+        Assert.True(Session.Instance.gamePaused && GameRun.Text("SpeedAdjust.speedText") == "5x");
         t = Events.Instance.inGameTime;
         run.Do("click BottomCanvas.pause", "wait 2");
         Assert.Equal(t + 10, Events.Instance.inGameTime, 0.5f);
@@ -92,7 +91,7 @@ public class SimulationTests
         Assert.True(Camera.main.transform.position.x > position.x && Camera.main.transform.position.y > position.y && Camera.main.orthographicSize < size);
         var (a, b) = Neighbours();
         run.Do(Tap(a.capital), "key f", "wait 3");
-        Assert.True(Session.Instance.selectedNation == a && Text("NationView.nationName") == a.name);
+        Assert.True(Session.Instance.selectedNation == a && GameRun.Text("NationView.nationName") == a.name);
         Assert.True(((Vector2)(Map.grid.GetWorldPosition(a.capital) - Camera.main.transform.position)).magnitude < 0.5f);
         run.Do(Tap(Tiles().First(t => !t.isLand)));
         Assert.Null(Session.Instance.selectedNation);
@@ -140,8 +139,8 @@ public class SimulationTests
         Nation owner = city.owner;
         float progress = city.RevoltProgress;
         run.Do("click CityLogic " + city.name, "click CityPopup.renameButton", "type ModalInputPanel._inputField Newtown", "click CityPopup.revoltProgressPlus");
-        Assert.Equal(("Newtown", "Newtown"), (city.name, Text("CityPopup.cityName")));
-        Assert.Equal((Mathf.Min(progress + 20, 100), Mathf.RoundToInt(city.RevoltProgress) + "%"), (city.RevoltProgress, Text("CityPopup.revoltProgress")));
+        Assert.Equal(("Newtown", "Newtown"), (city.name, GameRun.Text("CityPopup.cityName")));
+        Assert.Equal((Mathf.Min(progress + 20, 100), Mathf.RoundToInt(city.RevoltProgress) + "%"), (city.RevoltProgress, GameRun.Text("CityPopup.revoltProgress")));
         run.Do("click CityPopup.coreButton");
         Nation core = city.rightfulOwner;
         run.Do("click CityPopup.revertButton");
@@ -270,16 +269,16 @@ public class SimulationTests
     public void ThePauseMenuSavesRestartsAndQuitsAndTheSaveLoadsTheSameWorld()
     {
         using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 4", "key escape", "click PauseManager.controls");
-        Assert.True(Session.Instance.showMenu && Session.Instance.gamePaused && Text("ModalWindowPanel.headerText") == LocalizationSystem.Localize("pm_controls"));
+        Assert.True(Session.Instance.showMenu && Session.Instance.gamePaused && GameRun.Text("ModalWindowPanel.headerText") == LocalizationSystem.Localize("pm_controls"));
         run.Do(Confirm, "click PauseManager.settings");
         Assert.NotNull(Object.FindFirstObjectByType<SettingsMenu>());
         run.Do("key escape", "click PauseManager.saveHistoryToggle", "click PauseManager.save", "type ModalInputPanel._inputField World");
         Assert.True(Object.FindFirstObjectByType<SettingsMenu>() == null && Session.Instance.showMenu);
         Assert.True(File.Exists(run.File("Saves", "World", "Save.aoc")) && File.Exists(run.File("Saves", "World", "flags.png")));
         run.Do("click PauseManager.save", "type ModalInputPanel._inputField World");
-        Assert.Equal(LocalizationSystem.Localize("pm_save_replace_h"), Text("ModalWindowPanel.headerText"));
+        Assert.Equal(LocalizationSystem.Localize("pm_save_replace_h"), GameRun.Text("ModalWindowPanel.headerText"));
         run.Do(Confirm, "click PauseManager.save", "type ModalInputPanel._inputField ");
-        Assert.True(ModalInputPanel.Instance.isActive && Text("ModalInputPanel._description").Contains(LocalizationSystem.Localize("nv_rename_disclaimer", "1")));
+        Assert.True(ModalInputPanel.Instance.isActive && GameRun.Text("ModalInputPanel._description").Contains(LocalizationSystem.Localize("nv_rename_disclaimer", "1")));
         run.Do("click ModalInputPanel._declineButton");
         (string world, int logged) = (World(), Log().Count);
         run.Do("click PauseManager.restart", Confirm, "wait 2");

@@ -26,8 +26,6 @@ public class SteamTests
     static string[] Publish(string page, string title, params string[] before) => before.Concat(new[] { "type " + page + "showcase.itemTitleInput " + title,
         "click " + page + "showcase.publishButton", Confirm, "wait 2" }).ToArray();
 
-    static string Alert() => Player.Find("ModalAlertPanel._titleText").GetComponent<TMPro.TMP_Text>().text;
-
     static string[] Titles() => SteamWorkshop.publishedWorkshopItems.Select(i => i.m_rgchTitle).OrderBy(t => t).ToArray();
 
     [Fact]
@@ -39,9 +37,9 @@ public class SteamTests
             run.Do("wait 1", "click MainMenu.newGameTgl", "wait 1", "click " + NewGame + "mapRowPrefab(Clone).selfToggle#2",
                 "click " + NewGame + "showcase.openWorkshopPageButton", Confirm);
             run.Do("type " + NewGame + "showcase.itemTitleInput ab", "click " + NewGame + "showcase.publishButton");
-            Assert.Equal(LocalizationSystem.Localize("menu_ws_item_title_short_h"), Alert());
+            Assert.Equal(LocalizationSystem.Localize("menu_ws_item_title_short_h"), GameRun.Text("ModalAlertPanel._titleText"));
             run.Do(Publish(NewGame, "My Island", "type " + NewGame + "showcase.itemDescriptionInput An island", "click " + NewGame + "showcase.fantasyTag"));
-            Assert.Equal("Submitted", Alert());
+            Assert.Equal("Submitted", GameRun.Text("ModalAlertPanel._titleText"));
             Assert.Equal(new[] { "My Island" }, Titles());
             Assert.True(File.Exists(run.File("steam", "workshop", "1", "My Island.png")));
             // A custom scenario made in the scenario editor: two nations on the default map, saved as Atlantis.
@@ -64,7 +62,7 @@ public class SteamTests
             run.Do("click MainMenu.scenariosTgl", "wait 1", "click " + Scenarios + "mapRowPrefab(Clone).selfToggle",
                 "click " + Scenarios + "showcase.openWorkshopPageButton");
             run.Do(Publish(Scenarios, "Atlantis Rising"));
-            Assert.Equal("Submitted", Alert());
+            Assert.Equal("Submitted", GameRun.Text("ModalAlertPanel._titleText"));
             Assert.Equal(new[] { "Atlantis Rising", "Big Island" }, Titles());
             Assert.Equal(new[] { "Atlantis Rising.aoc", "Preview.jpg", "flags.png" },
                 Directory.GetFiles(run.File("steam", "workshop", "2")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
