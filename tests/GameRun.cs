@@ -20,7 +20,7 @@ public sealed class GameRun : IDisposable
 
     public GameRun(int scene = 0, string dataPath = null)
     {
-        this.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        this.dataPath = dataPath ?? NewDataFolder();
         Directory.CreateDirectory(this.dataPath);
         // The game keeps its data folders (Constants) from the first run of the process: they are
         // made under a link that each run points at its own folder.
@@ -39,6 +39,9 @@ public sealed class GameRun : IDisposable
         UnityEngine.Random.InitState(1);
         Player.Boot(scene);
     }
+
+    /// <summary>A fresh scratch data folder.</summary>
+    public static string NewDataFolder() => Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
     public string Output => output.ToString();
 

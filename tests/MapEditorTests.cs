@@ -86,7 +86,7 @@ public class MapEditorTests
         var tex = new Texture2D(80, 50);
         tex.SetPixels(Enumerable.Range(0, 80 * 50).Select(i => (x: i % 80, y: i / 80))         // an island with a sea border, hills in the east
             .Select(p => MapUtils.GetTerrainImageColor(p.x < 1 || p.x >= 70 || p.y < 1 || p.y >= 49 ? Terrain.Water : p.x < 60 ? Terrain.Land : Terrain.Hill)).ToArray());
-        string data = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+        string data = GameRun.NewDataFolder();
         Directory.CreateDirectory(Path.Combine(data, "Custom Maps"));
         File.WriteAllBytes(Path.Combine(data, "Custom Maps", "Halves.png"), tex.EncodeToPNG());
         using var run = new GameRun(0, data);

@@ -21,7 +21,7 @@ public class MenuTests
     /// custom map Island and a PNG too small to be a map.</summary>
     static string DataFolder()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        string dir = GameRun.NewDataFolder();
         Save(dir, "Alpha", "4.0.0", DateTime.Now.AddDays(-1));
         Save(dir, "Beta", "4.0.0", DateTime.Now);
         Save(dir, "Alpha", "4.0.0", DateTime.Now, "Custom Scenarios", "Alpha.aoc");

@@ -14,7 +14,7 @@ public class SteamTests
     /// <summary>A data folder with the custom map Island (and whatever the Steam folder is given).</summary>
     static string DataFolder(string stats = null)
     {
-        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        string dir = GameRun.NewDataFolder();
         Directory.CreateDirectory(Path.Combine(dir, "Custom Maps"));
         File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "DefaultMaps", "Continents.png"), Path.Combine(dir, "Custom Maps", "Island.png"));
         if (stats != null) Directory.CreateDirectory(Path.Combine(dir, "steam"));
