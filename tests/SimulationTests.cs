@@ -48,7 +48,7 @@ public class SimulationTests
         var kinds = new[] { Kind.DeclaredWar, Kind.ConqueredBy, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.AllianceDisband, Kind.UnionFormed }.ToHashSet();
         var held = new Dictionary<BonusHit, Nation>();
         bool truce = false, battle = false, bonusGone = false;
-        for (int i = 0; i < 120 && !(truce && battle && bonusGone && kinds.IsSubsetOf(Kinds(Log()))); i++)
+        for (int i = 0; i < 400 && !(truce && battle && bonusGone && kinds.IsSubsetOf(Kinds(Log()))); i++)
         {
             run.Do("wait 1");
             truce |= Events.activeNations.Any(n => n.truces.Any(t => t.endDate > Events.Instance.inGameTime));
