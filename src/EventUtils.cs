@@ -64,12 +64,12 @@ public static class EventUtils
         // if new nation is allied before war start, do not change alliances.
         bool becomesNewAllies = false;
 
+        // Joining twice would add the id again to the war lists and count the war twice in the
+        // nation's wars, so a nation already on this side returns here.
+        if (existingParticipants.Contains(newNation)) { return; }
+
         foreach (var participant in existingParticipants)
         {
-            // Joining twice would add the id again to the war lists and count the war twice in the
-            // nation's wars, so a nation already on this side returns here.
-            if (newNation == participant) { return; }
-
             // Any existing ally or liege on the joining side means the alliances are left as they
             // are.
             if (newNation.IsAlliedTo(participant) || newNation.IsPuppetOf(participant))

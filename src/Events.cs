@@ -218,6 +218,7 @@ public class Events : MySingleton<Events>
         {
             PopupCommands.Instance.AllyLeaveText(n);
             n.alliance.RemoveFromAlliance(n);
+            NationDiplomacy.Instance.CheckDiplomacyUpdate(n);
 
             if (Settings.diploView)
             {
@@ -258,6 +259,7 @@ public class Events : MySingleton<Events>
             Map.Instance.UpdateNationTilesOnMap(puppet);
             Map.Instance.UpdateNationTilesOnMap(liege);
             PopupCommands.Instance.ReleasePuppetText(liege, puppet);
+            NationDiplomacy.Instance.CheckDiplomacyUpdate(liege);
         }
 
         return true;
@@ -1073,6 +1075,7 @@ public class Events : MySingleton<Events>
         Map.Instance.UpdateNationTilesOnMap(master);
         Map.Instance.UpdateNationTilesOnMap(puppet);
         PopupCommands.Instance.NewPuppetText(master, puppet);
+        NationDiplomacy.Instance.CheckDiplomacyUpdate(master);
         MySingleton<GameSounds>.Instance.PlayPuppetSound();
     }
 

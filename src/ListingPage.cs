@@ -87,6 +87,8 @@ public class ListingPage : MonoBehaviour {
         string      previousCollection = "";
         
         foreach (Transform child in listContent) {
+            // Destroyed rows stay until the end of the frame; hidden, SelectFirst skips them.
+            child.gameObject.SetActive(false);
             Destroy(child.gameObject);
         }
 

@@ -242,12 +242,12 @@ public class Map : MySingleton<Map> {
 		for (int y = 0; y < grid.height; y++) {
 			for (int x = 0; x < grid.width; x++) {
 				LandTile tile = grid.GetValue(x, y);
-				// Passing true for horizontal neighbours presumably wraps around the map's left
-				// and right edges, while vertical neighbours do not.
+				// Passing true for horizontal neighbours wraps around the map's left and right
+				// edges; on the top and bottom rows the missing vertical neighbour is the tile itself.
 				tile.pleft = grid.GetValue(x - 1, y, true);
-				tile.pdown = grid.GetValue(x, y - 1);
+				tile.pdown = grid.GetValue(x, y - 1) ?? tile;
 				tile.pright = grid.GetValue(x + 1, y, true);
-				tile.pup = grid.GetValue(x, y + 1);
+				tile.pup = grid.GetValue(x, y + 1) ?? tile;
 				if (useNewDataFormat) {
 					ownerAmountProcessed++;
 					// Check if this pair is used up
@@ -348,9 +348,9 @@ public class Map : MySingleton<Map> {
 			for (int x = 0; x < grid.width; x++) {
 				LandTile tile = grid.GetValue(x, y);
 				tile.pleft = grid.GetValue(x - 1, y, true);
-				tile.pdown = grid.GetValue(x, y - 1);
+				tile.pdown = grid.GetValue(x, y - 1) ?? tile;
 				tile.pright = grid.GetValue(x + 1, y, true);
-				tile.pup = grid.GetValue(x, y + 1);
+				tile.pup = grid.GetValue(x, y + 1) ?? tile;
 			}
 		}
 

@@ -204,13 +204,16 @@ public class MenuTests
     }
 
     [Fact]
-    public void SearchMatchesTheNameWithItsGroupIgnoringCase()
+    public void SearchMatchesTheNameWithItsGroupIgnoringCaseAndShowsTheFirstMatch()
     {
         using var run = new GameRun(0, DataFolder());
         run.Do("wait 1", "click MainMenu.scenariosTgl", "type ListingPage_Scenarios.searchField EXAMPLES");
         Assert.Equal(new[] { "Four Realms" }, Rows("ListingPage_Scenarios"));
         run.Do("type ListingPage_Scenarios.searchField alP");
         Assert.Equal(new[] { "Alpha" }, Rows("ListingPage_Scenarios"));
+        Assert.Equal("Alpha", GameRun.Text("ListingPage_Scenarios.showcase.showcaseName"));
+        run.Do("click MainMenu.loadGameTgl", "type ListingPage_LoadGame.searchField alp", "click MainMenu.newGameTgl", "type ListingPage_NewGame.searchField isl");
+        Assert.Equal(("Alpha", "Island"), (GameRun.Text("ListingPage_LoadGame.showcase.showcaseName"), GameRun.Text("ListingPage_NewGame.showcase.showcaseName")));
         run.Do("type ListingPage_Scenarios.searchField ");
         Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
         Assert.Equal(0, Engine.errors);

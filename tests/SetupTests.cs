@@ -69,7 +69,7 @@ public class SetupTests
         Assert.Equal(2, N(4).liegeId);
         War war = Events.activeWars.Single();
         Assert.Equal(("2", "1"), (string.Join(" ", war.attackers), string.Join(" ", war.defenders)));
-        run.Do("click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43");
+        run.Do("click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43", "click SetupNationView.warsPrefab(Clone).addAlly2", "tap 30 43");
         Assert.Equal("1 3", string.Join(" ", war.defenders));
         run.Do("click SetupNationView.annexToggle", "tap 36 40");
         Assert.True(N(4).destroyed);

@@ -24,6 +24,8 @@ public class SimulationTests
     static int Count(string name) => Object.FindObjectsByType<Transform>(FindObjectsSortMode.None).Count(t => t.name == name);
     static IEnumerable<LandTile> Tiles() => Enumerable.Range(0, Map.grid.width * Map.grid.height).Select(i => Map.grid.GetValue(i % Map.grid.width, i / Map.grid.width));
     static JObject Json(GameRun run, params string[] path) => JObject.Parse(File.ReadAllText(run.File(path)));
+    /// <summary>The selected nation's relations: enemies, allies, puppets, truces.</summary>
+    static string[] Relations() => GameRun.Text("NationDiplomacy.relationsText").Split('\n');
 
     /// <summary>A random world that has filled its land, paused.</summary>
     static GameRun Paused() => new GameRun().RandomWorld(10, 10).Do("wait 8", "key space");
@@ -110,12 +112,16 @@ public class SimulationTests
             "click NationView.ceLock", "click NationViewPanelButtons.economyToggle");
         Assert.True(a.StoredBns == 777 && a.combatEfficiency != ce && a.ceLock);
         Assert.Equal(a.staticBonuses.Count + a.temporaryBonuses.Count, Count("NationEconomyView.bonusBlockPrefab(Clone)"));
-        Assert.True(Recolours(run, "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital)) && a.IsWarEnemyOf(b));
+        Assert.True(Recolours(run, "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital)) && a.IsWarEnemyOf(b) && Relations()[0].EndsWith(b.name));
         run.Do("click NationActionsView.peaceToggle", Tap(b.capital), "click NationActionsView.allyToggle", Tap(b.capital));
         Assert.True(!a.IsWarEnemyOf(b) && a.IsAlliedTo(b));
-        run.Do("click NationActionsView.donateToggle", Tap(b.capital), "click NationActionsView.breakAllyButton", "click NationActionsView.puppetToggle", Tap(b.capital));
-        Assert.True(a.StoredBns < 777 && !a.IsAllied() && b.GetLiege() == a);
-        run.Do("click NationActionsView.releaseToggle", Tap(b.capital), "click NationActionsView.puppetToggle", Tap(b.capital), Tap(b.capital), "click NationView.removeMasterBtn");
+        run.Do("click NationActionsView.donateToggle", Tap(b.capital), "click NationActionsView.breakAllyButton");
+        Assert.DoesNotContain(b.name, Relations()[1]);
+        run.Do("click NationActionsView.puppetToggle", Tap(b.capital));
+        Assert.True(a.StoredBns < 777 && !a.IsAllied() && b.GetLiege() == a && Relations()[2].EndsWith(b.name));
+        run.Do("click NationActionsView.releaseToggle", Tap(b.capital));
+        Assert.DoesNotContain(b.name, Relations()[2]);
+        run.Do("click NationActionsView.puppetToggle", Tap(b.capital), Tap(b.capital), "click NationView.removeMasterBtn");
         Assert.False(b.IsPuppet());
         int nations = Events.activeNations.Count;
         run.Do(Tap(a.capital), "click NationActionsView.revoltButton");
@@ -123,7 +129,7 @@ public class SimulationTests
         Assert.True(Events.activeNations.Count == nations + 1 && revolt.originId == a.id);
         run.Do(Tap(revolt.capital), "click NationView.originButton");
         Assert.True(Session.Instance.selectedNation == a && Recolours(run, "click NationActionsView.annexToggle", Tap(b.capital)) && b.destroyed && b.killerId == a.id);
-        LandTile target = a.tiles.First(t => t.x > 20 && t.y > 20 && t.x < Map.grid.width - 20 && t.y < Map.grid.height - 20 && !t.isTheCapital());
+        LandTile target = Tiles().First(t => t.owner != null && t.y < 10 && !t.isTheCapital());
         Assert.True(Recolours(run, "click NationActionsView.nukeToggle", Tap(target)) && target.owner == null);
         Assert.True(Recolours(run, Tap(revolt.capital), "click NationActionsView.killButton") && revolt.destroyed);
         Assert.Subset(Kinds(Log()), new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.LeftAlliance, Kind.GainedPuppet, Kind.ReleasedPuppet, Kind.Revolted }.ToHashSet());
