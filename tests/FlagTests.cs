@@ -93,6 +93,21 @@ public class FlagTests
     }
 
     [Fact]
+    public void TheDefaultFlagsOpenOnTheBuiltInPackWhoseFlagGoesOnTheNationAndIntoASave()
+    {
+        using var run = FlagWindow(out Nation nation);
+        run.Do("click " + D + "toggleViewBtn", "show " + D + "flagCountText", "click " + D + "flagTogglePrefab(Clone)", "click " + D + "applyFlagButton",
+            "click ModalFlagWindow.confirmButton", "wait 1", "key escape", "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Plain", "wait 1");
+        Assert.Contains("flagCountText: fl_flag_count: 6", run.Output);
+        Assert.All(nation.flag.GetPixels(), c => Assert.Equal(Color.black, c));
+        var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
+        DataCollection save = files.LoadSave(run.File("Saves", "Plain"));
+        PersistentDataManager.Instance.ParseFlags(save, files.LoadFlagCanvasTexture(save));
+        Assert.Equal(nation.flag.GetPixels(), save.flags[save.gameData.nations.First(n => n.id == nation.id).flagId - 1].GetPixels());
+        Assert.Equal(0, Engine.errors);
+    }
+
+    [Fact]
     public void PacksAreMadeFilledSavedRevertedSearchedAppliedAndDeleted()
     {
         using var run = FlagWindow(out _);
@@ -133,7 +148,7 @@ public class FlagTests
             Assert.Equal(0, Engine.errors);
         }
         using var again = FlagWindow(out _, dataPath: dataPath);
-        again.Do("click " + Named(D + "groupTogglePrefab(Clone)", "Mine"), "show " + D + "unsavedChangesText",
+        again.Do("click " + D + "toggleViewBtn").Do("click " + Named(D + "groupTogglePrefab(Clone)", "Mine"), "show " + D + "unsavedChangesText",
             "click " + Named(D + "groupTogglePrefab(Clone)", "SharedPack"), "show " + D + "unsavedChangesText");
         Assert.Contains("unsavedChangesText: fl_all_changes_saved", again.Output);
         Assert.Contains("unsavedChangesText: fl_workshop_item", again.Output);

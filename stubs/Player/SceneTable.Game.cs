@@ -74,7 +74,8 @@ public static partial class SceneTable
         }
     }
 
-    /// <summary>The flag window: one painter, its flag area, the tool group (brush first) and the brush sizes.</summary>
+    /// <summary>The flag window: one painter, its flag area, the tool group (brush first) and the brush sizes;
+    /// the pack list and its group in the packs view's panel.</summary>
     static void FlagLinks()
     {
         var window = Get<ModalFlagWindow>();
@@ -82,6 +83,8 @@ public static partial class SceneTable
         var defaultFlags = Field<ModalFlagDefaultFlags>(window, "defaultFlags");
         Object.Destroy(Field<ModalFlagPainter>(defaultFlags, "painter").transform.parent.gameObject);
         Link(defaultFlags, "painter", painter);
+        Under(Field<Transform>(defaultFlags, "groupListContent"), Field<GameObject>(defaultFlags, "leftPanel"));
+        Under(Field<UnityEngine.UI.ToggleGroup>(defaultFlags, "groupToggleGroup"), Field<GameObject>(defaultFlags, "leftPanel"));
         var flagImage = Field<UnityEngine.UI.Image>(painter, "flagImage");
         flagImage.rectTransform.sizeDelta = new Vector2(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
         Link(flagImage.gameObject.AddComponent<FlagPainterFlag>(), "flagPainterModal", painter);

@@ -32,8 +32,10 @@ public static partial class SceneTable
     static void MainMenuLinks()
     {
         var menu = Get<MainMenu>();
-        // The five tabs are one group; Load Game and Scenarios open once their lists have loaded.
+        // The five tabs are one group that starts with none on; Load Game and Scenarios open once
+        // their lists have loaded.
         var tabs = new GameObject("MainMenu.tabs").AddComponent<ToggleGroup>();
+        tabs.allowSwitchOff = true;
         foreach (string tab in new[] { "newGameTgl", "loadGameTgl", "scenariosTgl", "settingsTgl", "creditsTgl" }) Field<Toggle>(menu, tab).group = tabs;
         Field<Toggle>(menu, "loadGameTgl").interactable = Field<Toggle>(menu, "scenariosTgl").interactable = false;
         // The pages wait below the screen, where the first one shown rises from.

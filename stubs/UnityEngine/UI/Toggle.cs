@@ -1,5 +1,6 @@
 // Stand-in for the engine's Toggle and ToggleGroup: isOn with its event, and groups in which
-// turning one toggle on turns the others off, as the engine does.
+// turning one toggle on turns the others off, as the engine does; a group that can't be switched
+// off turns its first toggle on when it starts or is enabled and none is on.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -69,6 +70,15 @@ namespace UnityEngine.UI
         public bool allowSwitchOff { get; set; }
 
         IEnumerable<Toggle> Members => Toggle.live.Where(t => t.group == this && t.IsActive());
+
+        void Start() => EnsureValidState();
+        void OnEnable() => EnsureValidState();
+
+        void EnsureValidState()
+        {
+            Toggle first = Members.FirstOrDefault();
+            if (!allowSwitchOff && first != null && !AnyTogglesOn()) first.isOn = true;
+        }
 
         public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
