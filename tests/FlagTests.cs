@@ -106,7 +106,7 @@ public class FlagTests
         Assert.Equal(alpha, Png(Path.Combine(pack, "flagPack.png")).GetPixels(0, 0, 36, 24));
         run.Do("click " + D + "addFlagBtn", "type ModalInputPanel._inputField Gamma", "wait 1", "click " + D + "revertChangesBtn", "wait 1",
             "show " + D + "flagCountText");
-        Assert.Contains("flagCountText: fl_flag_count: 2", run.Output);
+        Assert.Contains("flagCountText: " + LocalizationSystem.Localize("fl_flag_count") + ": 2", run.Output);
         // The search leaves Alpha's toggle alone; it is picked and removed, and the pack saved.
         run.Do("type " + D + "search alp", "click " + D + "flagTogglePrefab(Clone)", "click " + D + "removeFlagBtn",
             "click ModalWindowPanel.confirmButton", "wait 1", "click " + D + "saveGroupBtn", "wait 1");
@@ -135,8 +135,8 @@ public class FlagTests
         using var again = FlagWindow(out _, dataPath: dataPath);
         again.Do("click " + Named(D + "groupTogglePrefab(Clone)", "Mine"), "show " + D + "unsavedChangesText",
             "click " + Named(D + "groupTogglePrefab(Clone)", "SharedPack"), "show " + D + "unsavedChangesText");
-        Assert.Contains("unsavedChangesText: fl_all_changes_saved", again.Output);
-        Assert.Contains("unsavedChangesText: fl_workshop_item", again.Output);
+        Assert.Contains("unsavedChangesText: " + LocalizationSystem.Localize("fl_all_changes_saved"), again.Output);
+        Assert.Contains("unsavedChangesText: " + LocalizationSystem.Localize("fl_workshop_item"), again.Output);
         Assert.Equal(0, Engine.errors);
     }
 

@@ -35,7 +35,7 @@ public class FoundationTests
         Assert.Contains("Continents", run.Output);
         run.Do("click ListingPage_NewGame.mapRowPrefab(Clone).selfToggle", "click ListingPage_NewGame.showcase.playButton", "wait 2");
         Assert.Equal(SimStartState.PlayEmptyMap, Settings.initState);
-        Assert.Equal("setup_method", UnityEngine.Object.FindFirstObjectByType<ModalWindowPanel>().GetComponentsInChildren<TMPro.TMP_Text>()
+        Assert.Equal(LocalizationSystem.Localize("setup_method"), UnityEngine.Object.FindFirstObjectByType<ModalWindowPanel>().GetComponentsInChildren<TMPro.TMP_Text>()
             .First(t => t.name == "ModalWindowPanel.headerText").text);
         Assert.Equal(0, UnityEngine.Engine.errors);
     }

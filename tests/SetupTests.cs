@@ -97,7 +97,7 @@ public class SetupTests
     public void ScenarioIsSavedByNameOverwrittenOnlyWhenConfirmedAndAutosaved()
     {
         using var run = Create().Do("click SetupUI._spawnToggle", "tap 30 40", "tap 90 40", "click SetupUI.autosaveButton", "list ModalAlertPanel");
-        Assert.Contains("autosave_warning", run.Output);
+        Assert.Contains(LocalizationSystem.Localize("autosave_warning"), run.Output);
         string aoc = run.File("Custom Scenarios", "My World", "My World.aoc");
         run.Do("click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField My World");
         Assert.Equal(2, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
