@@ -1,7 +1,9 @@
 // Stand-in for the Steam client's user side: the local user (SteamUser, SteamFriends), stats and
 // achievements kept in GAME_DATA_PATH/steam/stats.json (SteamUserStats), and the overlay, rich
-// presence and Steam Deck calls, which are logged (SteamFriends, SteamUtils). The app's stat schema
-// is not here, so every stat and achievement name counts as defined, starting at 0 / locked.
+// presence and Steam Deck calls, which are logged (SteamFriends, SteamUtils); whether the game runs
+// on a Steam Deck and in Big Picture mode are the settings STEAM_DECK=1 and STEAM_BIG_PICTURE=1
+// (off when unset). The app's stat schema is not here, so every stat and achievement name counts as
+// defined, starting at 0 / locked.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,9 +44,9 @@ namespace Steamworks
 
     public static class SteamUtils
     {
-        public static bool IsSteamRunningOnSteamDeck() => false;
+        public static bool IsSteamRunningOnSteamDeck() => Environment.GetEnvironmentVariable("STEAM_DECK") == "1";
 
-        public static bool IsSteamInBigPictureMode() => false;
+        public static bool IsSteamInBigPictureMode() => Environment.GetEnvironmentVariable("STEAM_BIG_PICTURE") == "1";
 
         public static bool ShowFloatingGamepadTextInput(EFloatingGamepadTextInputMode eKeyboardMode, int nTextFieldXPosition, int nTextFieldYPosition, int nTextFieldWidth, int nTextFieldHeight)
         {
