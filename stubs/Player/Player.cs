@@ -16,7 +16,11 @@ using Object = UnityEngine.Object;
 public static class Player
 {
     public const string Version = "4.3.0";
+    /// <summary>A notch of the mouse wheel: the wheel delta that the Input System reports.</summary>
+    const float Notch = 120f;
     static readonly CultureInfo inv = CultureInfo.InvariantCulture;
+    /// <summary>The object under the pointer since the last hover.</summary>
+    static GameObject hovered;
 
     /// <summary>Registers the scene table and loads the scene, as the engine does at its start.</summary>
     public static void Boot(int scene)
@@ -52,7 +56,8 @@ public static class Player
             case "quit":
                 return false;
             case "click":
-                Click(rest);
+                string held = Modifier(parts);
+                Holding(held, () => Click(held == null ? rest : rest.Substring(0, rest.Length - held.Length).TrimEnd()));
                 break;
             case "type":
                 Type(parts[1], rest.Substring(parts[1].Length).Trim());
@@ -67,14 +72,20 @@ public static class Player
                 CallMethod(parts[1], parts.Skip(2).ToArray());
                 break;
             case "key":
-                Key(parts[1]);
+                Key(parts[1], parts.Length > 2 ? float.Parse(parts[2], inv) : 0f);
                 break;
             case "tap":
-                Tap(int.Parse(parts[1]), int.Parse(parts[2]), parts.Length > 3 && parts[3] == "right");
+                Holding(Modifier(parts), () => Tap(int.Parse(parts[1]), int.Parse(parts[2]), parts.Contains("right")));
                 return !Engine.quitRequested;
             case "drag":
-                Drag(parts.Skip(1).Select(int.Parse).ToArray());
+                Drag(parts.Skip(1).Take(4).Select(int.Parse).ToArray(), parts.Contains("middle") ? MouseButton.Middle : MouseButton.Left);
                 return !Engine.quitRequested;
+            case "scroll":
+                Mouse.current.Scroll(Notch * float.Parse(parts[1], inv));
+                break;
+            case "hover":
+                Hover(rest);
+                break;
             case "press":
                 Press(parts[1], parts.Skip(2).ToArray());
                 break;
@@ -100,14 +111,15 @@ public static class Player
         for (int i = 0; i < 3 && !Engine.quitRequested; i++) Engine.RunFrame();
     }
 
-    /// <summary>The active object called NAME (NAME#k: the k-th of several, from 1).</summary>
+    /// <summary>The active object called NAME (NAME#k: the k-th of several, from 1); a name that ends
+    /// in spaces is found without them.</summary>
     public static GameObject Find(string name)
     {
         int k = 1;
         int hash = name.LastIndexOf('#');
         if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
         GameObject found = Object.FindObjectsByType<Transform>(FindObjectsSortMode.None)
-            .Select(t => t.gameObject).Where(g => g.name == name).Skip(k - 1).FirstOrDefault();
+            .Select(t => t.gameObject).Where(g => g.name.TrimEnd() == name).Skip(k - 1).FirstOrDefault();
         if (found == null) Console.WriteLine("? no active object " + name);
         return found;
     }
@@ -194,8 +206,9 @@ public static class Player
         return System.Convert.ChangeType(s, t, inv);
     }
 
-    /// <summary>Presses and releases a key; NAME+NAME (ctrl+z) presses them together, in that order.</summary>
-    static void Key(string name)
+    /// <summary>Presses a key, holds it for that many seconds (a frame when none) and releases it;
+    /// NAME+NAME (ctrl+z) presses them together, in that order.</summary>
+    static void Key(string name, float seconds)
     {
         var keys = new List<Key>();
         foreach (string part in name.Split('+'))
@@ -208,24 +221,51 @@ public static class Player
             keys.Add(key);
         }
         foreach (Key key in keys) Keyboard.current.Press(key);
-        Engine.RunFrame();
+        Engine.RunSeconds(seconds);
         foreach (Key key in keys) Keyboard.current.Release(key);
     }
 
-    /// <summary>The mouse goes to tile X,Y's place on the screen.</summary>
-    static void Point(int x, int y)
+    /// <summary>The modifier key (shift, alt, ctrl) named by the command's last word, if any.</summary>
+    static string Modifier(string[] parts)
+    {
+        string last = parts[parts.Length - 1].ToLowerInvariant();
+        return parts.Length > 2 && (last == "shift" || last == "alt" || last == "ctrl") ? last : null;
+    }
+
+    /// <summary>Does the action with the key held down, when one is named.</summary>
+    static void Holding(string key, Action act)
+    {
+        if (key == null || !Keyboard.TryParseKey(key, out Key k))
+        {
+            act();
+            return;
+        }
+        Keyboard.current.Press(k);
+        Engine.RunFrame();
+        act();
+        Keyboard.current.Release(k);
+    }
+
+    /// <summary>Tile X,Y's place on the screen.</summary>
+    static Vector2 OnScreen(int x, int y)
     {
         Vector3 world = Map.Instance != null && Map.grid != null
             ? Map.grid.GetWorldPosition(x, y, true)
             : TerrainEditor.grid.GetWorldPosition(x, y, true);
-        Mouse.current.SetPosition(Camera.main.WorldToScreenPoint(world));
+        return Camera.main.WorldToScreenPoint(world);
+    }
+
+    /// <summary>The mouse goes to a place on the screen.</summary>
+    static void Point(Vector2 screen)
+    {
+        Mouse.current.SetPosition(screen);
         Engine.RunFrame();
     }
 
     /// <summary>Clicks the map at tile X,Y.</summary>
     static void Tap(int x, int y, bool right)
     {
-        Point(x, y);
+        Point(OnScreen(x, y));
         MouseButton button = right ? MouseButton.Right : MouseButton.Left;
         Mouse.current.Press(button);
         Engine.RunFrame();
@@ -234,16 +274,40 @@ public static class Player
         Settle();
     }
 
-    /// <summary>Holds the left button down from tile X1,Y1 to X2,Y2, a tile a frame.</summary>
-    static void Drag(int[] p)
+    /// <summary>Holds a button down from tile X1,Y1 to X2,Y2, a tile a frame, along the places the
+    /// tiles had on the screen when the drag began.</summary>
+    static void Drag(int[] p, MouseButton button)
     {
         int steps = Math.Max(Math.Abs(p[2] - p[0]), Math.Abs(p[3] - p[1]));
-        Point(p[0], p[1]);
-        Mouse.current.Press(MouseButton.Left);
+        Vector2[] path = Enumerable.Range(0, steps + 1)
+            .Select(i => steps == 0 ? OnScreen(p[0], p[1]) : OnScreen(p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps)).ToArray();
+        Point(path[0]);
+        Mouse.current.Press(button);
         Engine.RunFrame();
-        for (int i = 1; i <= steps; i++) Point(p[0] + (p[2] - p[0]) * i / steps, p[1] + (p[3] - p[1]) * i / steps);
-        Mouse.current.Release(MouseButton.Left);
+        foreach (Vector2 place in path.Skip(1)) Point(place);
+        Mouse.current.Release(button);
         Settle();
+    }
+
+    /// <summary>The pointer moves onto NAME: the objects it leaves get pointer exit, those it
+    /// enters (NAME and the parents it was not on yet) pointer enter.</summary>
+    static void Hover(string name)
+    {
+        GameObject g = Find(name);
+        if (g == null) return;
+        var data = new PointerEventData(EventSystem.current) { pointerEnter = g };
+        var before = Chain(hovered);
+        var now = Chain(g);
+        foreach (GameObject left in before.Except(now)) foreach (var h in left.GetComponents<IPointerExitHandler>()) h.OnPointerExit(data);
+        foreach (GameObject entered in now.Except(before)) foreach (var h in entered.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(data);
+        hovered = g;
+    }
+
+    static List<GameObject> Chain(GameObject g)
+    {
+        var chain = new List<GameObject>();
+        for (Transform t = g != null ? g.transform : null; t != null; t = t.parent) chain.Add(t.gameObject);
+        return chain;
     }
 
     /// <summary>Presses the pointer on UI object NAME at X,Y from its position, drags it through any
@@ -285,7 +349,7 @@ public static class Player
         if (Get<TMP_Dropdown>(g) is TMP_Dropdown d) return d.value + (d.options.Count > d.value && d.value >= 0 ? " " + d.options[d.value].text : "");
         if (Get<Toggle>(g) is Toggle t) return t.isOn ? "on" : "off";
         if (Get<Slider>(g) is Slider s) return s.value.ToString(inv);
-        TMP_Text text = g.GetComponentsInChildren<TMP_Text>().FirstOrDefault();
+        TMP_Text text = g.GetComponentsInChildren<TMP_Text>().FirstOrDefault(t => t.enabled);
         return text != null ? text.text : "";
     }
 
@@ -296,7 +360,7 @@ public static class Player
             GameObject g = t.gameObject;
             if (word != "" && !g.name.Contains(word, StringComparison.OrdinalIgnoreCase)) continue;
             string kind = Get<Button>(g) != null ? "button" : Get<Toggle>(g) != null ? "toggle" : Get<TMP_InputField>(g) != null ? "input"
-                : Get<TMP_Dropdown>(g) != null ? "dropdown" : Get<Slider>(g) != null ? "slider" : Get<TMP_Text>(g) != null ? "text" : null;
+                : Get<TMP_Dropdown>(g) != null ? "dropdown" : Get<Slider>(g) != null ? "slider" : Get<TMP_Text>(g) is TMP_Text { enabled: true } ? "text" : null;
             if (kind != null) Console.WriteLine(kind + " " + g.name + ": " + Describe(g));
         }
     }
