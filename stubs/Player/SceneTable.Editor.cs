@@ -36,5 +36,6 @@ public static partial class SceneTable
         var tools = new GameObject("TerrainEditor.tools").AddComponent<ToggleGroup>();
         foreach (Toggle t in new[] { editor.moveCameraTgl, editor.brushTgl, editor.bucketTgl }) t.group = tools;
         editor.landTgl.isOn = editor.brushTgl.isOn = editor.smartBrushToggle.isOn = true;
+        CommonLinks();
     }
 }

@@ -10,14 +10,21 @@ public static partial class SceneTable
     static void GameScene()
     {
         Persistent();
+        // The session's listeners start before it, as the scene's execution order had them.
+        Add(typeof(RichPresenceTimer), typeof(DoubleToggleManager));
         Add(typeof(Session), typeof(Map), typeof(Events), typeof(EventGiver), typeof(Inputs), typeof(AreaPainter),
             typeof(SetupUI), typeof(SetupNationView), typeof(SetupCityView), typeof(SetupWar), typeof(BottomCanvas),
             typeof(PauseManager), typeof(SpeedAdjust), typeof(GodModePanel), typeof(NationView), typeof(NationViewPanelButtons),
             typeof(NationActionsView), typeof(NationEconomyView), typeof(CityPopup), typeof(PopupCommands),
             typeof(HistoryLogManager), typeof(StatsManager), typeof(BonusManager), typeof(EconomyManager),
-            typeof(DoubleToggleManager), typeof(NationDiplomacy), typeof(FlagGenerator), typeof(ModalFlagWindow),
-            typeof(ModalNationSelect), typeof(ModalWorkshopShare),
-            typeof(RichPresenceTimer), typeof(SettingsMenu));
+            typeof(NationDiplomacy), typeof(FlagGenerator), typeof(ModalFlagWindow),
+            typeof(ModalNationSelect), typeof(ModalWorkshopShare), typeof(SettingsMenu));
+        // The city marker prefab, in a parent that is off as a prefab is: copies are active.
+        var cityShelf = new GameObject("Events.cityPrefab.parent");
+        cityShelf.SetActive(false);
+        var city = new GameObject("Events.cityPrefab").AddComponent<CityLogic>();
+        city.transform.SetParent(cityShelf.transform, false);
+        Link(Object.FindFirstObjectByType<Events>(), "cityPrefab", city.gameObject);
         var bonuses = Object.FindFirstObjectByType<BonusManager>();
         bonuses.StaticBonuses = new List<StaticBonusBase> { Asset<Bonus_Land>(), Asset<Bonus_Cities>(), Asset<Bonus_Cores>(),
             Asset<Bonus_Alliance>(), Asset<Bonus_MostlyDesert>(), Asset<Bonus_Puppet>(), Asset<Bonus_PuppetMaster>(), Asset<Bonus_Trade>() };
@@ -51,13 +58,30 @@ public static partial class SceneTable
         var nationView = Get<NationView>();
         Link(nationView, "crownList", Blank(3));
         Under(Field<AllianceInfo>(nationView, "allianceInfo"), Field<GameObject>(nationView, "yesAllianceSection"));
-        Under(Field<GameObject>(nationView, "yesAllianceSection").transform, Field<GameObject>(nationView, "panelObject"));
+        // The views' widgets sit in their panels, so a closed view's widgets are off.
+        foreach (string widget in new[] { "goldInput", "goldEditAccept" }) Under(Field<Component>(nationView, widget), Field<GameObject>(nationView, "goldEditView"));
+        Panel(nationView);
+        // The actions and economy panels open from the panel buttons, which hide without a selected nation.
+        foreach (Component view in new Component[] { Get<NationActionsView>(), Get<NationEconomyView>() })
+        {
+            Panel(view);
+            Under(Field<GameObject>(view, "panelObject").transform, Get<NationViewPanelButtons>().gameObject);
+        }
+        Panel(Get<ModalNationSelect>(), "_modalWindow");
+        Panel(Get<ModalWorkshopShare>(), "_modalWindow");
+        Panel(Get<GodModePanel>(), "_viewObject");
+        Panel(Get<HistoryLogManager>(), "modalWindow");
+        // A city marker's gold text sits in its gold background, which hides with the gold display.
+        var cityMarker = Field<GameObject>(Get<Events>(), "cityPrefab").GetComponent<CityLogic>();
+        Under(Field<Component>(cityMarker, "goldText"), Field<RectTransform>(cityMarker, "goldBackgroundRect").gameObject);
         var setupNationView = Get<SetupNationView>();
         Under(Field<AllianceInfo>(setupNationView, "allianceInfo"), Field<GameObject>(setupNationView, "allianceBox"));
-        Under(Field<GameObject>(setupNationView, "allianceBox").transform, Field<GameObject>(setupNationView, "nationViewGO"));
+        Panel(setupNationView, "nationViewGO");
+        Panel(Get<SetupCityView>(), "cityView");
         Field<GameObject>(setupNationView, "nationViewGO").SetActive(false);
         SetupLinks();
         SimulationLinks();
+        CommonLinks();
     }
 
     /// <summary>The setup views' links: the map-click tools and modes share the click preventer group.</summary>
@@ -65,6 +89,10 @@ public static partial class SceneTable
     {
         var clickGroup = Field<UnityEngine.UI.ToggleGroup>(Get<Inputs>(), "leftClickPreventerToggles");
         foreach (string tool in new[] { "_spawnToggle", "_territoryToggle", "_spawnCitiesToggle", "_terrainToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupUI>(), tool).group = clickGroup;
+        // The random setup's widgets sit in its view, the others in the scenario view.
+        var setup = Get<SetupUI>();
+        foreach (string widget in new[] { "_nationCountSlider", "_cityCountSlider", "_playRandomButton" }) Under(Field<Component>(setup, widget), Field<GameObject>(setup, "_randomSimulationView"));
+        Panel(setup, "_scenarioView", "_randomSimulationView");
         foreach (string mode in new[] { "createJoinAllianceToggle", "addAllyToggle", "claimPuppetToggle", "addPuppetToggle", "annexToggle", "createWarToggle" }) Field<UnityEngine.UI.Toggle>(Get<SetupNationView>(), mode).group = clickGroup;
         foreach (var (slider, max, value) in new[] { ("_spawnSize", 10, 2), ("_territoryBrushSize", 50, 5), ("_terrainBrushSize", 50, 5) })
         {

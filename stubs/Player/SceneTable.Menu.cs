@@ -64,5 +64,6 @@ public static partial class SceneTable
                 Under(Field<Toggle>(showcase, toggle), Field<GameObject>(showcase, "presetDiplomacy"));
             }
         }
+        CommonLinks();
     }
 }
