@@ -36,6 +36,15 @@ public static partial class SceneTable
         var tools = new GameObject("TerrainEditor.tools").AddComponent<ToggleGroup>();
         foreach (Toggle t in new[] { editor.moveCameraTgl, editor.brushTgl, editor.bucketTgl }) t.group = tools;
         editor.landTgl.isOn = editor.brushTgl.isOn = editor.smartBrushToggle.isOn = true;
+        // Each side's number field beside its slider.
+        foreach (string side in new[] { "width", "height" })
+        {
+            var slider = Field<Slider>(setup, side + "Slider");
+            var input = new GameObject("MapEditorSetup." + side + "Input").AddComponent<TMPro.TMP_InputField>();
+            input.transform.SetParent(slider.transform.parent, false);
+            input.contentType = TMPro.TMP_InputField.ContentType.IntegerNumber;
+            Link(input.gameObject.AddComponent<SliderValueText>(), "slider", slider);
+        }
         CommonLinks();
     }
 }

@@ -78,6 +78,8 @@ public static partial class SceneTable
         Under(Field<AllianceInfo>(setupNationView, "allianceInfo"), Field<GameObject>(setupNationView, "allianceBox"));
         Panel(setupNationView, "nationViewGO");
         Panel(Get<SetupCityView>(), "cityView");
+        Numbers((Get<SetupUI>(), "_yearInput"), (setupNationView, "goldInput"), (setupNationView, "bonusInput"), (nationView, "goldInput"),
+            (Field<AllianceInfo>(setupNationView, "allianceInfo"), "unityInput"), (Field<AllianceInfo>(nationView, "allianceInfo"), "unityInput"));
         Field<GameObject>(setupNationView, "nationViewGO").SetActive(false);
         SetupLinks();
         SimulationLinks();
