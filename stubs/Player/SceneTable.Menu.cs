@@ -66,5 +66,6 @@ public static partial class SceneTable
                 Under(Field<Toggle>(showcase, toggle), Field<GameObject>(showcase, "presetDiplomacy"));
             }
         }
+        CommonLinks();
     }
 }
