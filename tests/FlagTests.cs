@@ -98,7 +98,7 @@ public class FlagTests
         using var run = FlagWindow(out Nation nation);
         run.Do("click " + D + "toggleViewBtn", "show " + D + "flagCountText", "click " + D + "flagTogglePrefab(Clone)", "click " + D + "applyFlagButton",
             "click ModalFlagWindow.confirmButton", "wait 1", "key escape", "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Plain", "wait 1");
-        Assert.Contains("flagCountText: fl_flag_count: 6", run.Output);
+        Assert.Contains("flagCountText: " + LocalizationSystem.Localize("fl_flag_count") + ": 6", run.Output);
         Assert.All(nation.flag.GetPixels(), c => Assert.Equal(Color.black, c));
         var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
         DataCollection save = files.LoadSave(run.File("Saves", "Plain"));

@@ -61,6 +61,7 @@ public static partial class SceneTable
         // The views' widgets sit in their panels, so a closed view's widgets are off.
         foreach (string widget in new[] { "goldInput", "goldEditAccept" }) Under(Field<Component>(nationView, widget), Field<GameObject>(nationView, "goldEditView"));
         Panel(nationView);
+        Under(Field<Component>(Get<NationDiplomacy>(), "relationsText"), Field<GameObject>(nationView, "panelObject"));
         // The actions and economy panels open from the panel buttons, which hide without a selected nation.
         foreach (Component view in new Component[] { Get<NationActionsView>(), Get<NationEconomyView>() })
         {
