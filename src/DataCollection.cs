@@ -89,7 +89,7 @@ public class DataCollection
 
     /// <summary>
     /// Any data type other than Map falls into the scenario branches; a source that is neither
-    /// Standard nor Custom is treated as Workshop.
+    /// Premade nor Custom is treated as Workshop.
     /// </summary>
     public string GetTypeText()
     {

@@ -67,7 +67,7 @@ public class FlagToggle : MonoBehaviour
         GetComponent<Image>().sprite = flagGroup.unsavedChanges ? editedSprite : normalSprite;
         onImage.sprite = flagGroup.unsavedChanges ? onSpriteYellow : onSpriteGreen;
 
-        // Any source other than PreMade or Custom gets the workshop colour.
+        // Any source other than Premade or Custom gets the workshop colour.
         groupDataSourceImage.color = flagGroup.dataSource == DataSource.Premade ? premadeColor : (flagGroup.dataSource == DataSource.Custom ? customColor : workshopColor);
 
         //flag scroll list things

@@ -469,7 +469,8 @@ public class LandTile : ILandTileListener
 
     /// <summary>
     /// Left is refused at x 0, and right is refused when the right neighbour wraps to x 0, unless
-    /// the map loops. Up and down are never refused, so every return value can be null.
+    /// the map loops. Up and down are never refused; on the top and bottom rows they are the tile
+    /// itself.
     /// </summary>
     private LandTile GetAttackTarget()
     {

@@ -17,7 +17,7 @@ public class PersistentDataManager : MySingletonPersistent<PersistentDataManager
 
     public void LoadFlagsForCollection(DataCollection collection)
     {
-        // MyLand collections and games older than 4.0.0 have no flag canvas, so flags stay unset.
+        // Map collections and games older than 4.0.0 have no flag canvas, so flags stay unset.
         if (collection.dataType == DataType.Map || !collection.gameData.IsVersionOrNewerThan("4.0.0"))
         {
             return;
