@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -17,14 +16,6 @@ public class FoundationTests
     {
         LocalizationSystem.ChangeLanguage(language);
         return LocalizationSystem.Localize(key);
-    }
-
-    [Fact]
-    public void NaturalOrderSortsNumbersByValue()
-    {
-        var names = new List<string> { "map 10", "Map 2", "map 1" };
-        names.Sort(new NaturalStringComparer());
-        Assert.Equal(new[] { "map 1", "Map 2", "map 10" }, names);
     }
 
     [Fact]

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -27,40 +25,6 @@ public class ModelTests
             Assert.Equal(t, MapUtils.GetLandType(MapUtils.GetTerrainImageColor(t)));
         }
         Assert.Equal(Terrain.Forest, MapUtils.GetLandType(new Color32(35, 35, 35, 255)));
-    }
-
-    [Fact]
-    public void TwentyNationsExpandWarAndTradeCitiesAndTheSaveHoldsThem()
-    {
-        using var run = new GameRun().RandomWorld(20, 10);
-        var startOwners = Events.allCities.ToDictionary(c => c, c => c.owner);
-        var startArea = Events.activeNations.ToDictionary(n => n, n => n.area);
-        var warsSeen = new HashSet<War>();
-        bool warEnded = false;
-        for (int i = 0; i < 12; i++)
-        {
-            run.Do("wait 10");
-            var now = Events.activeNations.SelectMany(n => n.wars).ToHashSet();
-            warEnded |= warsSeen.Any(w => !now.Contains(w));
-            warsSeen.UnionWith(now);
-        }
-        Assert.Contains(startArea, p => p.Key.area > p.Value);
-        Assert.Contains(startArea, p => p.Key.destroyed || p.Key.area < p.Value);
-        Assert.NotEmpty(warsSeen);
-        Assert.True(warEnded);
-        Assert.Contains(startOwners, p => p.Key.owner != p.Value);
-        foreach (City c in Events.allCities)
-        {
-            Assert.Same(c, c.tile.city);
-            Assert.Same(c.tile.owner, c.owner);
-            Assert.True(c.owner == null || c.owner.cities.Contains(c));
-        }
-
-        run.Do("key escape", "click PauseManager.save", "type ModalInputPanel._inputField World");
-        var saved = JsonUtility.FromJson<GameData>(File.ReadAllText(run.File("Saves", "World", "Save.aoc")));
-        Assert.Equal(Events.allCities.Count, saved.cities.Count);
-        Assert.Equal(Events.alliances.Select(a => a.name), saved.alliances.Select(a => a.name));
-        Assert.Equal(0, Engine.errors);
     }
 
     [Fact]

@@ -30,10 +30,11 @@ public class SimulationTests
     /// <summary>A random world that has filled its land, paused.</summary>
     static GameRun Paused() => new GameRun().RandomWorld(10, 10).Do("wait 8", "key space");
 
-    /// <summary>The nation with the most cities that can revolt, and a neighbour that neither is allied, at war with or a puppet of.</summary>
-    static (Nation, Nation) Neighbours() => Events.activeNations.OrderByDescending(n => n.GetCityCount()).SelectMany(a => a.neighbours.Select(b => (a, b)))
+    /// <summary>The nation with the most cities that can revolt, and a neighbour that neither is allied, at war with or a puppet of
+    /// (with peace: neither is at war at all).</summary>
+    static (Nation, Nation) Neighbours(bool peace = false) => Events.activeNations.OrderByDescending(n => n.GetCityCount()).SelectMany(a => a.neighbours.Select(b => (a, b)))
         .First(p => !p.b.destroyed && p.b.neighbours.Contains(p.a) && !p.a.IsWarEnemyOf(p.b)
-            && new[] { p.a, p.b }.All(n => !n.IsAllied() && !n.IsPuppet() && !n.IsLiege()));
+            && new[] { p.a, p.b }.All(n => !n.IsAllied() && !n.IsPuppet() && !n.IsLiege() && !(peace && n.IsAtWar())));
 
     static bool Recolours(GameRun run, params string[] commands)
     {
@@ -47,6 +48,7 @@ public class SimulationTests
     {
         using var run = new GameRun().RandomWorld(60, 20).Do(Fastest);
         var startArea = Events.activeNations.ToDictionary(n => n, n => n.area);
+        var startOwners = Events.allCities.ToDictionary(c => c, c => c.owner);
         var kinds = new[] { Kind.DeclaredWar, Kind.ConqueredBy, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.AllianceDisband, Kind.UnionFormed }.ToHashSet();
         var held = new Dictionary<BonusHit, Nation>();
         bool truce = false, battle = false, bonusGone = false;
@@ -61,6 +63,9 @@ public class SimulationTests
         Assert.Empty(kinds.Except(Kinds(Log())));
         Assert.True(truce && battle && bonusGone);
         Assert.Contains(startArea, p => p.Key.area > p.Value);
+        // Cities change hands, and the city, its tile and its owner still agree.
+        Assert.Contains(startOwners, p => p.Key.owner != p.Value);
+        Assert.All(Events.allCities, c => Assert.True(c.tile.city == c && c.tile.owner == c.owner && (c.owner == null || c.owner.cities.Contains(c))));
         Assert.Contains(held.Keys, h => BonusManager.Instance.RandomBasedTemporaries.Contains(h.bonus));
         Assert.Contains(Events.activeNations, n => n.incomeHistory.Count > 0 && n.staticBonuses.Any(h => h.bonus is SpendatureBase));
         Assert.Equal(0, Engine.errors);
@@ -341,17 +346,17 @@ public class SimulationTests
     public void TheAISwitchesStopTheirBehaviour()
     {
         using var run = new GameRun().RandomWorld(20, 10).Do("wait 3", "key space", "click BottomCanvas.godMode");
-        var (liege, puppet) = Neighbours();
+        var (liege, puppet) = Neighbours(peace: true);
         run.Do(new[] { "startWars", "createAlliances", "joinAlliances", "revolts", "createPuppets", "puppetIntegration", "puppetRevolts" }.Select(t => "click GodModePanel._wai_" + t).ToArray())
             .Do("click BottomCanvas.godMode", Tap(liege.capital), "click NationViewPanelButtons.actionsToggle", "click NationActionsView.puppetToggle", Tap(puppet.capital));
         Assert.Same(liege, puppet.GetLiege());
         int logged = Log().Count;
         run.Do(Fastest).Do("key space", "wait 20");
         Assert.Empty(Kinds(Log().Skip(logged)).Intersect(new[] { Kind.DeclaredWar, Kind.FormedAlliance, Kind.JoinedAlliance, Kind.Revolted, Kind.GainedPuppet }));
-        Assert.True(puppet.destroyed || (puppet.puppetIntegration == 0 && puppet.GetLiege() == liege));
+        Assert.True(puppet.puppetIntegration == 0 && puppet.GetLiege() == liege);
         int area = puppet.area;
         run.Do("click BottomCanvas.godMode", "click GodModePanel._wai_puppetIntegration", "click BottomCanvas.godMode", "wait 20");
-        Assert.True(puppet.destroyed || puppet.puppetIntegration > 0 || puppet.area < area);
+        Assert.True(puppet.puppetIntegration > 0 || puppet.area < area || puppet.killerId == liege.id);
         Assert.Equal(0, Engine.errors);
     }
 }

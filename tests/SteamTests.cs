@@ -91,10 +91,10 @@ public class SteamTests
         Assert.Contains("[Discord] activity details=At the Main Menu", run.Output);
         run.RandomWorld(4, 3).Do("wait 11");
         Assert.Contains("[Steam] rich presence steam_display=#Status_SimulatingWorldInTheYearX", run.Output);
-        // The last presence: Steam's year and Discord's year and leader agree with the game's.
+        // The last presence, sent 10 s into a world that starts in year 1 and ages a year in 6 s:
+        // Steam's and Discord's year are 2, and the leader is one of the game's nations.
         var last = Regex.Matches(run.Output, @"rich presence currentYear=(\d+)\n.*\n\[Discord\] activity details=Simulating a World in (\d+) state=(.+) is in the lead!").Last();
-        Assert.Equal(last.Groups[1].Value, last.Groups[2].Value);
-        Assert.InRange(int.Parse(last.Groups[1].Value), 1, TimeFunctions.GetCurrentYear());
+        Assert.Equal(("2", "2"), (last.Groups[1].Value, last.Groups[2].Value));
         Assert.Contains(last.Groups[3].Value, Events.allNations.Select(n => n.name));
         Assert.Equal(0, Engine.errors);
     }
