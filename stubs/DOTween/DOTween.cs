@@ -6,8 +6,6 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-
     public class DOTween
     {
         internal static readonly List<Tween> running = new List<Tween>();
@@ -42,7 +40,7 @@ namespace DG.Tweening
         {
             foreach (Tween t in running.ToArray())
             {
-                if (t.active && t.playing) t.Step(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
+                if (t.active) t.Step(t.unscaled ? Time.unscaledDeltaTime : Time.deltaTime);
             }
         }
 
@@ -68,11 +66,11 @@ namespace DG.Tweening
         public static TweenerCore<Vector3> DOScale(this Transform target, float endValue, float duration)
             => target.DOScale(Vector3.one * endValue, duration);
 
-        public static TweenerCore<Vector3> DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
+        public static TweenerCore<Vector3> DOMove(this Transform target, Vector3 endValue, float duration)
             => DOTween.Make(target, () => target.position, v => target.position = v, endValue, duration);
 
         // Fast rotation: each angle takes the shorter way round.
-        public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static TweenerCore<Vector3> DORotate(this Transform target, Vector3 endValue, float duration)
             => DOTween.Run(new TweenerCore<Vector3>(target, () => target.eulerAngles, v => target.eulerAngles = v,
                 (a, b, t) => new Vector3(a.x + Turn(a.x, b.x) * t, a.y + Turn(a.y, b.y) * t, a.z + Turn(a.z, b.z) * t),
                 endValue, duration));
@@ -97,7 +95,7 @@ namespace DG.Tweening
         public static TweenerCore<float> DOFade(this CanvasGroup target, float endValue, float duration)
             => DOTween.Make(target, () => target.alpha, a => target.alpha = a, endValue, duration);
 
-        public static TweenerCore<Vector2> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static TweenerCore<Vector2> DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
             => DOTween.Make(target, () => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration);
     }
 
@@ -105,16 +103,7 @@ namespace DG.Tweening
     {
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.unscaled = isIndependentUpdate; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tweener
-        {
-            t.loops = loops == 0 ? 1 : loops;
-            t.loopType = loopType;
-            return t;
-        }
     }
 
     public delegate void TweenCallback();
@@ -129,8 +118,5 @@ namespace DG.Tweening
             t.active = false;
             (t as Sequence)?.KillChildren();
         }
-
-        public static T Play<T>(this T t) where T : Tween { t.playing = true; return t; }
-        public static T Pause<T>(this T t) where T : Tween { t.playing = false; return t; }
     }
 }

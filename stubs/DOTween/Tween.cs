@@ -7,42 +7,24 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, OutBack }
-    public enum LoopType { Restart, Yoyo }
-
     public abstract class Tween
     {
         internal object target;
         internal float duration, delay, elapsed;
-        internal int loops = 1;
-        internal LoopType loopType;
-        internal Ease ease = Ease.OutQuad;
-        internal bool unscaled, playing = true, active = true;
+        internal bool unscaled, active = true;
         internal TweenCallback onComplete;
-
-        public bool IsActive() => active;
 
         internal bool TargetGone => target is UnityEngine.Object o && o == null;
 
         // Moves to the given time from the tween's start (after its delay); true once it has ended.
         internal bool GoTo(float time)
         {
-            float loopLength = duration;
-            bool ended = loops >= 0 && time >= loopLength * loops;
-            float t;
-            if (loopLength <= 0f) t = 1f;
-            else if (ended) t = loops % 2 == 0 && loopType == LoopType.Yoyo ? 0f : 1f;
-            else
-            {
-                int loop = (int)(time / loopLength);
-                t = (time - loop * loopLength) / loopLength;
-                if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1f - t;
-            }
-            Apply(t, loops >= 0 ? Mathf.Min(time, loopLength * loops) : time);
+            bool ended = time >= duration;
+            Apply(duration <= 0f || ended ? 1f : time / duration, Mathf.Min(time, duration));
             return ended;
         }
 
-        // t is the position in the current loop (0..1), time the time since the start.
+        // t is the position in the tween (0..1), time the time since the start.
         internal abstract void Apply(float t, float time);
 
         // As DOTween's safe mode does, an exception in the callback is logged, not thrown.
@@ -71,30 +53,10 @@ namespace DG.Tweening
                 Complete();
             }
         }
-
-        internal static float Evaluate(Ease ease, float t)
-        {
-            switch (ease)
-            {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1f - Mathf.Cos(t * Mathf.PI / 2f);
-                case Ease.OutSine: return Mathf.Sin(t * Mathf.PI / 2f);
-                case Ease.InOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) / 2f;
-                case Ease.InCubic: return t * t * t;
-                case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
-                case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) * (-2f * t + 2f) / 2f;
-                case Ease.OutBack: return 1f + 2.70158f * (t - 1f) * (t - 1f) * (t - 1f) + 1.70158f * (t - 1f) * (t - 1f);
-                default: return 1f - (1f - t) * (1f - t);
-            }
-        }
     }
 
-    public abstract class Tweener : Tween { }
-
     // A tween of one value of type T, read and written through the target's getter and setter.
-    public class TweenerCore<T> : Tweener
+    public class TweenerCore<T> : Tween
     {
         readonly Func<T> getter;
         readonly Action<T> setter;
@@ -129,7 +91,8 @@ namespace DG.Tweening
                 startValue = getter();
                 started = true;
             }
-            setter(lerp(startValue, endValue, Evaluate(ease, t)));
+            // DOTween's default ease, OutQuad.
+            setter(lerp(startValue, endValue, 1f - (1f - t) * (1f - t)));
         }
     }
 
@@ -151,7 +114,7 @@ namespace DG.Tweening
             t.delay = 0f;
             lastInsert = at;
             items.Add((at, t));
-            duration = Mathf.Max(duration, at + t.duration * Mathf.Max(t.loops, 1));
+            duration = Mathf.Max(duration, at + t.duration);
             return this;
         }
 
