@@ -1,6 +1,5 @@
 // Stand-in for the Discord game SDK. There is no Discord app here: the SDK starts without one,
-// keeps the last activity set (ActivityManager.last, which tests read), logs it, and answers Ok
-// through the callback on the next RunCallbacks.
+// logs the activity set, and answers Ok through the callback on the next RunCallbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,7 +8,7 @@ namespace Discord
 {
     public enum Result { Ok = 0, InternalError = 4 }
 
-    public enum CreateFlags { Default = 0, NoRequireDiscord = 1 }
+    public enum CreateFlags { NoRequireDiscord = 1 }
 
     public class ResultException : Exception
     {
@@ -75,9 +74,6 @@ namespace Discord
         public delegate void UpdateActivityHandler(Result result);
         public delegate void ClearActivityHandler(Result result);
 
-        /// <summary>The activity shown now, null when cleared.</summary>
-        public static Activity? last;
-
         readonly Discord discord;
 
         internal ActivityManager(Discord discord)
@@ -87,14 +83,12 @@ namespace Discord
 
         public void UpdateActivity(Activity activity, UpdateActivityHandler callback)
         {
-            last = activity;
             Debug.Log($"[Discord] activity details={activity.Details} state={activity.State} start={activity.Timestamps.Start}");
             discord.pending.Enqueue(() => callback(Result.Ok));
         }
 
         public void ClearActivity(ClearActivityHandler callback)
         {
-            last = null;
             Debug.Log("[Discord] activity cleared");
             discord.pending.Enqueue(() => callback(Result.Ok));
         }

@@ -158,8 +158,7 @@ namespace Steamworks
 
     public struct AppId_t
     {
-        public uint m_AppId;
-        public AppId_t(uint value) { m_AppId = value; }
+        public AppId_t(uint value) { }
     }
 
     public struct CSteamID
@@ -167,7 +166,6 @@ namespace Steamworks
         public ulong m_SteamID;
         public CSteamID(ulong id) { m_SteamID = id; }
         public uint GetAccountID() => (uint)(m_SteamID & 0xFFFFFFFFul);
-        public override string ToString() => m_SteamID.ToString();
     }
 
     public struct PublishedFileId_t
@@ -189,7 +187,7 @@ namespace Steamworks
         public UGCUpdateHandle_t(ulong value) { m_UGCUpdateHandle = value; }
     }
 
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2, k_EResultInvalidParam = 8, k_EResultFileNotFound = 9 }
+    public enum EResult { k_EResultOK = 1, k_EResultInvalidParam = 8, k_EResultFileNotFound = 9 }
     public enum EWorkshopFileType { k_EWorkshopFileTypeCommunity = 0 }
     public enum ERemoteStoragePublishedFileVisibility { k_ERemoteStoragePublishedFileVisibilityPublic = 0, k_ERemoteStoragePublishedFileVisibilityPrivate = 2 }
     public enum EUserUGCList { k_EUserUGCList_Published = 0 }
@@ -208,7 +206,6 @@ namespace Steamworks
     public struct SubmitItemUpdateResult_t
     {
         public EResult m_eResult;
-        public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
         public PublishedFileId_t m_nPublishedFileId;
     }
 
@@ -217,7 +214,6 @@ namespace Steamworks
         public UGCQueryHandle_t m_handle;
         public EResult m_eResult;
         public uint m_unNumResultsReturned;
-        public uint m_unTotalMatchingResults;
     }
 
     public struct SteamUGCDetails_t
@@ -227,7 +223,6 @@ namespace Steamworks
         public string m_rgchTitle;
         public string m_rgchDescription;
         public ulong m_ulSteamIDOwner;
-        public uint m_rtimeCreated;
         public uint m_rtimeUpdated;
         /// <summary>The tags, comma separated.</summary>
         public string m_rgchTags;

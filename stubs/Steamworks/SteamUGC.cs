@@ -24,7 +24,6 @@ namespace Steamworks
             public List<string> tags = new List<string>();
             public ulong owner;
             public ERemoteStoragePublishedFileVisibility visibility = ERemoteStoragePublishedFileVisibility.k_ERemoteStoragePublishedFileVisibilityPrivate;
-            public uint created;
             public uint updated;
             public string preview;
         }
@@ -69,7 +68,7 @@ namespace Steamworks
 
         public static SteamAPICall_t CreateItem(AppId_t nConsumerAppId, EWorkshopFileType eFileType)
         {
-            var item = new Item { owner = SteamUser.GetSteamID().m_SteamID, created = Now, updated = Now };
+            var item = new Item { owner = SteamUser.GetSteamID().m_SteamID, updated = Now };
             lock (SteamAPI.gate)
             {
                 item.id = AllItems().Select(i => i.id).DefaultIfEmpty(0ul).Max() + 1;
@@ -214,7 +213,6 @@ namespace Steamworks
                     query.results = query.ids != null ? matching : matching.Skip((int)(query.page - 1) * PageSize).Take(PageSize).ToList();
                     completed.m_eResult = EResult.k_EResultOK;
                     completed.m_unNumResultsReturned = (uint)query.results.Count;
-                    completed.m_unTotalMatchingResults = (uint)matching.Count;
                 }
             }
             return SteamAPI.PostCallResult(completed);
@@ -228,7 +226,6 @@ namespace Steamworks
             details.m_rgchTitle = item.title;
             details.m_rgchDescription = longDescription || item.description.Length <= ShortDescriptionLength ? item.description : item.description.Substring(0, ShortDescriptionLength);
             details.m_ulSteamIDOwner = item.owner;
-            details.m_rtimeCreated = item.created;
             details.m_rtimeUpdated = item.updated;
             details.m_rgchTags = string.Join(",", item.tags);
             return details;
