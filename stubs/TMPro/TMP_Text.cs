@@ -8,16 +8,11 @@ using UnityEngine.UI;
 namespace TMPro
 {
     [Flags]
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32, Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512 }
+    public enum FontStyles { Normal = 0, Underline = 4 }
 
-    public enum TextAlignmentOptions
-    {
-        TopLeft = 257, Top = 258, TopRight = 260,
-        Left = 513, Center = 514, Right = 516,
-        BottomLeft = 1025, Bottom = 1026, BottomRight = 1028,
-    }
+    public enum TextAlignmentOptions { TopLeft = 257 }
 
-    public enum TextWrappingModes { NoWrap = 0, Normal = 1, PreserveWhitespace = 2, PreserveWhitespaceNoWrap = 3 }
+    public enum TextWrappingModes { NoWrap = 0, Normal = 1 }
 
     public class TMP_FontAsset : ScriptableObject { }
 
@@ -37,7 +32,6 @@ namespace TMPro
         public TextWrappingModes textWrappingMode { get; set; } = TextWrappingModes.Normal;
         public Vector4 margin { get; set; }
 
-        public void SetText(string sourceText) => text = sourceText;
         public void ForceMeshUpdate() { }
 
         string[] Lines => m_text.Split('\n');
@@ -50,8 +44,7 @@ namespace TMPro
             get
             {
                 float width = rectTransform.rect.width;
-                bool noWrap = textWrappingMode == TextWrappingModes.NoWrap || textWrappingMode == TextWrappingModes.PreserveWhitespaceNoWrap;
-                return noWrap && width > 0 && preferredWidth > width;
+                return textWrappingMode == TextWrappingModes.NoWrap && width > 0 && preferredWidth > width;
             }
         }
     }
