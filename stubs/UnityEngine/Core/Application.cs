@@ -8,7 +8,7 @@ namespace UnityEngine
     public enum SystemLanguage
     {
         English, German, French, Spanish, Italian, Portuguese, Russian, Ukrainian, Polish, Finnish,
-        Turkish, Japanese, Chinese, ChineseSimplified, ChineseTraditional, Korean, Unknown
+        Turkish, Japanese, Chinese, ChineseSimplified
     }
 
     public static class Application

@@ -18,10 +18,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public TextAsset() : this("") { }
-        public TextAsset(string text) { this.text = text; bytes = Encoding.UTF8.GetBytes(text); }
-        internal TextAsset(byte[] data) { bytes = data; text = Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
+        public TextAsset(string text) { this.text = text; }
+        internal TextAsset(byte[] data) { text = Encoding.UTF8.GetString(data).TrimStart('\uFEFF'); }
         public string text { get; }
-        public byte[] bytes { get; }
-        public override string ToString() => text;
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour: components on a GameObject,
 // enabling, coroutines and delayed calls. The engine's messages (Awake, Start, Update, ...) are
 // called by Engine.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -17,7 +16,6 @@ namespace UnityEngine
         public override string name { get => owner != null ? owner.name : base.name; set { if (owner != null) owner.name = value; else base.name = value; } }
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
@@ -49,13 +47,12 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            var c = new Coroutine(this, routine);
+            var c = new Coroutine(routine);
             coroutines.Add(c);
             c.Step();
             return c;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines) if (c.root == routine) c.done = true; }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
 
         public static void print(object message) => Debug.Log(message);

@@ -100,7 +100,6 @@ namespace UnityEngine
             SceneManager.LoadPending();
             FrameEnded?.Invoke();
             frame++;
-            Time.frameCount = frame;
             Time.time += Time.deltaTime;
             Time.unscaledTime += FrameTime;
         }

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -26,10 +25,8 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public Scene scene => SceneManager.GetActiveScene();
 
         public void SetActive(bool value)
         {
@@ -72,8 +69,5 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public static GameObject Find(string name)
-            => Engine.allObjects.FirstOrDefault(g => !g.destroyed && !g.isAsset && g.activeInHierarchy && g.name == name);
     }
 }

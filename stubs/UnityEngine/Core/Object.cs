@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum FindObjectsInactive { Exclude, Include }
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -23,7 +23,6 @@ namespace UnityEngine
             copy.id = nextId++;
             return copy;
         }
-        public override string ToString() => name;
 
         public static implicit operator bool(Object o) => !IsNull(o);
         static bool IsNull(Object o) => o is null || o.destroyed;
@@ -55,12 +54,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             T copy = (T)Engine.Clone(original, null);
-            Engine.TransformOf(copy).position = position;
-            return copy;
-        }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            T copy = (T)Engine.Clone(original, parent);
             Engine.TransformOf(copy).position = position;
             return copy;
         }

@@ -11,20 +11,19 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public int buildIndex { get; internal set; }
-        public string name { get; internal set; }
     }
 
     public static class SceneManager
     {
-        static readonly Dictionary<int, (string name, Action build, Action link)> scenes = new Dictionary<int, (string, Action, Action)>();
-        static Scene active = new Scene { buildIndex = -1, name = "" };
+        static readonly Dictionary<int, (Action build, Action link)> scenes = new Dictionary<int, (Action, Action)>();
+        static Scene active = new Scene { buildIndex = -1 };
         static int? pending;
 
         public static event Action<Scene, Scene> activeSceneChanged;
 
         /// <summary>Stand-in only: what scene <paramref name="index"/> holds: the build adds its
         /// objects; the link, run once the null fields are filled, sets the links between them.</summary>
-        public static void Register(int index, string name, Action build, Action link = null) => scenes[index] = (name, build, link);
+        public static void Register(int index, string name, Action build, Action link = null) => scenes[index] = (build, link);
 
         public static Scene GetActiveScene() => active;
 
@@ -41,7 +40,7 @@ namespace UnityEngine.SceneManagement
                 Engine.DestroyNow(g);
             }
             Scene old = active;
-            active = new Scene { buildIndex = index, name = scenes[index].name };
+            active = new Scene { buildIndex = index };
             Engine.BuildScene(scenes[index].build, scenes[index].link);
             activeSceneChanged?.Invoke(old, active);
         }

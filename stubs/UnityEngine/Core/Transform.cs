@@ -1,6 +1,6 @@
 // Stand-in for the engine's Transform and RectTransform: the parent/child hierarchy with
-// positions. A child asked for by index or name that the missing scene would have held is made
-// on demand.
+// positions. A child asked for by index that the missing scene would have held is made on
+// demand.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -23,9 +23,7 @@ namespace UnityEngine
             get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
-        public Quaternion rotation { get => localRotation; set => localRotation = value; }
         public Vector3 eulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 up => Vector3.up;
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -49,13 +47,6 @@ namespace UnityEngine
             }
             return children[index];
         }
-        public Transform Find(string n)
-        {
-            foreach (Transform c in children) if (c.name == n) return c;
-            var made = new GameObject(n).transform;
-            made.SetParent(this, false);
-            return made;
-        }
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         public void SetSiblingIndex(int i)
         {
@@ -65,7 +56,6 @@ namespace UnityEngine
         }
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public Vector3 InverseTransformPoint(Vector3 p) => p - position;
-        public void Rotate(Vector3 euler) => eulerAngles += euler;
         public void Rotate(Vector3 axis, float angle) => eulerAngles += axis * angle;
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
