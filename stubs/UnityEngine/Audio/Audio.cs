@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
         AudioClip() { }
     }
 

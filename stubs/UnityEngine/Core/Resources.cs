@@ -136,6 +136,5 @@ namespace UnityEngine
         public static string ToJson(object obj, bool prettyPrint)
             => JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
         public static T FromJson<T>(string json) => JsonConvert.DeserializeObject<T>(json, Settings);
-        public static object FromJson(string json, Type type) => JsonConvert.DeserializeObject(json, type, Settings);
     }
 }

@@ -19,11 +19,10 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
 
         public InputButton button;
         public Vector2 position;
-        public Vector2 delta;
         public GameObject pointerEnter;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -52,7 +51,6 @@ namespace UnityEngine.EventSystems
 
 
         public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         public void SetSelectedGameObject(GameObject go)
         {

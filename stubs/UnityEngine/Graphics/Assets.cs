@@ -7,8 +7,6 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        /// <summary>The pivot in pixels from the rect's bottom-left corner.</summary>
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100f;
         public Vector4 border { get; private set; }
 
@@ -17,25 +15,21 @@ namespace UnityEngine
         {
             texture = (Texture2D)System.Activator.CreateInstance(typeof(Texture2D), true);
             rect = new Rect(0f, 0f, texture.width, texture.height);
-            pivot = rect.size / 2f;
         }
 
-        Sprite(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        Sprite(Texture2D texture, Rect rect, float pixelsPerUnit)
         {
             this.texture = texture;
             this.rect = rect;
-            this.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
             this.pixelsPerUnit = pixelsPerUnit;
         }
 
-        /// <summary>pivot is given as a fraction of the rect (0.5, 0.5 = centre).</summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-            => new Sprite(texture, rect, pivot, pixelsPerUnit);
+            => new Sprite(texture, rect, pixelsPerUnit);
     }
 
     public class Material : Object
     {
-        public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
 
         Material() { }

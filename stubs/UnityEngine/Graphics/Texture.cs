@@ -6,9 +6,9 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+    public enum TextureFormat { RGBA32 = 4 }
+    public enum FilterMode { Point, Bilinear }
+    public enum TextureWrapMode { Repeat, Clamp }
 
     public class Texture : Object
     {
@@ -130,7 +130,7 @@ namespace UnityEngine
     public static class ImageConversion
     {
         /// <summary>Replaces the texture's size and pixels with the PNG or JPG image; false if the bytes are no image.</summary>
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable = false)
+        public static bool LoadImage(this Texture2D tex, byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             StbImageSharp.ImageResult image;

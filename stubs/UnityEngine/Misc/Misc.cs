@@ -14,10 +14,5 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 center, float radius) { }
     }
 
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        LowerLeft, LowerCenter, LowerRight
-    }
+    public enum TextAnchor { UpperLeft, MiddleLeft, LowerLeft }
 }

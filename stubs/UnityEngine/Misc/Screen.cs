@@ -4,7 +4,6 @@ namespace UnityEngine
     public struct Resolution
     {
         public int width, height;
-        public override string ToString() => $"{width} x {height}";
     }
 
     public static class Screen

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public virtual float minHeight { get; set; } = -1;
-        public virtual float preferredWidth { get; set; } = -1;
         public virtual float preferredHeight { get; set; } = -1;
     }
 }

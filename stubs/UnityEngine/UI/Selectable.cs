@@ -1,6 +1,5 @@
 // Stand-in for the engine's Selectable, Navigation and Button: interactability (with the
 // CanvasGroups above), selection through the EventSystem, and the click event.
-using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -8,20 +7,14 @@ namespace UnityEngine.UI
 {
     public struct Navigation
     {
-        [Flags]
-        public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
-
-        public Mode mode { get; set; }
         public Selectable selectOnDown { get; set; }
-
-        public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
     public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
     {
         bool interactableFlag = true;
 
-        public Navigation navigation { get; set; } = Navigation.defaultNavigation;
+        public Navigation navigation { get; set; }
         public bool interactable { get => interactableFlag; set => interactableFlag = value; }
 
         // As the engine does: a CanvasGroup above that is not interactable blocks this one too.
@@ -33,7 +26,6 @@ namespace UnityEngine.UI
                 foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
                 {
                     if (g.enabled && !g.interactable) return false;
-                    if (g.enabled && g.ignoreParentGroups) return true;
                 }
             }
             return true;

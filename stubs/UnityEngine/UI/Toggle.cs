@@ -91,6 +91,5 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() => Members.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
     }
 }
