@@ -1,15 +1,11 @@
 // Stand-in for the Input System's controls (InputControl, AxisControl, ButtonControl, KeyControl,
-// Vector2Control): values set by the devices, with this-frame press and release flags.
+// Vector2Control): values set by the devices, with a this-frame press flag.
 using System;
-using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
     public abstract class InputControl
     {
-        public string name { get; internal set; }
-        public InputDevice device { get; internal set; }
-
         internal abstract float Magnitude { get; }
         internal virtual InputControl Child(string childName) => null;
         internal virtual void BeginFrame() { }
@@ -35,28 +31,23 @@ namespace UnityEngine.InputSystem.Controls
     {
         public bool isPressed => value >= 0.5f;
         public bool wasPressedThisFrame { get; private set; }
-        public bool wasReleasedThisFrame { get; private set; }
 
         internal void SetPressed(bool down)
         {
             if (down == isPressed) return;
             value = down ? 1f : 0f;
             if (down) wasPressedThisFrame = true;
-            else wasReleasedThisFrame = true;
         }
 
-        internal override void BeginFrame() => wasPressedThisFrame = wasReleasedThisFrame = false;
+        internal override void BeginFrame() => wasPressedThisFrame = false;
     }
 
-    public class KeyControl : ButtonControl
-    {
-        public Key keyCode { get; internal set; }
-    }
+    public class KeyControl : ButtonControl { }
 
     public class Vector2Control : InputControl<Vector2>
     {
-        public AxisControl x { get; } = new AxisControl { name = "x" };
-        public AxisControl y { get; } = new AxisControl { name = "y" };
+        public AxisControl x { get; } = new AxisControl();
+        public AxisControl y { get; } = new AxisControl();
 
         public override Vector2 ReadValue() => new Vector2(x.value, y.value);
         internal override float Magnitude => (float)Math.Sqrt(x.value * x.value + y.value * y.value);

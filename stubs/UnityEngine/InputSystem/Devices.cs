@@ -9,14 +9,10 @@ namespace UnityEngine.InputSystem
 {
     public enum Key
     {
-        None, Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash, LeftBracket, RightBracket, Minus, Equals,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, LeftMeta, RightMeta, ContextMenu, Escape,
-        LeftArrow, RightArrow, UpArrow, DownArrow, Backspace, PageDown, PageUp, Home, End, Insert, Delete,
-        CapsLock, NumLock, PrintScreen, ScrollLock, Pause, NumpadEnter, NumpadDivide, NumpadMultiply, NumpadPlus, NumpadMinus,
-        NumpadPeriod, NumpadEquals, Numpad0, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8, Numpad9,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        None, Space, A, D, E, F, Q, S, W, Z,
+        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl, Escape,
+        LeftArrow, RightArrow, UpArrow, DownArrow,
+        F1, F2, F3, F4, F5, F6, F11,
     }
 
     public enum MouseButton { Left, Right, Middle }
@@ -29,8 +25,6 @@ namespace UnityEngine.InputSystem
 
         protected T Add<T>(string controlName, T control) where T : InputControl
         {
-            control.name = controlName;
-            control.device = this;
             controls[controlName] = control;
             return control;
         }
@@ -61,7 +55,7 @@ namespace UnityEngine.InputSystem
         {
             foreach (Key k in Enum.GetValues(typeof(Key)))
             {
-                if (k != Key.None) keys[k] = Add(ControlName(k), new KeyControl { keyCode = k });
+                if (k != Key.None) keys[k] = Add(ControlName(k), new KeyControl());
             }
             shiftKey = Add("shift", new ButtonControl());
             ctrlKey = Add("ctrl", new ButtonControl());
@@ -69,15 +63,12 @@ namespace UnityEngine.InputSystem
             InputUpdate.Add(this);
         }
 
-        // The control's name in binding paths: "space", "leftShift", "f11", "1" for Digit1.
+        // The control's name in binding paths: "space", "leftShift", "f11".
         static string ControlName(Key k)
         {
             string s = k.ToString();
-            if (s.StartsWith("Digit")) return s.Substring(5);
             return char.ToLowerInvariant(s[0]) + s.Substring(1);
         }
-
-        public KeyControl this[Key key] => keys[key];
 
         public ButtonControl shiftKey { get; }
         public ButtonControl ctrlKey { get; }
@@ -91,7 +82,7 @@ namespace UnityEngine.InputSystem
         public KeyControl f5Key => keys[Key.F5];
         public KeyControl f6Key => keys[Key.F6];
 
-        // Stand-in only: a key name as typed ("space", "escape", "f11", "z", "leftShift", "1", "shift").
+        // Stand-in only: a key name as typed ("space", "escape", "f11", "z", "leftShift", "shift").
         public static bool TryParseKey(string keyName, out Key key)
         {
             switch (keyName.ToLowerInvariant())
@@ -101,7 +92,6 @@ namespace UnityEngine.InputSystem
                 case "alt": keyName = "LeftAlt"; break;
                 case "esc": keyName = "Escape"; break;
             }
-            if (keyName.Length == 1 && char.IsDigit(keyName[0])) keyName = "Digit" + keyName;
             return Enum.TryParse(keyName, true, out key) && char.IsLetter(keyName[0]) && Enum.IsDefined(key) && key != Key.None;
         }
 
@@ -120,8 +110,6 @@ namespace UnityEngine.InputSystem
 
     public class Pointer : InputDevice
     {
-        public static Pointer current => Mouse.current;
-
         public Vector2Control position { get; }
         public Vector2Control delta { get; }
         public ButtonControl press { get; }
@@ -138,7 +126,7 @@ namespace UnityEngine.InputSystem
     {
         static Mouse instance;
 
-        public static new Mouse current => instance ??= new Mouse();
+        public static Mouse current => instance ??= new Mouse();
 
         public Vector2Control scroll { get; }
         public ButtonControl leftButton { get; }

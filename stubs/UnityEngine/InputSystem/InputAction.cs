@@ -23,16 +23,13 @@ namespace UnityEngine.InputSystem
         float magnitude, axis;
         Vector2 vector;
         bool actuated;
-        int pressFrame = -1, releaseFrame = -1;
 
         public InputAction(string name = null, InputActionType type = InputActionType.Button, string binding = null)
         {
-            this.name = name;
             this.type = type;
             if (binding != null) AddBinding(binding);
         }
 
-        public string name { get; }
         public InputActionType type { get; }
         public bool enabled { get; private set; }
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
@@ -165,15 +162,10 @@ namespace UnityEngine.InputSystem
                 actuated = now;
                 if (now)
                 {
-                    pressFrame = InputUpdate.frame;
                     Fire(started, InputActionPhase.Started);
                     Fire(performed, InputActionPhase.Performed);
                 }
-                else
-                {
-                    releaseFrame = InputUpdate.frame;
-                    if (inProgress) Fire(canceled, InputActionPhase.Canceled);
-                }
+                else if (inProgress) Fire(canceled, InputActionPhase.Canceled);
             }
             else if (changed)
             {
@@ -191,7 +183,7 @@ namespace UnityEngine.InputSystem
         void Fire(Action<CallbackContext> callbacks, InputActionPhase p)
         {
             phase = p;
-            var context = new CallbackContext(this, p);
+            var context = new CallbackContext();
             if (callbacks != null)
             {
                 foreach (Action<CallbackContext> c in callbacks.GetInvocationList())
@@ -203,31 +195,13 @@ namespace UnityEngine.InputSystem
             if (p == InputActionPhase.Canceled && enabled) phase = InputActionPhase.Waiting;
         }
 
-        public struct CallbackContext
-        {
-            readonly InputAction source;
-            readonly InputActionPhase at;
-
-            internal CallbackContext(InputAction action, InputActionPhase phase)
-            {
-                source = action;
-                at = phase;
-            }
-
-            public InputAction action => source;
-            public InputActionPhase phase => at;
-            public bool started => at == InputActionPhase.Started;
-            public bool performed => at == InputActionPhase.Performed;
-            public bool canceled => at == InputActionPhase.Canceled;
-            public TValue ReadValue<TValue>() where TValue : struct => source.ReadValue<TValue>();
-        }
+        public struct CallbackContext { }
     }
 
     // The frame step of the stand-in's input: clears last frame's flags, then takes in the
     // player's changes in order, letting the enabled actions react to each.
     internal static class InputUpdate
     {
-        internal static int frame;
         internal static readonly List<InputAction> enabledActions = new List<InputAction>();
         static readonly List<InputDevice> devices = new List<InputDevice>();
         static readonly Queue<Action> pending = new Queue<Action>();
@@ -242,7 +216,6 @@ namespace UnityEngine.InputSystem
 
         static void Tick()
         {
-            frame++;
             foreach (InputDevice d in devices) d.BeginFrame();
             EvaluateActions();
             while (pending.Count > 0)
