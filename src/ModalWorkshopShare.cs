@@ -23,7 +23,6 @@ public class ModalWorkshopShare : MySingleton<ModalWorkshopShare>
     [Header("Footer")] [SerializeField] Button _confirmButton;
     [SerializeField] Button _declineButton;
 
-    public bool isActive;
     Action<WorkshopItemContent, int> onConfirmAction;
     /// <summary>
     /// Index in SteamWorkshop.publishedWorkshopItems of each dropdown entry; only flag packs are
@@ -60,7 +59,6 @@ public class ModalWorkshopShare : MySingleton<ModalWorkshopShare>
         Inputs.Instance?.movementBlockers.Add(this);
         _background.enabled = true;
         _sequence.Kill();
-        isActive = true;
         _sequence = DOTween.Sequence()
         .SetUpdate(true)
         .Append(_modalWindow.DOScale(Vector3.one, UI_TRANSITION_TIME).From(Vector3.zero))
@@ -128,7 +126,6 @@ public class ModalWorkshopShare : MySingleton<ModalWorkshopShare>
 
     void Close()
     {
-        isActive = false;
         Inputs.Instance?.movementBlockers.Remove(this);
         _sequence.Kill();
         _sequence = DOTween.Sequence()
