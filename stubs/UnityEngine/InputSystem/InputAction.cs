@@ -8,7 +8,7 @@ using UnityEngine.InputSystem.Controls;
 
 namespace UnityEngine.InputSystem
 {
-    public enum InputActionType { Value, Button, PassThrough }
+    public enum InputActionType { Value, Button }
     public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
 
     public class InputAction : IDisposable
@@ -169,8 +169,7 @@ namespace UnityEngine.InputSystem
             }
             else if (changed)
             {
-                if (type == InputActionType.PassThrough) Fire(performed, InputActionPhase.Performed);
-                else if (m > 0f)
+                if (m > 0f)
                 {
                     if (!inProgress) Fire(started, InputActionPhase.Started);
                     Fire(performed, InputActionPhase.Performed);
