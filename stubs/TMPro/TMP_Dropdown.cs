@@ -20,7 +20,7 @@ namespace TMPro
 
         int m_Value;
 
-        public List<OptionData> options { get; set; } = new List<OptionData>();
+        public List<OptionData> options { get; } = new List<OptionData>();
         public DropdownEvent onValueChanged { get; } = new DropdownEvent();
         public bool IsExpanded => false;
 

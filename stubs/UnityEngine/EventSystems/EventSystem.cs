@@ -46,7 +46,6 @@ namespace UnityEngine.EventSystems
                 if (active == null) active = FindFirstObjectByType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
                 return active;
             }
-            set => active = value;
         }
 
 

@@ -8,7 +8,7 @@ namespace UnityEngine
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
         public float pixelsPerUnit { get; private set; } = 100f;
-        public Vector4 border { get; private set; }
+        public Vector4 border { get; }
 
         // A blank placeholder: the whole of a blank placeholder texture.
         Sprite()

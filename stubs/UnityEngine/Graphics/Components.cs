@@ -10,11 +10,7 @@ namespace UnityEngine
 
         public bool enabled { get; set; } = true;
         /// <summary>The renderer's own material, a blank one until one is set.</summary>
-        public Material material
-        {
-            get => ownMaterial ??= (Material)Activator.CreateInstance(typeof(Material), true);
-            set => ownMaterial = value;
-        }
+        public Material material => ownMaterial ??= (Material)Activator.CreateInstance(typeof(Material), true);
     }
 
     public class SpriteRenderer : Renderer

@@ -8,7 +8,7 @@ namespace UnityEngine.UI
         RectTransform contentRect;
         Vector2 position = Vector2.one;
 
-        // The view's content; the scene would hold it as a child, so one is made when none was set.
+        // The view's content; the scene would hold it as a child, so one is made when there is none.
         public RectTransform content
         {
             get
@@ -20,7 +20,6 @@ namespace UnityEngine.UI
                 }
                 return contentRect;
             }
-            set => contentRect = value;
         }
 
         public float verticalNormalizedPosition { get => position.y; set => position.y = Mathf.Clamp01(value); }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's Selectable, Navigation and Button: interactability (with the
-// CanvasGroups above), selection through the EventSystem, and the click event.
+// Stand-in for the engine's Selectable, Navigation and Button: interactability, selection through
+// the EventSystem, and the click event.
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -17,19 +17,7 @@ namespace UnityEngine.UI
         public Navigation navigation { get; set; }
         public bool interactable { get => interactableFlag; set => interactableFlag = value; }
 
-        // As the engine does: a CanvasGroup above that is not interactable blocks this one too.
-        public virtual bool IsInteractable()
-        {
-            if (!interactableFlag) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-                {
-                    if (g.enabled && !g.interactable) return false;
-                }
-            }
-            return true;
-        }
+        public virtual bool IsInteractable() => interactableFlag;
 
         public virtual void Select() => EventSystem.current.SetSelectedGameObject(gameObject);
         public virtual void OnSelect(BaseEventData eventData) { }
