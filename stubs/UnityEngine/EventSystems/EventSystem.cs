@@ -19,11 +19,10 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0, Right = 1 }
 
         public InputButton button;
         public Vector2 position;
-        public Vector2 delta;
         public GameObject pointerEnter;
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -47,12 +46,10 @@ namespace UnityEngine.EventSystems
                 if (active == null) active = FindFirstObjectByType<EventSystem>() ?? new GameObject("EventSystem").AddComponent<EventSystem>();
                 return active;
             }
-            set => active = value;
         }
 
 
         public bool IsPointerOverGameObject() => false;
-        public bool IsPointerOverGameObject(int pointerId) => false;
 
         public void SetSelectedGameObject(GameObject go)
         {
