@@ -90,12 +90,13 @@ namespace Steamworks
             }
         }
 
-        static bool Set(string name, object value)
+        /// <summary>Sets a stat or an achievement, once the stats are loaded.</summary>
+        static bool Set<T>(Func<Stats, Dictionary<string, T>> table, string name, T value)
         {
             lock (SteamAPI.gate)
             {
                 if (current == null) return false;
-                current.stats[name] = value;
+                table(current)[name] = value;
                 return true;
             }
         }
@@ -114,9 +115,9 @@ namespace Steamworks
             return known;
         }
 
-        public static bool SetStat(string pchName, int nData) => Set(pchName, nData);
+        public static bool SetStat(string pchName, int nData) => Set(s => s.stats, pchName, (object)nData);
 
-        public static bool SetStat(string pchName, float fData) => Set(pchName, fData);
+        public static bool SetStat(string pchName, float fData) => Set(s => s.stats, pchName, (object)fData);
 
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
@@ -129,19 +130,9 @@ namespace Steamworks
             }
         }
 
-        static bool SetAchieved(string name, bool achieved)
-        {
-            lock (SteamAPI.gate)
-            {
-                if (current == null) return false;
-                current.achievements[name] = achieved;
-                return true;
-            }
-        }
+        public static bool SetAchievement(string pchName) => Set(s => s.achievements, pchName, true);
 
-        public static bool SetAchievement(string pchName) => SetAchieved(pchName, true);
-
-        public static bool ClearAchievement(string pchName) => SetAchieved(pchName, false);
+        public static bool ClearAchievement(string pchName) => Set(s => s.achievements, pchName, false);
 
         /// <summary>Writes the file, then posts UserStatsStored_t.</summary>
         public static bool StoreStats()
