@@ -79,7 +79,7 @@ public class TerrainEditor : MySingleton<TerrainEditor>
     tundraTgl.onValueChanged.AddListener(isOn => UseColor(isOn, Terrain.Tundra));
     tundraTgl.transform.GetChild(0).GetChild(0).GetComponent<Image>().color = Constants.FILE_COLOR_TUNDRA;
     tundraTgl.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().color = Constants.BT_TUNDRA_COLOR;
-    tundraTgl.GetComponent<TooltipTrigger>().content = LocalizationSystem.Localize("terrain_desert_tooltip") + "\n#" + ColorUtility.ToHtmlStringRGB(Constants.FILE_COLOR_TUNDRA);
+    tundraTgl.GetComponent<TooltipTrigger>().content = LocalizationSystem.Localize("terrain_tundra_tooltip") + "\n#" + ColorUtility.ToHtmlStringRGB(Constants.FILE_COLOR_TUNDRA);
 
     mountainsTgl.onValueChanged.AddListener(isOn => UseColor(isOn, Terrain.Mountain));
     mountainsTgl.transform.GetChild(0).GetChild(0).GetComponent<Image>().color = Constants.FILE_COLOR_MOUNTAIN;

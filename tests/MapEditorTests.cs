@@ -53,6 +53,7 @@ public class MapEditorTests
         {
             run.Do("click TerrainEditor." + toggles[i] + "Tgl", $"tap {10 + 10 * i} 30");
             Assert.Equal(terrains[i], At(10 + 10 * i, 30));
+            Assert.StartsWith(LocalizationSystem.Localize("terrain_" + toggles[i] + "_tooltip"), Player.Find("TerrainEditor." + toggles[i] + "Tgl").GetComponent<TooltipTrigger>().content);
         }
         Assert.Equal(6000 - 2 * 25, TerrainEditor.Instance.LandCount);
         run.Do("click TerrainEditor.crossingTgl", "tap 50 50");
