@@ -322,18 +322,16 @@ public static class Player
         {
             button = n < p.Length && p[n] == "right" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left,
         };
-        var key = UnityEngine.InputSystem.Key.None;
-        bool hold = n < p.Length && p[n] != "right" && Keyboard.TryParseKey(p[n], out key);
-        if (hold) Keyboard.current.Press(key);
-        Engine.RunFrame();
-        for (int i = 0; i < n; i += 2)
+        Holding(n < p.Length && p[n] != "right" ? p[n] : null, () =>
         {
-            data.position = (Vector2)g.transform.position + new Vector2(int.Parse(p[i]), int.Parse(p[i + 1]));
-            if (i == 0) foreach (var h in g.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            else foreach (var h in g.GetComponents<IDragHandler>()) h.OnDrag(data);
-        }
-        foreach (var h in g.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-        if (hold) Keyboard.current.Release(key);
+            for (int i = 0; i < n; i += 2)
+            {
+                data.position = (Vector2)g.transform.position + new Vector2(int.Parse(p[i]), int.Parse(p[i + 1]));
+                if (i == 0) foreach (var h in g.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+                else foreach (var h in g.GetComponents<IDragHandler>()) h.OnDrag(data);
+            }
+            foreach (var h in g.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+        });
     }
 
     static void Show(string name)
