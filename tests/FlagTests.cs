@@ -29,6 +29,16 @@ public class FlagTests
         return texture;
     }
 
+    /// <summary>The save NAME, read back with the flags of its sheet.</summary>
+    static DataCollection SavedWithFlags(GameRun run, string name, out Texture2D sheet)
+    {
+        var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
+        DataCollection save = files.LoadSave(run.File("Saves", name));
+        sheet = files.LoadFlagCanvasTexture(save);
+        PersistentDataManager.Instance.ParseFlags(save, sheet);
+        return save;
+    }
+
     /// <summary>NAME#k of the object called NAME whose text is TEXT.</summary>
     static string Named(string name, string text) => name + "#" + (1 + Object.FindObjectsByType<Transform>(FindObjectsSortMode.None)
         .Where(t => t.name == name).TakeWhile(t => t.GetComponentInChildren<TextMeshProUGUI>().text != text).Count());
@@ -75,11 +85,8 @@ public class FlagTests
         using var run = FlagWindow(out Nation nation, 12);
         run.Do("click " + P + "clearFlagButton", "press " + P + "flagImage 1 1", "click ModalFlagWindow.confirmButton", "wait 1",
             "key escape", "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Flagged", "wait 1");
-        var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
-        DataCollection save = files.LoadSave(run.File("Saves", "Flagged"));
-        Texture2D sheet = files.LoadFlagCanvasTexture(save);
+        DataCollection save = SavedWithFlags(run, "Flagged", out Texture2D sheet);
         Assert.Equal((2 * 36, 10 * 24), (sheet.width, sheet.height));
-        PersistentDataManager.Instance.ParseFlags(save, sheet);
         var flagged = save.gameData.nations.Where(n => n.flagId > 0).ToList();
         Assert.Equal(Events.allNations.Count(n => n.flag != null), flagged.Count);
         foreach (NationBase n in flagged)
@@ -100,9 +107,7 @@ public class FlagTests
             "click ModalFlagWindow.confirmButton", "wait 1", "key escape", "key escape", "click PauseManager.save", "type ModalInputPanel._inputField Plain", "wait 1");
         Assert.Contains("flagCountText: " + LocalizationSystem.Localize("fl_flag_count") + ": 6", run.Output);
         Assert.All(nation.flag.GetPixels(), c => Assert.Equal(Color.black, c));
-        var files = new FileDataHandler(run.File("Saves"), run.File("Custom Scenarios"), run.File("Custom Maps"));
-        DataCollection save = files.LoadSave(run.File("Saves", "Plain"));
-        PersistentDataManager.Instance.ParseFlags(save, files.LoadFlagCanvasTexture(save));
+        DataCollection save = SavedWithFlags(run, "Plain", out _);
         Assert.Equal(nation.flag.GetPixels(), save.flags[save.gameData.nations.First(n => n.id == nation.id).flagId - 1].GetPixels());
         Assert.Equal(0, Engine.errors);
     }
