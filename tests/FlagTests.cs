@@ -116,7 +116,7 @@ public class FlagTests
     public void PacksAreMadeFilledSavedRevertedSearchedAppliedAndDeleted()
     {
         using var run = FlagWindow(out _);
-        run.Do("click " + D + "newGroupBtn", "type ModalInputPanel._inputField My/Pack", "wait 1", "click " + D + "toggleViewBtn",
+        run.Do("click " + D + "toggleViewBtn", "click " + D + "newGroupBtn", "type ModalInputPanel._inputField My/Pack", "wait 1",
             "click " + D + "addFlagBtn", "type ModalInputPanel._inputField Alpha", "wait 1");
         Color[] alpha = Canvas.GetPixels();
         run.Do("click " + P + "randomFlagButton", "click " + D + "addFlagBtn", "type ModalInputPanel._inputField Beta", "wait 1",
@@ -145,7 +145,7 @@ public class FlagTests
         using (var run = FlagWindow(out _))
         {
             dataPath = run.dataPath;
-            run.Do("click " + D + "newGroupBtn", "type ModalInputPanel._inputField Mine", "wait 1", "click " + D + "toggleViewBtn",
+            run.Do("click " + D + "toggleViewBtn", "click " + D + "newGroupBtn", "type ModalInputPanel._inputField Mine", "wait 1",
                 "click " + D + "addFlagBtn", "type ModalInputPanel._inputField Alpha", "wait 1", "click " + D + "saveGroupBtn", "wait 1",
                 "click " + D + "shareGroupBtn", "type ModalWorkshopShare._titleInput Shared/Pack", "click ModalWorkshopShare._confirmButton", "wait 2");
             Assert.Equal(new[] { "Alpha" }, File.ReadAllLines(run.File("steam", "workshop", "1", "flagPackNames.txt")));

@@ -13,7 +13,7 @@ public static partial class SceneTable
         // The session's listeners start before it, as the scene's execution order had them.
         Add(typeof(RichPresenceTimer), typeof(DoubleToggleManager));
         Add(typeof(Session), typeof(Map), typeof(Events), typeof(EventGiver), typeof(Inputs), typeof(AreaPainter),
-            typeof(SetupUI), typeof(SetupNationView), typeof(SetupCityView), typeof(SetupWar), typeof(BottomCanvas),
+            typeof(SetupUI), typeof(SetupNationView), typeof(SetupCityView), typeof(BottomCanvas),
             typeof(PauseManager), typeof(SpeedAdjust), typeof(GodModePanel), typeof(NationView), typeof(NationViewPanelButtons),
             typeof(NationActionsView), typeof(NationEconomyView), typeof(CityPopup), typeof(PopupCommands),
             typeof(HistoryLogManager), typeof(StatsManager), typeof(BonusManager), typeof(EconomyManager),
@@ -105,8 +105,8 @@ public static partial class SceneTable
         }
     }
 
-    /// <summary>The flag window: one painter, its flag area, the tool group (brush first) and the brush sizes;
-    /// the pack list and its group in the packs view's panel.</summary>
+    /// <summary>The flag window, in its modal panel: one painter, its flag area, the tool group (brush first) and the brush sizes;
+    /// the packs view's pack widgets in its left panel, its flag widgets in its right.</summary>
     static void FlagLinks()
     {
         var window = Get<ModalFlagWindow>();
@@ -114,8 +114,10 @@ public static partial class SceneTable
         var defaultFlags = Field<ModalFlagDefaultFlags>(window, "defaultFlags");
         Object.Destroy(Field<ModalFlagPainter>(defaultFlags, "painter").transform.parent.gameObject);
         Link(defaultFlags, "painter", painter);
-        Under(Field<Transform>(defaultFlags, "groupListContent"), Field<GameObject>(defaultFlags, "leftPanel"));
-        Under(Field<UnityEngine.UI.ToggleGroup>(defaultFlags, "groupToggleGroup"), Field<GameObject>(defaultFlags, "leftPanel"));
+        foreach (string widget in new[] { "groupListContent", "groupToggleGroup", "selectedGroupTitle", "flagCountText", "unsavedChangesText",
+            "newGroupBtn", "saveGroupBtn", "revertChangesBtn", "deleteGroupBtn", "shareGroupBtn" }) Under(Field<Component>(defaultFlags, widget), Field<GameObject>(defaultFlags, "leftPanel"));
+        foreach (string widget in new[] { "previewImage", "applyFlagButton", "search", "flagListContent", "flagToggleGroup", "addFlagBtn", "removeFlagBtn" })
+            Under(Field<Component>(defaultFlags, widget), Field<GameObject>(defaultFlags, "rightPanel"));
         var flagImage = Field<UnityEngine.UI.Image>(painter, "flagImage");
         flagImage.rectTransform.sizeDelta = new Vector2(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
         Link(flagImage.gameObject.AddComponent<FlagPainterFlag>(), "flagPainterModal", painter);
@@ -126,6 +128,7 @@ public static partial class SceneTable
         var brushSize = Field<UnityEngine.UI.Slider>(painter, "brushSizeSlider");
         Range(brushSize, 1, 9);
         brushSize.value = 2;
+        Panel(window, "modalWindow");
     }
 
     /// <summary>The running game's links: god mode tools share the click preventer group, the god mode
