@@ -69,6 +69,11 @@ public class AllianceInfo : MonoBehaviour
             print(num);
             alliance.ManuallyChangeUnity(num);
         }
+        else
+        {
+            unityEditView.SetActive(false);
+            return;
+        }
         // Only the first matching branch runs. A unified alliance disbands below
         // UNION_BREAK_POINT, reverts below UNION_THREASHOLD outside active state, and in active
         // state is annexed when it could fully unify. Otherwise the alliance disbands below

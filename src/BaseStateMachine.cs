@@ -33,12 +33,12 @@ public class BaseStateMachine : MonoBehaviour
     public void ChangeState(BaseState newState)
     {
         // Exit current state
-        currentState.Exit();
+        currentState?.Exit();
 
         // Change to new state
         currentState = newState;
         // Enter runs after currentState is replaced, so a state calling ChangeState from Enter
-        // leaves the newer state current. There is no null check on the old or new state.
+        // leaves the newer state current. Only the old state may be null.
         currentState.Enter();
     }
 

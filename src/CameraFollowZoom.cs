@@ -72,7 +72,7 @@ public class CameraFollowZoom : MonoBehaviour
             Vector3 postToMove = transform.position + direction * distance * followspeed * Time.unscaledDeltaTime;
 
             // On a long frame the step could pass the target; snap to it instead.
-            if (Vector3.Distance(postToMove, followPositionZ) > distance)
+            if (Vector3.Distance(postToMove, transform.position) > distance)
             {
                 postToMove = followPositionZ;
             }

@@ -112,6 +112,7 @@ public class DoubleToggleManager : MySingleton<DoubleToggleManager>
     /// </summary>
     private void Update()
     {
+        if (Keyboard.current == null) return;
         if (Keyboard.current.f1Key.wasPressedThisFrame)
         {
             if (Session.Instance.activeStateOn)

@@ -18,7 +18,7 @@ public class EconomyManager : MySingleton<EconomyManager>
         incomes = Events.allNations.Select(nation => nation.incomeHistory.Sum()).ToArray();
         maxIncome = incomes.Max();
         // Scaled to the top earner, e.g. incomes 50 and 200 give 0.25 and 1.
-        incomesScaled = incomes.Select(income => income / maxIncome).ToArray();
+        incomesScaled = incomes.Select(income => maxIncome > 0 ? income / maxIncome : 0).ToArray();
     }
 
 

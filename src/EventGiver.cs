@@ -76,8 +76,8 @@ public class EventGiver : MySingleton<EventGiver>
 
     public void StartConflict()
     {
-        // Picks an index among active nations and passes it to Events.GetN.
-        var nation = Events.GetN(UnityEngine.Random.Range(0, Events.activeNations.Count));
+        // Picks a random active nation.
+        var nation = Events.activeNations[UnityEngine.Random.Range(0, Events.activeNations.Count)];
         var target = MySingleton<Events>.Instance.GetWarTarget(nation);
         MySingleton<Events>.Instance.TryWar(nation, target, false, false);
         var spreadNumber = UnityEngine.Random.Range(0, 100);

@@ -142,6 +142,7 @@ public static class EventUtils
         }
 
         nation.wars.Add(war);
+        nation.totalWars++;
 
         MySingleton<Map>.Instance.UpdateNationTilesOnMap(nation);
     }
@@ -203,10 +204,10 @@ public static class EventUtils
             }
 
             // if attacker is a puppet add its nation as well
-            if (attacker.IsPuppet())
+            if (attacker.IsPuppet() && !attacker.IsPuppetOf(defender))
             {
                 // The liege is added even if it does not border the defender, so a puppet war
-                // always pulls in its liege.
+                // pulls in its liege unless it is the one attacked.
                 war.attackers.Add(attacker.liegeId);
             }
 

@@ -200,6 +200,8 @@ public class HistoryLogManager : MySingleton<HistoryLogManager>
     public void ShowView()
     {
         MySingleton<PauseManager>.Instance.PauseGame();
+        // A reopen during the close animation kills the close before it clears the rows.
+        ClearOldStuff();
 
         // Assumes logItems is sorted by time, so a new year header is added only when the year
         // differs from the previous item's.

@@ -15,10 +15,13 @@ public class SpeedAdjust : MonoBehaviour
 	/// Starts at 1, the 1x entry, matching Session's default gameSpeed.
 	/// </summary>
 	int optionIndex = 1;
-	void Start()
+	void OnEnable()
 	{
 		slower.onClick.AddListener(() => { optionIndex--; SetNewGameSpeed(); });
 		faster.onClick.AddListener(() => { optionIndex++; SetNewGameSpeed(); });
+	}
+	void Start()
+	{
 		// Rounds to one decimal so 1.5 shows as "1.5x".
 		speedText.text = (Mathf.Round(Session.Instance.gameSpeed * 10) / 10).ToString() + "x";
 	}

@@ -45,11 +45,10 @@ public class Spendature_CombatEfficiency : SpendatureBase
         else if (r < 8.5) newCE = 2;
         else newCE = 1;
 
-        // A locked nation or Static mode keeps its level, yet the cost below still uses the rolled
-        // value.
+        // A locked nation or Static mode keeps its level, and the cost below is for that level.
         if (n.ceLock || WorldAISettings.Instance.aiSettings.combatEfficiency == AISettings.CombatEfficiencyType.Static)
         {
-            level = n.GetDisplayCE();
+            level = newCE = n.GetDisplayCE();
         }
         else if (WorldAISettings.Instance.aiSettings.combatEfficiency == AISettings.CombatEfficiencyType.Random)
         {
@@ -61,7 +60,7 @@ public class Spendature_CombatEfficiency : SpendatureBase
             int currentLevel = n.GetDisplayCE();
             // Progressive mode moves only one step toward the roll, staying within 1..6.
             if (newCE < currentLevel) newCE = Mathf.Max(currentLevel - 1, 1);
-            else  newCE = Mathf.Min(currentLevel + 1, 6);
+            else if (newCE > currentLevel) newCE = Mathf.Min(currentLevel + 1, 6);
 
             n.combatEfficiency = Nation.DisplayCEtoInternal(newCE);
             level = newCE;

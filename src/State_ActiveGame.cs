@@ -93,7 +93,7 @@ public class State_ActiveGame : BaseState
         }
 
         // If we press space, toggle pause
-        if (Keyboard.current.spaceKey.wasPressedThisFrame)
+        if (Keyboard.current != null && Keyboard.current.spaceKey.wasPressedThisFrame)
         {
             MySingleton<PauseManager>.Instance.TogglePause();
         }

@@ -118,7 +118,8 @@ public class SimulationTests
         Assert.True(a.StoredBns == 777 && a.combatEfficiency != ce && a.ceLock);
         Assert.Equal(a.staticBonuses.Count + a.temporaryBonuses.Count, Count("NationEconomyView.bonusBlockPrefab(Clone)"));
         Assert.True(Recolours(run, "click NationViewPanelButtons.actionsToggle", "click NationActionsView.attackToggle", Tap(b.capital)) && a.IsWarEnemyOf(b) && Relations()[0].EndsWith(b.name));
-        run.Do("click NationActionsView.peaceToggle", Tap(b.capital), "click NationActionsView.allyToggle", Tap(b.capital));
+        run.Do("click NationActionsView.peaceToggle", Tap(b.capital), "click NationActionsView.allyToggle", Tap(b.capital),
+            "click NationView.allianceInfo.unityEditButton", "type NationView.allianceInfo.unityInput ");
         Assert.True(!a.IsWarEnemyOf(b) && a.IsAlliedTo(b));
         run.Do("click NationActionsView.donateToggle", Tap(b.capital), "click NationActionsView.breakAllyButton");
         Assert.DoesNotContain(b.name, Relations()[1]);
@@ -228,7 +229,7 @@ public class SimulationTests
     public void TheHistoryLogFiltersSearchesExportsAndGoesIntoSaves()
     {
         const string Row = "HistoryLogManager.itemRowPrefab(Clone)";
-        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 6", "click BottomCanvas.history");
+        using var run = new GameRun().RandomWorld(20, 10).Do(Fastest).Do("wait 6", "click BottomCanvas.history", "click HistoryLogManager.closeButton", "click BottomCanvas.history", "wait 0.1");
         List<HistoryLogItem> log = Log();
         Assert.True(HistoryLogManager.Instance.isActive && Session.Instance.gamePaused && Count(Row) == log.Count);
         run.Do("click HistoryLogManager.warToggle", "click HistoryLogManager.deathToggle");
