@@ -562,15 +562,15 @@ public class SetupUI : MySingleton<SetupUI>
 
     void TrySaveScenario()
     {
-        // The entered name replaces _scenarioName even when the overwrite prompt is then declined.
+        // The entered name replaces _scenarioName only once the scenario is saved under it, so a
+        // declined overwrite prompt leaves autosave on the old name.
         MySingleton<ModalInputPanel>.Instance.ShowLoc("setup_s_give_name", "", _scenarioName, 1, conficmAction: delegate(string name)
         {
-            _scenarioName = name;
-            
-            if (PersistentDataManager.Instance.DoesCustomFileExist(_scenarioName, true))
+            if (PersistentDataManager.Instance.DoesCustomFileExist(name, true))
             {
                 MySingleton<ModalWindowPanel>.Instance.ShowLoc("setup_s_replace_scenario_h", "setup_s_replace_scenario_d", delegate
                 {
+                    _scenarioName = name;
                     Events.Instance.ClearUnneededSetupData();
                     PersistentDataManager.Instance.SetFilename(_scenarioName);
                     PersistentDataManager.Instance.SaveGame(true);
@@ -579,6 +579,7 @@ public class SetupUI : MySingleton<SetupUI>
             }
             else
             {
+                _scenarioName = name;
                 Events.Instance.ClearUnneededSetupData();
                 PersistentDataManager.Instance.SetFilename(_scenarioName);
                 PersistentDataManager.Instance.SaveGame(true);

@@ -114,6 +114,11 @@ public class SetupTests
         Assert.Equal(3, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
         run.Do("wait 21");
         Assert.Equal(4, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        // A declined overwrite leaves autosave on the name last saved under.
+        run.Do("click SetupUI._saveScenarioButton", "type ModalInputPanel._inputField Other", "click SetupUI._saveScenarioButton",
+            "type ModalInputPanel._inputField My World", "click ModalWindowPanel.declineButton", "tap 75 30", "wait 121");
+        Assert.Equal(4, JsonUtility.FromJson<GameData>(File.ReadAllText(aoc)).nations.Count);
+        Assert.Equal(5, JsonUtility.FromJson<GameData>(File.ReadAllText(run.File("Custom Scenarios", "Other", "Other.aoc"))).nations.Count);
         Assert.Equal(0, Engine.errors);
     }
 
