@@ -390,7 +390,9 @@ public class ModalFlagDefaultFlags : MonoBehaviour
         MySingleton<ModalWindowPanel>.Instance.ShowLoc("fl_remove_flag_from_pack", "are_you_sure", () =>
         {
             // The name is recorded only once, because FlagCount subtracts one for every entry in
-            // deletedNames.
+            // deletedNames; with no flag picked in this pack there is nothing to remove.
+            if (selectedName == null)
+                return;
             if (!selectedGroup.deletedNames.Contains(selectedName))
                 selectedGroup.deletedNames.Add(selectedName);
             selectedGroup.UnsavedChanges(true);
@@ -503,6 +505,7 @@ public class ModalFlagDefaultFlags : MonoBehaviour
     void SelectGroup(FlagGroup group)
     {//Create flag toggles for all flags in group
         selectedGroup = group;
+        selectedName = null;
 
         //remove all old children in flagListContent
         for (int i = flagListContent.childCount - 1; i >= 0; i--)

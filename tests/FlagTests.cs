@@ -135,6 +135,10 @@ public class FlagTests
         Assert.Equal(Png(Path.Combine(pack, "flagPack.png")).GetPixels(), Canvas.GetPixels());
         run.Do("click " + D + "deleteGroupBtn", "click ModalWindowPanel.confirmButton", "wait 1");
         Assert.False(Directory.Exists(pack));
+        // In a new pack, Remove with no flag of it picked takes nothing away.
+        run.Do("click " + D + "newGroupBtn", "type ModalInputPanel._inputField Other", "wait 1", "click " + D + "addFlagBtn",
+            "type ModalInputPanel._inputField Gamma", "wait 1", "click " + D + "removeFlagBtn", "click ModalWindowPanel.confirmButton");
+        Assert.Equal(LocalizationSystem.Localize("fl_flag_count") + ": 1", GameRun.Text(D + "flagCountText"));
         Assert.Equal(0, Engine.errors);
     }
 
