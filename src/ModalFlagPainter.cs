@@ -274,8 +274,9 @@ public class ModalFlagPainter : MonoBehaviour
                 {
                     int dx = (x < center_x) ? center_x - 1 : center_x;
                     int dy = (y < center_y) ? center_y - 1 : center_y;
-                    // This branch has no bounds check; pixels outside the flag are passed to
-                    // GetPixel and SetPixel, where Clamp wrap mode governs reads.
+                    // ignore if outside flag: Clamp would paint its edge pixel before undo records it
+                    if (!(x >= 0 && x < flag.width && y >= 0 && y < flag.height))
+                        continue;
                     if ((x - dx) * (x - dx) + (y - dy) * (y - dy) <= radius * radius)
                     {
                         // save undo
@@ -294,6 +295,8 @@ public class ModalFlagPainter : MonoBehaviour
             {
                 for (int y = center_y - radius; y <= center_y + radius; y++)
                 {
+                    if (!(x >= 0 && x < flag.width && y >= 0 && y < flag.height))
+                        continue;
                     if ((x - center_x) * (x - center_x) + (y - center_y) * (y - center_y) <= radius * radius)
                     {
                         // save undo

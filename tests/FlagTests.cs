@@ -57,7 +57,11 @@ public class FlagTests
         // Shift holds the stroke to the line its first move takes: here a vertical one at x 10.
         run.Do("click " + P + "brushToggle", "press " + P + "flagImage 10 10 12 11 15 12 shift");
         Assert.Equal((Color.green, Blue, Blue), (At(10, 12), At(12, 11), At(15, 12)));
-        // Alt stamps a circle of the brush size.
+        // Alt stamps a circle of the brush size; one over the flag's edge undoes to the flag as it was.
+        Color[] before = Canvas.GetPixels();
+        run.Do("slide " + P + "brushSizeSlider 4", "press " + P + "flagImage 0 12 alt", "click " + P + "undoButton",
+            "slide " + P + "brushSizeSlider 5", "press " + P + "flagImage 35 0 alt", "click " + P + "undoButton");
+        Assert.Equal(before, Canvas.GetPixels());
         run.Do("slide " + P + "brushSizeSlider 5", "press " + P + "flagImage 28 12 alt");
         Assert.Equal((Color.green, Color.green, Blue), (At(28, 14), At(30, 12), At(30, 14)));
         run.Do("click " + P + "undoButton");
