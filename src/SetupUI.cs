@@ -233,13 +233,12 @@ public class SetupUI : MySingleton<SetupUI>
         });
 
         // Empty text counts as year 1, and a typed 0 is rewritten to "1", so the start year is
-        // never 0. Convert.ToInt32 throws on text that is not a number.
+        // never 0. Text that is not a number, such as a lone minus sign, counts as year 1 too.
         _yearInput.onValueChanged.AddListener(delegate (string year)
         {
             // Start month and year both feed monthScaleStartTime, so either change recomputes it
             // from the current pair.
-            int yearLength = year.Length;
-            int yearValue = yearLength > 0 ? Convert.ToInt32(year) : 1;
+            int yearValue = int.TryParse(year, out int typedYear) ? typedYear : 1;
             if(yearValue == 0)
             {
                 _yearInput.text = "1";
@@ -333,6 +332,8 @@ public class SetupUI : MySingleton<SetupUI>
         _saveScenarioButton.onClick.RemoveAllListeners();
         _saveMapButton.onClick.RemoveAllListeners();
         _playScenarioButton.onClick.RemoveAllListeners();
+        autosaveButton.onClick.RemoveAllListeners();
+        _fillEmptyFlags.onClick.RemoveAllListeners();
         _coreAllButton.onClick.RemoveAllListeners();
         _cityAllButton.onClick.RemoveAllListeners();
     }
