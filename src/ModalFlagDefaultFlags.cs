@@ -76,12 +76,14 @@ public class ModalFlagDefaultFlags : MonoBehaviour
 
     public void Initialize()
     {
-        // Packs are loaded only once, but the preview texture is rebuilt on every call.
+        // Packs are loaded only once, but the preview texture is rebuilt on every call, the last
+        // one and its sprite released first.
         if (!flagGroupsLoaded)
         {
             LoadFlagGroups();
             flagGroupsLoaded = true;
         }
+        if (defaultFlag) { Destroy(previewImage.sprite); Destroy(defaultFlag); }
         defaultFlag = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT) { filterMode = FilterMode.Point, wrapMode = TextureWrapMode.Clamp };
         // emptyFlag must be FLAG_WIDTH by FLAG_HEIGHT for SetPixels to accept its pixels.
         defaultFlag.SetPixels(emptyFlag.GetPixels());

@@ -66,6 +66,11 @@ public class ModalFlagPainter : MonoBehaviour
         inputs.Shortcuts.Z.performed += OnCtrlZ;
     }
 
+    void OnDestroy()
+    {
+        inputs?.Shortcuts.Disable();
+    }
+
     private void RandomFlag()
     {
         var randomFlag = FlagGenerator.Instance.GetRandomFlag();
@@ -103,7 +108,8 @@ public class ModalFlagPainter : MonoBehaviour
     public void Initialize(Nation n)
     {
         // A fresh texture each time, so edits never write into the nation's own flag until Confirm
-        // copies them back.
+        // copies them back; the last one and its sprite are released first.
+        if (flag) { Destroy(flagImage.sprite); Destroy(flag); }
         flag = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
         // Point filtering keeps each flag pixel a hard-edged square when scaled up in the UI.
         flag.filterMode = FilterMode.Point;

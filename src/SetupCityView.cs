@@ -107,6 +107,9 @@ public class SetupCityView : MySingleton<SetupCityView> {
     }
 
     void CloseCityView() {
+        if (cityToFollow != null) {
+            cityToFollow.onCityDestroyed -= CloseCityView;
+        }
         cityToFollow = null;
 
         cityView.SetActive(false);
@@ -144,13 +147,13 @@ public class SetupCityView : MySingleton<SetupCityView> {
     }
 
     /// <summary>
-    /// Mirrors CheckRightfulOwnerUI for the no-owner case; the revive button state is left as it
-    /// was.
+    /// Mirrors CheckRightfulOwnerUI for the no-owner case, which has no one to revive.
     /// </summary>
     void UncoreCity() {
         cityToFollow.SetRightfulOwner(null);
         rightfulOwnerLink.gameObject.SetActive(false);
         uncoreButton.gameObject.SetActive(false);
+        reviveButton.gameObject.SetActive(false);
         noOneLabel.SetActive(true);
     }
 

@@ -182,8 +182,10 @@ public class SetupNationView : MySingleton<SetupNationView> {
 
         recolorToggle.onValueChanged.RemoveAllListeners();
         goldInput.onValueChanged.RemoveAllListeners();
+        bonusInput.onValueChanged.RemoveAllListeners();
         ceMinus.onClick.RemoveAllListeners();
         cePlus.onClick.RemoveAllListeners();
+        ceLock.onValueChanged.RemoveAllListeners();
 
         leaveAllianceButton.onClick.RemoveAllListeners();
         disbandAllianceButton.onClick.RemoveAllListeners();
