@@ -76,12 +76,14 @@ public class ModalFlagDefaultFlags : MonoBehaviour
 
     public void Initialize()
     {
-        // Packs are loaded only once, but the preview texture is rebuilt on every call.
+        // Packs are loaded only once, but the preview texture is rebuilt on every call, the last
+        // one and its sprite released first.
         if (!flagGroupsLoaded)
         {
             LoadFlagGroups();
             flagGroupsLoaded = true;
         }
+        if (defaultFlag) { Destroy(previewImage.sprite); Destroy(defaultFlag); }
         defaultFlag = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT) { filterMode = FilterMode.Point, wrapMode = TextureWrapMode.Clamp };
         // emptyFlag must be FLAG_WIDTH by FLAG_HEIGHT for SetPixels to accept its pixels.
         defaultFlag.SetPixels(emptyFlag.GetPixels());
@@ -390,7 +392,9 @@ public class ModalFlagDefaultFlags : MonoBehaviour
         MySingleton<ModalWindowPanel>.Instance.ShowLoc("fl_remove_flag_from_pack", "are_you_sure", () =>
         {
             // The name is recorded only once, because FlagCount subtracts one for every entry in
-            // deletedNames.
+            // deletedNames; with no flag picked in this pack there is nothing to remove.
+            if (selectedName == null)
+                return;
             if (!selectedGroup.deletedNames.Contains(selectedName))
                 selectedGroup.deletedNames.Add(selectedName);
             selectedGroup.UnsavedChanges(true);
@@ -503,6 +507,7 @@ public class ModalFlagDefaultFlags : MonoBehaviour
     void SelectGroup(FlagGroup group)
     {//Create flag toggles for all flags in group
         selectedGroup = group;
+        selectedName = null;
 
         //remove all old children in flagListContent
         for (int i = flagListContent.childCount - 1; i >= 0; i--)

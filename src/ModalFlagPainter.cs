@@ -66,6 +66,11 @@ public class ModalFlagPainter : MonoBehaviour
         inputs.Shortcuts.Z.performed += OnCtrlZ;
     }
 
+    void OnDestroy()
+    {
+        inputs?.Shortcuts.Disable();
+    }
+
     private void RandomFlag()
     {
         var randomFlag = FlagGenerator.Instance.GetRandomFlag();
@@ -103,7 +108,8 @@ public class ModalFlagPainter : MonoBehaviour
     public void Initialize(Nation n)
     {
         // A fresh texture each time, so edits never write into the nation's own flag until Confirm
-        // copies them back.
+        // copies them back; the last one and its sprite are released first.
+        if (flag) { Destroy(flagImage.sprite); Destroy(flag); }
         flag = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
         // Point filtering keeps each flag pixel a hard-edged square when scaled up in the UI.
         flag.filterMode = FilterMode.Point;
@@ -274,8 +280,9 @@ public class ModalFlagPainter : MonoBehaviour
                 {
                     int dx = (x < center_x) ? center_x - 1 : center_x;
                     int dy = (y < center_y) ? center_y - 1 : center_y;
-                    // This branch has no bounds check; pixels outside the flag are passed to
-                    // GetPixel and SetPixel, where Clamp wrap mode governs reads.
+                    // ignore if outside flag: Clamp would paint its edge pixel before undo records it
+                    if (!(x >= 0 && x < flag.width && y >= 0 && y < flag.height))
+                        continue;
                     if ((x - dx) * (x - dx) + (y - dy) * (y - dy) <= radius * radius)
                     {
                         // save undo
@@ -294,6 +301,8 @@ public class ModalFlagPainter : MonoBehaviour
             {
                 for (int y = center_y - radius; y <= center_y + radius; y++)
                 {
+                    if (!(x >= 0 && x < flag.width && y >= 0 && y < flag.height))
+                        continue;
                     if ((x - center_x) * (x - center_x) + (y - center_y) * (y - center_y) <= radius * radius)
                     {
                         // save undo
