@@ -213,9 +213,9 @@ public class ModalFlagPainter : MonoBehaviour
         Vector2Int pixelPos = GetPixelPos(eventData);
 
         // line tool
-        if (Keyboard.current.shiftKey.isPressed && lineOrigin.x < 0)
+        if (Keyboard.current?.shiftKey.isPressed == true && lineOrigin.x < 0)
             lineOrigin = pixelPos;
-        else if (Keyboard.current.shiftKey.isPressed)
+        else if (Keyboard.current?.shiftKey.isPressed == true)
         {
             // The line direction is fixed by the first move that leaves the origin: any change in
             // y means vertical, same y with a changed x means horizontal, no movement stays
@@ -236,7 +236,7 @@ public class ModalFlagPainter : MonoBehaviour
         }
 
         // circle tool
-        if (Keyboard.current.altKey.isPressed && brushToggle.isOn)
+        if (Keyboard.current?.altKey.isPressed == true && brushToggle.isOn)
         {
             // Alt with the brush stamps one circle per press; dragging does nothing more.
             if (!drag)
