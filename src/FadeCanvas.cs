@@ -22,7 +22,7 @@ public class FadeCanvas : MySingleton<FadeCanvas>
         // overlay fades.
         yield return null; yield return new WaitForSecondsRealtime(0.1f);
         loadingText.gameObject.SetActive(false);
-        screen.DOColor(new Color(0, 0, 0, 0), 1);
+        screen.DOColor(new Color(0, 0, 0, 0), 1).OnComplete(() => screen.raycastTarget = false);
 
         if (fadeMusicIn)
         {

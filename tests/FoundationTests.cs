@@ -28,6 +28,9 @@ public class FoundationTests
         Assert.Equal(SimStartState.PlayEmptyMap, Settings.initState);
         Assert.Equal(LocalizationSystem.Localize("setup_method"), UnityEngine.Object.FindFirstObjectByType<ModalWindowPanel>().GetComponentsInChildren<TMPro.TMP_Text>()
             .First(t => t.name == "ModalWindowPanel.headerText").text);
+        // Faded in, the overlay that blocked clicks while the scene changed takes none.
+        run.Do("wait 1");
+        Assert.False(Player.Find("FadeCanvas.screen").GetComponent<UnityEngine.UI.Image>().raycastTarget);
         Assert.Equal(0, UnityEngine.Engine.errors);
     }
 }
