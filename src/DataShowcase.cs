@@ -97,6 +97,8 @@ public class DataShowcase : MonoBehaviour {
         // workshop item.
         createdItemsDropdown.gameObject.SetActive(false);
         cancelUpdateButton.gameObject.SetActive(false);
+        // The title names the uploaded map or scenario file, so it must be a valid file name.
+        itemTitleInput.GetComponent<TextValidator>().validationType = TextValidator.ValidationType.ExcludePath;
 
         // Unsubscribed in OnDisable so a disabled menu does not rebuild its dropdown when the
         // workshop list changes.

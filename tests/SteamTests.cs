@@ -61,10 +61,11 @@ public class SteamTests
 
             run.Do("click MainMenu.scenariosTgl", "wait 1", "click " + Scenarios + "mapRowPrefab(Clone).selfToggle",
                 "click " + Scenarios + "showcase.openWorkshopPageButton");
-            run.Do(Publish(Scenarios, "Atlantis Rising"));
+            // The title names the uploaded file, so a slash in it is left out.
+            run.Do(Publish(Scenarios, "Atlantis/Rising"));
             Assert.Equal("Submitted", GameRun.Text("ModalAlertPanel._titleText"));
-            Assert.Equal(new[] { "Atlantis Rising", "Big Island" }, Titles());
-            Assert.Equal(new[] { "Atlantis Rising.aoc", "Preview.jpg", "flags.png" },
+            Assert.Equal(new[] { "AtlantisRising", "Big Island" }, Titles());
+            Assert.Equal(new[] { "AtlantisRising.aoc", "Preview.jpg", "flags.png" },
                 Directory.GetFiles(run.File("steam", "workshop", "2")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             Assert.Equal(0, Engine.errors);
         }
