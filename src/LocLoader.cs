@@ -64,13 +64,13 @@ public class LocLoader
 
     private string GetTextFromField(string field)
     {
-        // Turns literal \n into line breaks and doubled quotes into one. Trims trailing
-        // whitespace, which includes a \r from CRLF line ends. Then drops the surrounding quotes.
-        var txt = field.Replace("\\n", "\n").Replace("\"\"", "\"").TrimEnd();
+        // Turns literal \n into line breaks. Trims trailing whitespace, which includes a \r from
+        // CRLF line ends. Then drops the surrounding quotes and turns doubled quotes into one.
+        var txt = field.Replace("\\n", "\n").TrimEnd();
         if (txt.Length > 0 && txt[0] == '"')
         {
             txt = txt.Substring(1, txt.Length - 2);
         }
-        return txt;
+        return txt.Replace("\"\"", "\"");
     }
 }
