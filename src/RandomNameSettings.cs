@@ -84,7 +84,7 @@ public class RandomNameSettings
         else
         {
             // 2 names
-            bool hasFirstName = Random.Range(-1, firstNames.Length) >= 0;
+            bool hasFirstName = Random.Range(-1, firstNames.Length) >= 0 || lastNames.Length == 0;
             // A last name is forced when no first name was drawn, so the result is never empty.
             bool hasLastName = !hasFirstName || Random.Range(-1, lastNames.Length) >= 0;
 

@@ -186,6 +186,12 @@ public class MenuTests
         run.RandomWorld(4, 0);
         Assert.All(Events.activeNations, n => Assert.Contains(n.name, new[] { "Avalon", "Camelot" }));
         Assert.Equal(0, Engine.errors);
+        // The file edited by hand, the custom names kept: first names with no last names stand alone.
+        File.WriteAllText(run.File("RandomNameSettings.json"), "{\"firstNames\": [\"Nor\"], \"fullNames\": [\"Avalon\"]}");
+        using var edited = new GameRun(0, run.dataPath);
+        edited.RandomWorld(4, 0);
+        Assert.All(Events.activeNations, n => Assert.Contains(n.name, new[] { "Nor", "Avalon" }));
+        Assert.Equal(0, Engine.errors);
     }
 
     [Fact]
