@@ -108,7 +108,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
     private void LoadDefaultMaps()
     {
         // Built-in lists are loaded once and then reused. Custom and workshop dictionaries are
-        // never cleared, so a second call finds keys already present and Add throws.
+        // cleared and filled again on each call.
         if (defaultMaps.Count > 0) { return; }
 
         defaultMaps = Resources.LoadAll<SO_CommonDataObject>("DefaultMaps")
@@ -118,6 +118,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
 
     private void LoadCustomMaps()
     {
+        customMaps.Clear();
         foreach (string path in Directory.GetFiles(Constants.MAP_PATH, "*.png"))
         {
             DataCollection collection = loader.LoadMap(path);
@@ -127,6 +128,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
 
     private void LoadWorkshopMaps()
     {
+        workshopMaps.Clear();
         foreach (var path in SteamWorkshop.GetDownloadedItemPaths(DataType.Map))
         {
             DataCollection collection = loader.LoadMap(path);
@@ -180,6 +182,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
 
     private void LoadSaves()
     {
+        saves.Clear();
         foreach (string path in Directory.GetDirectories(Constants.SAVE_PATH))
         {
             cancellationToken.ThrowIfCancellationRequested();
@@ -191,6 +194,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
     }
     private void LoadCustomScenarios()
     {
+        customScenarios.Clear();
         foreach (string path in Directory.GetDirectories(Constants.SCENARIO_PATH))
         {
             cancellationToken.ThrowIfCancellationRequested();
@@ -201,6 +205,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
     }
     private void LoadWorkshopScenarios()
     {
+        workshopScenarios.Clear();
         foreach (string path in SteamWorkshop.GetDownloadedItemPaths(DataType.Scenario))
         {
             cancellationToken.ThrowIfCancellationRequested();

@@ -111,6 +111,12 @@ public class MenuTests
             run.Do("click MainMenu.scenariosTgl");
             Assert.Equal(new[] { "Four Realms", "Alpha" }, Rows("ListingPage_Scenarios"));
             Assert.Equal("Examples Four Realms", GameRun.Text("ListingPage_Scenarios.showcase.showcaseName"));
+            // Loaded again, the lists hold what the folders hold now.
+            Save(dir, "Gamma", "4.0.0", DateTime.Now.AddMinutes(1));
+            Save(dir, "Delta", "4.0.0", DateTime.Now, "Custom Scenarios", "Delta.aoc");
+            run.Do("call MenuDataManager.LoadAllMaps", "call MenuDataManager.LoadAllSaves", "call MenuDataManager.LoadAllScenarios", "wait 1");
+            Assert.Equal(new[] { "Gamma", "Beta", "Alpha" }, Rows("ListingPage_LoadGame"));
+            Assert.Equal(new[] { "Four Realms", "Alpha", "Delta" }, Rows("ListingPage_Scenarios"));
             run.Do("click ListingPage_Scenarios.showcase.presetDiplomacyWars", "click MainMenu.quitBtn", Confirm);
             Assert.False(Settings.presetDiplomacyWars);
             Assert.Equal(0, Engine.errors);
