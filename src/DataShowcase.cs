@@ -127,7 +127,7 @@ public class DataShowcase : MonoBehaviour {
 
         cancelUpdateButton.gameObject.SetActive(isUpdating);
         createdItemsDropdown.gameObject.SetActive(isUpdating);
-        updateButton.gameObject.SetActive(!isUpdating);
+        updateButton.gameObject.SetActive(!isUpdating && createdItemsDropdown.options.Count > 0);
     }
 
     /// <summary>

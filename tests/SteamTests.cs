@@ -36,6 +36,7 @@ public class SteamTests
         {
             run.Do("wait 1", "click MainMenu.newGameTgl", "wait 1", "click " + NewGame + "mapRowPrefab(Clone).selfToggle#2",
                 "click " + NewGame + "showcase.openWorkshopPageButton", Confirm);
+            Assert.Null(Player.Find(NewGame + "showcase.updateButton"));
             run.Do("type " + NewGame + "showcase.itemTitleInput ab", "click " + NewGame + "showcase.publishButton");
             Assert.Equal(LocalizationSystem.Localize("menu_ws_item_title_short_h"), GameRun.Text("ModalAlertPanel._titleText"));
             run.Do(Publish(NewGame, "My Island", "type " + NewGame + "showcase.itemDescriptionInput An island", "click " + NewGame + "showcase.fantasyTag"));
