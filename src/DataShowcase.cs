@@ -79,8 +79,8 @@ public class DataShowcase : MonoBehaviour {
     [SerializeField] Button cancelButton;
 
     /// <summary>
-    /// Listeners are added on every enable but never removed in OnDisable, so re-enabling the menu
-    /// stacks duplicate handlers.
+    /// Listeners are added on every enable and removed in OnDisable, so re-enabling the menu does
+    /// not stack duplicate handlers.
     /// </summary>
     private void OnEnable() {
         openWorkshopPageButton.onClick.AddListener(OpenWorkshopView);
@@ -107,6 +107,14 @@ public class DataShowcase : MonoBehaviour {
 
     private void OnDisable() {
         SteamWorkshop.createdItemsListUpdated -= BuildCreatedItemsListOptions;
+        openWorkshopPageButton.onClick.RemoveListener(OpenWorkshopView);
+        rulesButton.onClick.RemoveListener(ShowRules);
+        cancelButton.onClick.RemoveAllListeners();
+        updateButton.onClick.RemoveAllListeners();
+        cancelUpdateButton.onClick.RemoveAllListeners();
+        presetDiplomacyAlliances.onValueChanged.RemoveAllListeners();
+        presetDiplomacyPuppets.onValueChanged.RemoveAllListeners();
+        presetDiplomacyWars.onValueChanged.RemoveAllListeners();
     }
 
     /// <summary>
