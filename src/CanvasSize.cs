@@ -19,6 +19,11 @@ public class CanvasSize : MonoBehaviour
         ActionService.uiScaleChanged += UpdateScale;
     }
 
+    private void OnDestroy()
+    {
+        ActionService.uiScaleChanged -= UpdateScale;
+    }
+
     void UpdateScale(float value)
     {
         if (scaleLimit)
