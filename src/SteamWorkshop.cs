@@ -90,6 +90,7 @@ public static class SteamWorkshop
             // The number logged is the raw returned count, including entries that were skipped.
             Logger.Log($"<b>{pCallback.m_unNumResultsReturned}</b> User created items loaded", Logger.Category.SteamWorkshop);
         }
+        SteamUGC.ReleaseQueryUGCRequest(pCallback.m_handle);
 
         createdItemsListUpdated?.Invoke(publishedWorkshopItems);
     }
@@ -343,6 +344,7 @@ public static class SteamWorkshop
             }
             Logger.Log($"<b>{pCallback.m_unNumResultsReturned}</b> Subscribed items loaded", Logger.Category.SteamWorkshop);
         }
+        SteamUGC.ReleaseQueryUGCRequest(pCallback.m_handle);
     }
 
     /// <summary>

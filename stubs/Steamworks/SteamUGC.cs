@@ -242,6 +242,11 @@ namespace Steamworks
             }
         }
 
+        public static bool ReleaseQueryUGCRequest(UGCQueryHandle_t handle)
+        {
+            lock (SteamAPI.gate) return queries.Remove(handle.m_UGCQueryHandle);
+        }
+
         public static uint GetNumSubscribedItems()
         {
             lock (SteamAPI.gate) return (uint)AllItems().Count;
