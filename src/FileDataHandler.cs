@@ -36,8 +36,8 @@ public class FileDataHandler
         var mapTexture = new Texture2D(1, 1);
         mapTexture.LoadImage(fileData);
         // Maps over 4,000,000 pixels, such as 2001x2000, or under 50 pixels on either side are
-        // rejected. The caller gets null and skips the file.
-        if (mapTexture.width * mapTexture.height > 4000000 || mapTexture.width < 50 || mapTexture.height < 50) { return null; }
+        // rejected and their texture destroyed. The caller gets null and skips the file.
+        if (mapTexture.width * mapTexture.height > 4000000 || mapTexture.width < 50 || mapTexture.height < 50) { UnityEngine.Object.Destroy(mapTexture); return null; }
         // Point filtering keeps each pixel's exact colour, with no blending between neighbours.
         mapTexture.filterMode = FilterMode.Point;
 
@@ -110,7 +110,7 @@ public class FileDataHandler
             try
             {
                 string dataToLoad = "";
-                using (FileStream stream = new FileStream(filePath, FileMode.Open))
+                using (FileStream stream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
                     using (StreamReader reader = new StreamReader(stream))
                     {

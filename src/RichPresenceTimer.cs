@@ -48,9 +48,9 @@ public class RichPresenceTimer : MonoBehaviour
             if(Session.Instance.activeStateOn)
             {
                 ActionService.SteamRichPresence("#Status_SimulatingWorldInTheYearX", TimeFunctions.GetCurrentYear());
-                // Throws if no nation is active, since First has nothing to take; the leader is
-                // the nation with the largest area.
-                ActionService.DiscordRichPresence($"Simulating a World in {TimeFunctions.GetCurrentYear()}", $"{Events.activeNations.OrderByDescending(o => o.area).First().name} is in the lead!", startTime);
+                // With no nation active the leader's name is empty; the leader is the nation with
+                // the largest area.
+                ActionService.DiscordRichPresence($"Simulating a World in {TimeFunctions.GetCurrentYear()}", $"{Events.activeNations.OrderByDescending(o => o.area).FirstOrDefault()?.name} is in the lead!", startTime);
             }
             else
             {

@@ -15,6 +15,11 @@ public class SteamDeckTextInput : MonoBehaviour
         
     }
 
+    void OnDisable()
+    {
+        inputField.onSelect.RemoveListener(OpenKeyboard);
+    }
+
     private void OpenKeyboard(string text)
     {
         if (!SteamManager.Initialized) { return; }
