@@ -79,8 +79,8 @@ public class DataShowcase : MonoBehaviour {
     [SerializeField] Button cancelButton;
 
     /// <summary>
-    /// Listeners are added on every enable but never removed in OnDisable, so re-enabling the menu
-    /// stacks duplicate handlers.
+    /// Listeners are added on every enable and removed in OnDisable, so re-enabling the menu does
+    /// not stack duplicate handlers.
     /// </summary>
     private void OnEnable() {
         openWorkshopPageButton.onClick.AddListener(OpenWorkshopView);
@@ -97,6 +97,8 @@ public class DataShowcase : MonoBehaviour {
         // workshop item.
         createdItemsDropdown.gameObject.SetActive(false);
         cancelUpdateButton.gameObject.SetActive(false);
+        // The title names the uploaded map or scenario file, so it must be a valid file name.
+        itemTitleInput.GetComponent<TextValidator>().validationType = TextValidator.ValidationType.ExcludePath;
 
         // Unsubscribed in OnDisable so a disabled menu does not rebuild its dropdown when the
         // workshop list changes.
@@ -105,6 +107,14 @@ public class DataShowcase : MonoBehaviour {
 
     private void OnDisable() {
         SteamWorkshop.createdItemsListUpdated -= BuildCreatedItemsListOptions;
+        openWorkshopPageButton.onClick.RemoveListener(OpenWorkshopView);
+        rulesButton.onClick.RemoveListener(ShowRules);
+        cancelButton.onClick.RemoveAllListeners();
+        updateButton.onClick.RemoveAllListeners();
+        cancelUpdateButton.onClick.RemoveAllListeners();
+        presetDiplomacyAlliances.onValueChanged.RemoveAllListeners();
+        presetDiplomacyPuppets.onValueChanged.RemoveAllListeners();
+        presetDiplomacyWars.onValueChanged.RemoveAllListeners();
     }
 
     /// <summary>
@@ -125,7 +135,7 @@ public class DataShowcase : MonoBehaviour {
 
         cancelUpdateButton.gameObject.SetActive(isUpdating);
         createdItemsDropdown.gameObject.SetActive(isUpdating);
-        updateButton.gameObject.SetActive(!isUpdating);
+        updateButton.gameObject.SetActive(!isUpdating && createdItemsDropdown.options.Count > 0);
     }
 
     /// <summary>

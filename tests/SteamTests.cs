@@ -36,6 +36,7 @@ public class SteamTests
         {
             run.Do("wait 1", "click MainMenu.newGameTgl", "wait 1", "click " + NewGame + "mapRowPrefab(Clone).selfToggle#2",
                 "click " + NewGame + "showcase.openWorkshopPageButton", Confirm);
+            Assert.Null(Player.Find(NewGame + "showcase.updateButton"));
             run.Do("type " + NewGame + "showcase.itemTitleInput ab", "click " + NewGame + "showcase.publishButton");
             Assert.Equal(LocalizationSystem.Localize("menu_ws_item_title_short_h"), GameRun.Text("ModalAlertPanel._titleText"));
             run.Do(Publish(NewGame, "My Island", "type " + NewGame + "showcase.itemDescriptionInput An island", "click " + NewGame + "showcase.fantasyTag"));
@@ -61,10 +62,11 @@ public class SteamTests
 
             run.Do("click MainMenu.scenariosTgl", "wait 1", "click " + Scenarios + "mapRowPrefab(Clone).selfToggle",
                 "click " + Scenarios + "showcase.openWorkshopPageButton");
-            run.Do(Publish(Scenarios, "Atlantis Rising"));
+            // The title names the uploaded file, so a slash in it is left out.
+            run.Do(Publish(Scenarios, "Atlantis/Rising"));
             Assert.Equal("Submitted", GameRun.Text("ModalAlertPanel._titleText"));
-            Assert.Equal(new[] { "Atlantis Rising", "Big Island" }, Titles());
-            Assert.Equal(new[] { "Atlantis Rising.aoc", "Preview.jpg", "flags.png" },
+            Assert.Equal(new[] { "AtlantisRising", "Big Island" }, Titles());
+            Assert.Equal(new[] { "AtlantisRising.aoc", "Preview.jpg", "flags.png" },
                 Directory.GetFiles(run.File("steam", "workshop", "2")).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
             Assert.Equal(0, Engine.errors);
         }
