@@ -121,8 +121,8 @@ public class AllianceInfo : MonoBehaviour
         unityWarning2.gameObject.SetActive(alliance.unified);
         // Turns green once unified, otherwise yellow from 60. The second goal turns yellow from
         // 90.
-        unityGoal1.color = alliance.unified ? Color.green : alliance.Unity >= 60 ? Color.yellow : Color.white;
-        unityGoal2.color = alliance.Unity >= 90 ? Color.yellow : Color.white;
+        unityGoal1.color = alliance.unified ? Color.green : alliance.Unity >= Constants.UNION_THREASHOLD ? Color.yellow : Color.white;
+        unityGoal2.color = alliance.Unity >= Constants.UNIFICATION_THREASHOLD ? Color.yellow : Color.white;
         unityText.text = LocalizationSystem.Localize("nv_unity") + ": <color=#5DD3E8>" + alliance.Unity.ToString("F1") + "</color>";
 
         loyaltyText.text = LocalizationSystem.Localize("nv_loyalty") + ": " + nation.GetLoyaltyText();
