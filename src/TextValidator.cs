@@ -16,7 +16,7 @@ public class TextValidator : MonoBehaviour
     public ValidationType validationType;
 
     static readonly char[] invalidPathChars = Path.GetInvalidFileNameChars()
-        .Concat(new[] { '/', '\\', ':', '*', '?', '"', '<', '>', '|' }).Distinct().ToArray();
+        .Concat(Constants.PATH_CHARS).Distinct().ToArray();
 
     TMP_InputField inputField;
 
