@@ -127,9 +127,9 @@ public class DataCollection
     {
         int width = Constants.FLAGS_IN_FILE_COLUMN;
         // Height is capped at 10 rows, matching FLAGS_IN_FILE_COLUMN.
-        int height = Mathf.Min(flags.Count, 10) * Constants.FLAG_HEIGHT;
+        int height = Mathf.Min(flags.Count, Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT;
 
-        Texture2D bigTexture = new Texture2D(Mathf.CeilToInt((float)flags.Count / (float)width) * Constants.FLAG_WIDTH, height);
+        Texture2D bigTexture = new Texture2D(Mathf.CeilToInt((float)flags.Count / width) * Constants.FLAG_WIDTH, height);
 
         for (int i = 0; i < flags.Count; i++)
         {

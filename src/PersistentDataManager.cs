@@ -39,7 +39,7 @@ public class PersistentDataManager : MySingletonPersistent<PersistentDataManager
         // The canvas must match the nation count exactly or no flags are parsed: columns of
         // FLAGS_IN_FILE_COLUMN flags, height capped at 10 flags. If FLAGS_IN_FILE_COLUMN is 10, 23
         // nations need 3 columns wide and 10 flags tall.
-        if (flagCanvas.width != Mathf.CeilToInt((float)nationCount / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH || flagCanvas.height != (nationCount < 10 ? nationCount : 10) * Constants.FLAG_HEIGHT)
+        if (flagCanvas.width != Mathf.CeilToInt((float)nationCount / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH || flagCanvas.height != (nationCount < Constants.FLAGS_IN_FILE_COLUMN ? nationCount : Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT)
         {
             return;
         }
