@@ -15,9 +15,9 @@ public class AudioLevelManager : MySingleton<AudioLevelManager>
     /// </summary>
     void Start()
     {
-        audioMixer.SetFloat(gameAudioKey, (float)PlayerPrefs.GetInt(gameAudioKey, 0));
-        audioMixer.SetFloat(uiAudioKey, (float)PlayerPrefs.GetInt(uiAudioKey, 0));
-        audioMixer.SetFloat(musicAudioKey, (float)PlayerPrefs.GetInt(musicAudioKey, -10));
+        audioMixer.SetFloat(gameAudioKey, PlayerPrefs.GetInt(gameAudioKey, 0));
+        audioMixer.SetFloat(uiAudioKey, PlayerPrefs.GetInt(uiAudioKey, 0));
+        audioMixer.SetFloat(musicAudioKey, PlayerPrefs.GetInt(musicAudioKey, -10));
     }
     /// <summary>
     /// Converts decibels to slider units by adding 40: -40 dB reads as 0, 0 dB as 40.
