@@ -43,7 +43,7 @@ public class MenuDataManager : MySingleton<MenuDataManager>
 
         // Saves and scenarios load only when their version is in this list. A missing
         // "workingVersions" key leaves it null.
-        versionData.TryGetValue("workingVersions", out var workingVersions); combatableVersions = workingVersions;
+        versionData.TryGetValue("workingVersions", out combatableVersions);
 
         defaultMaps = new List<DataCollection>();
         customMaps = new Dictionary<string, DataCollection>();
