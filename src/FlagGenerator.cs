@@ -15,7 +15,7 @@ public class FlagGenerator : MySingleton<FlagGenerator>
     /// </summary>
     public Texture2D GetRandomFlag()
     {
-        Texture2D flag = new Texture2D(36, 24)
+        Texture2D flag = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT)
         {
             filterMode = FilterMode.Point
         };

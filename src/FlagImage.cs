@@ -32,9 +32,9 @@ public class FlagImage : MonoBehaviour
         }
 
         image = GetComponent<Image>();
-        flagTexture = new Texture2D(36, 24);
+        flagTexture = new Texture2D(Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
         flagTexture.filterMode = FilterMode.Point;
-        var sprite = Sprite.Create(flagTexture, new Rect(0.0f, 0.0f, 36, 24), new Vector2(0.5f, 0.5f));
+        var sprite = Sprite.Create(flagTexture, new Rect(0.0f, 0.0f, Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT), new Vector2(0.5f, 0.5f));
         image.sprite = sprite;
         initialized = true;
     }
