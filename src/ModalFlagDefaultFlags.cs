@@ -297,8 +297,8 @@ public class ModalFlagDefaultFlags : MonoBehaviour
 
     Color[] GetFlagColorsAtIndex(int index, Texture2D flagCanvas)
     {
-        int x = Mathf.FloorToInt(index / 10f) * Constants.FLAG_WIDTH;
-        int y = (index % 10) * Constants.FLAG_HEIGHT;
+        int x = Mathf.FloorToInt((float)index / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH;
+        int y = (index % Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT;
 
         return flagCanvas.GetPixels(x, y, Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
     }
@@ -309,7 +309,7 @@ public class ModalFlagDefaultFlags : MonoBehaviour
     /// </summary>
     void PutFlagToCanvasAtIndex(int index, Color[] colors, Texture2D flagCanvas)
     {
-        int x = (int)(index / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH;
+        int x = (index / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH;
         int y = (index % Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT;
 
         flagCanvas.SetPixels(x, y, Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT, colors);
@@ -323,7 +323,7 @@ public class ModalFlagDefaultFlags : MonoBehaviour
     Texture2D GetNewFlagCanvas(int flagCount)
     {
         int textureWidth = Mathf.CeilToInt((float)flagCount / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH;
-        int textureHeight = Mathf.Min(flagCount, 10) * Constants.FLAG_HEIGHT;
+        int textureHeight = Mathf.Min(flagCount, Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT;
 
         return new Texture2D(textureWidth, textureHeight);
     }
@@ -548,8 +548,8 @@ public class ModalFlagDefaultFlags : MonoBehaviour
         }
         else
         {
-            int x = (int)Mathf.Floor(index / 10f) * Constants.FLAG_WIDTH;
-            int y = (index % 10) * Constants.FLAG_HEIGHT;
+            int x = (int)Mathf.Floor((float)index / Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_WIDTH;
+            int y = (index % Constants.FLAGS_IN_FILE_COLUMN) * Constants.FLAG_HEIGHT;
             Color[] pixels = selectedGroup.groupTexture.GetPixels(x, y, Constants.FLAG_WIDTH, Constants.FLAG_HEIGHT);
             defaultFlag.SetPixels(pixels);
         }
