@@ -385,7 +385,7 @@ public class SetupUI : MySingleton<SetupUI>
         // Territory painting needs at least one active nation; saving and playing a scenario need
         // at least two. A map is saveable only from 2500 land area.
         _territoryToggle.interactable = Events.activeNations.Count > 0;
-        _saveMapButton.interactable = Map.Instance.landArea >= 2500;
+        _saveMapButton.interactable = Map.Instance.landArea >= Constants.MIN_LAND_COUNT_IN_MAP;
         _saveScenarioButton.interactable = Events.activeNations.Count >= 2;
         _requirementCheckmark.SetActive(Events.activeNations.Count >= 2);
         _playScenarioButton.interactable = Events.activeNations.Count >= 2;
