@@ -20,8 +20,7 @@ public class MapEditorHandler : MySingleton<MapEditorHandler>
 
     void Start()
     {
-        var requirementsText = LocalizationSystem.Localize("editor_min_land_tiles", Constants.MIN_LAND_COUNT_IN_MAP);
-        requirementText.text = requirementsText;
+        requirementText.text = LocalizationSystem.Localize("editor_min_land_tiles", Constants.MIN_LAND_COUNT_IN_MAP);
 
         saveBtn.onClick.AddListener(SaveMap);
         quitBtn.onClick.AddListener(QuitToMenu);

@@ -110,10 +110,7 @@ public class ModalNationSelect : MySingleton<ModalNationSelect>
             }
 
             GameObject row = Instantiate(nationRowPrefab, grid);
-            // Local copy so the click closure captures this row's nation, not a shared loop
-            // variable.
-            Nation nation2 = nation;
-            SetNationData(nation2, row);
+            SetNationData(nation, row);
         }
         Show();
     }
