@@ -1,6 +1,5 @@
 // Stand-in for the engine's Component, Behaviour and MonoBehaviour: components on a GameObject,
-// enabling, coroutines and delayed calls. The engine's messages (Awake, Start, Update, ...) are
-// called by Engine.
+// enabling and coroutines. The engine's messages (Awake, Start, Update, ...) are called by Engine.
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Canvas, CanvasGroup and CanvasScaler: their settings only.
+// Stand-in for the engine's Canvas, CanvasGroup, CanvasScaler and LayoutElement: their settings only.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
