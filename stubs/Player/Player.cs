@@ -148,8 +148,8 @@ public static class Player
             if (!t.interactable) Console.WriteLine("? " + name + " is not interactable");
             else if (!(t.isOn && t.group != null && !t.group.allowSwitchOff)) t.isOn = !t.isOn;
         }
-        else if (g.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>().FirstOrDefault() is UnityEngine.EventSystems.IPointerDownHandler p)
-            p.OnPointerDown(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+        else if (g.GetComponents<IPointerDownHandler>().FirstOrDefault() is IPointerDownHandler p)
+            p.OnPointerDown(new PointerEventData(EventSystem.current));
         else Console.WriteLine("? " + name + " can't be clicked");
     }
 
