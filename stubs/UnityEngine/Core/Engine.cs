@@ -16,7 +16,7 @@ namespace UnityEngine
     public static class Engine
     {
         public const float FrameTime = 1f / 60f;
-        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags DeclaredInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         const int MaxFillDepth = 5;
 
         internal static readonly List<GameObject> allObjects = new List<GameObject>();
@@ -146,7 +146,7 @@ namespace UnityEngine
             if (methods.TryGetValue((type, name), out MethodInfo found)) return found;
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
-                found = t.GetMethod(name, Fields, null, Type.EmptyTypes, null);
+                found = t.GetMethod(name, DeclaredInstance, null, Type.EmptyTypes, null);
                 if (found != null) break;
             }
             return methods[(type, name)] = found;
@@ -389,7 +389,7 @@ namespace UnityEngine
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 engineType = t.Assembly == typeof(Engine).Assembly;
-                foreach (FieldInfo f in t.GetFields(Fields))
+                foreach (FieldInfo f in t.GetFields(DeclaredInstance))
                 {
                     if (f.IsInitOnly || !(engineType || IsSerialized(f))) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
@@ -445,7 +445,7 @@ namespace UnityEngine
             int depth = c.owner.fillDepth;
             for (Type t = c.GetType(); t != null && t.Assembly != typeof(Engine).Assembly; t = t.BaseType)
             {
-                foreach (FieldInfo f in t.GetFields(Fields))
+                foreach (FieldInfo f in t.GetFields(DeclaredInstance))
                 {
                     if (f.IsInitOnly || !IsSerialized(f)) continue;
                     object value = f.GetValue(c);
